@@ -1,0 +1,155 @@
+using System;
+using System.Text;
+using System.IO;
+
+namespace Connector.Core{
+	/// <summary>
+	/// Provides stream functionality what can read lines.
+	/// </summary>
+	public class LineReader 
+	{
+		#region Members
+		
+		private Stream source           		 = null;
+		private string encoding    				 = Lookup.LookupTables.DefaultText();
+		private bool   crlfOnly 					 = true;
+		private int    growSize                  = 1024;
+		/// <summary>
+		/// Starting buffer for a line. A longer line grows a local copy by growSize, and this field
+		/// keeps its size: a 1500-byte line grows 1024 to 2048 once, and the next long line grows
+		/// again.
+		/// </summary>
+		private byte[] lineBuffer                  = new byte[1024];
+ 
+		#endregion
+		
+		#region Constructor
+
+		/// <summary>
+		/// Default constructor.
+		/// </summary>
+		/// <param name="stream">Stream where to read.</param>
+		public LineReader(System.IO.Stream stream)
+		{
+			source = stream;
+		}
+
+		#endregion
+
+
+
+		#region Internal methods
+
+		/// <summary>
+		/// Read bytes from the stream. 
+		/// </summary>
+		/// <returns>Bytes readed.</returns>
+		public byte[] ReadLineBytes()
+		{		
+			byte[] bufferToUse = lineBuffer;
+			
+			int readedCount    = 0;
+			int i			   = source.ReadByte();
+			// One byte of look-ahead: i is the current byte and j the next, so a CR ends the line
+			// only when an LF follows it.
+			int j              = source.ReadByte();
+			while(i > -1){   
+                if(i == 13 && (byte)j == 10){
+					// CR and LF are both consumed and left out. An empty line gives an empty
+					// array, not null.
+					byte[] ret = new byte[readedCount];
+					Array.Copy(bufferToUse,ret,readedCount);
+					return ret;
+				}
+				// With crlfOnly false, a bare LF also ends the line. The byte before it is kept
+				// and the LF is dropped.
+				if(!crlfOnly && j == 10){
+					byte[] ret    = new byte[readedCount + 1];
+					Array.Copy(bufferToUse,ret,readedCount);
+					ret[readedCount] = (byte)i;
+					return ret;
+				}
+
+				if(readedCount == bufferToUse.Length){
+					byte[] newbuffer = new byte[bufferToUse.Length + growSize];
+
+					Array.Copy(bufferToUse,newbuffer,bufferToUse.Length);
+
+					bufferToUse = newbuffer;
+				}
+
+				bufferToUse[readedCount] = (byte)i;
+				readedCount++;
+
+				i = j;
+				j = source.ReadByte();
+			}
+
+			// At end of stream a partial last line is returned, a trailing lone CR included. Null
+			// comes only when nothing was read.
+			if(readedCount > 0){
+				byte[] ret = new byte[readedCount];
+				Array.Copy(bufferToUse,ret,readedCount);
+				return ret;
+			}
+			
+			return null;
+		}
+
+		/// <summary>
+		/// Read string from the stream. 
+		/// </summary>
+		/// <returns>Line readed.</returns>
+		public string ReadLine()
+		{
+			System.Byte[] data = this.ReadLineBytes();
+			if(data != null){
+				if(encoding == null || encoding == Lookup.LookupTables.DefaultText()){
+					return System.Text.Encoding.Default.GetString(data);
+				}
+				return System.Text.Encoding.GetEncoding(encoding).GetString(data);
+			}
+
+			return null;
+		}
+
+		#endregion
+
+
+		#region Properties implementation
+
+        /// <summary>
+		/// Gets or sets stream encoding.
+		/// </summary>
+		public string Encoding
+		{
+			get{
+				return encoding;
+			}
+
+			set{
+				// Looked up only so that an unknown or null name throws here, before the field
+				// takes it.
+				System.Text.Encoding.GetEncoding(value);
+
+				encoding = value;
+			}
+		}
+ 
+        /// <summary>
+		/// Gets or sets if lines data ends with CRLF.
+		/// </summary>
+		public bool AllowBareLf
+		{
+			get{
+				return crlfOnly;
+			}
+
+			set{
+				crlfOnly = value;
+			}
+		}
+
+		#endregion
+	}
+}
