@@ -125,7 +125,7 @@ namespace App.Dialogs
 
         private void OnClientError(object sender, ErrorEventArgs e)
         {
-            this.AppendLog(LookupTables.ServerEventText() + e.GetError().GetMessage());
+            this.AppendLog(LookupTables.ServerEventText() + e.GetError().Message);
         }
 
         private void AppendLog(string text)

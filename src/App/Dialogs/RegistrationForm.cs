@@ -44,7 +44,7 @@ namespace App.Dialogs {
             registerButton.Name = LookupTables.gX();
             registerButton.Size = new System.Drawing.Size(75, 23);
             registerButton.TabIndex = 0;
-            registerButton.Text = LookupTables.gT();
+            registerButton.Text = RegisterText;
             registerButton.UseVisualStyleBackColor = true;
             registerButton.Click += new System.EventHandler(OnRegisterClicked);
             // 
@@ -55,7 +55,7 @@ namespace App.Dialogs {
             keyLabel.Name = LookupTables.gx();
             keyLabel.Size = new System.Drawing.Size(65, 13);
             keyLabel.TabIndex = 1;
-            keyLabel.Text = LookupTables.gu();
+            keyLabel.Text = LicensedToText;
             // 
             // linkLabel1
             // 
@@ -120,20 +120,20 @@ namespace App.Dialogs {
                 keyTextBox.Text = ProductInfo.A();
                 // Each pair swaps tagged text one way, and the else branch swaps it back, so
                 // repeated calls toggle the link wording between states.
-                infoLinkLabel.Text = TagReplacer.ReplaceTagged(infoLinkLabel.Text, LookupTables.gs(), LookupTables.dP(), RegexOptions.None);
-                infoLinkLabel.Text = TagReplacer.ReplaceTagged(infoLinkLabel.Text, LookupTables.gT(), LookupTables.gt(), RegexOptions.None);
+                infoLinkLabel.Text = TagReplacer.ReplaceTagged(infoLinkLabel.Text, RegisterLinkText, UnregisterLinkText, RegexOptions.None);
+                infoLinkLabel.Text = TagReplacer.ReplaceTagged(infoLinkLabel.Text, RegisterText, UnregisterText, RegexOptions.None);
 
-                registerButton.Text = LookupTables.gt();
+                registerButton.Text = UnregisterText;
             }
             else {
-                keyTextBox.Text = LookupTables.gU();
-                infoLinkLabel.Text = TagReplacer.ReplaceTagged(infoLinkLabel.Text, LookupTables.dP(), LookupTables.gs(), RegexOptions.None);
-                infoLinkLabel.Text = TagReplacer.ReplaceTagged(infoLinkLabel.Text, LookupTables.gt(), LookupTables.gT(), RegexOptions.None);
+                keyTextBox.Text = UnregisteredText;
+                infoLinkLabel.Text = TagReplacer.ReplaceTagged(infoLinkLabel.Text, UnregisterLinkText, RegisterLinkText, RegexOptions.None);
+                infoLinkLabel.Text = TagReplacer.ReplaceTagged(infoLinkLabel.Text, UnregisterText, RegisterText, RegexOptions.None);
 
-                registerButton.Text = LookupTables.gT();
+                registerButton.Text = RegisterText;
             }
 
-            keyLabel.Text = LookupTables.gu();
+            keyLabel.Text = LicensedToText;
             infoLinkLabel.Text = infoLinkLabel.Text.Replace(LookupTables.gV(), LookupTables.fK());
             // The link area is found by searching the final text, so it must run after every
             // replacement above; if the link text is absent, IndexOf gives -1.
@@ -156,12 +156,12 @@ namespace App.Dialogs {
             // A key counts as changed only when it differs from both the placeholder and the
             // current licensee text, so the initial text shown by UpdateState never enables the
             // button.
-            bool changed = ((keyTextBox.Text != LookupTables.gU()) && (keyTextBox.Text != ProductInfo.A()));
+            bool changed = ((keyTextBox.Text != UnregisteredText) && (keyTextBox.Text != ProductInfo.A()));
 
             // Both sides are always evaluated here; an empty box keeps the button disabled even
             // when changed.
             registerButton.Enabled = ((keyTextBox.Text.Length > 0) & (changed));
-            keyLabel.Text = changed ? LookupTables.gv() : LookupTables.gu();
+            keyLabel.Text = changed ? LicenseKeyText : LicensedToText;
         }
 
         void OnRegisterClicked(object sender, EventArgs e) {

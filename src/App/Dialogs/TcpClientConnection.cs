@@ -434,16 +434,16 @@ namespace App.Dialogs{
 			App.MailRules.ForwardingStream.ReplyReader argsFromStream = new App.MailRules.ForwardingStream.ReplyReader(new App.MailRules.ByteBuffer(32000),App.MailRules.ReportLevel.Detailed);
 			
 			// The reader's error is thrown rather than returned.
-			this.Stream.ReadLine(argsFromStream,false);
-			if(argsFromStream.Error != null){
-				throw argsFromStream.Error;
+			this.Stream.A(argsFromStream,false);
+			if(argsFromStream.a() != null){
+				throw argsFromStream.a();
 			}
 			
-            string retVal = argsFromStream.Text;
-            if(argsFromStream.BytesRead > 0){
+            string retVal = argsFromStream.d();
+            if(argsFromStream.C() > 0){
                 // A line read from the remote side is logged through LogSent, which records it
                 // with AddRead.
-                this.LogSent(argsFromStream.BytesRead,retVal);
+                this.LogSent(argsFromStream.C(),retVal);
             }
 			else{
                 // A read of zero bytes logs an event instead of a line.

@@ -39,9 +39,9 @@ namespace App.MailRules
 
 		private Dictionary<string, DateTime> seenEntries;
 
-		internal static readonly uint DefaultPort = (uint)Limits.v;
+		internal static readonly uint DefaultPort = (uint)Limits.Pop3Port;
 
-		internal static readonly uint DefaultSecurePort = (uint)Limits.z;
+		internal static readonly uint DefaultSecurePort = (uint)Limits.Pop3sPort;
 
 		internal static readonly uint DefaultDeleteAfterDays = 14u;
 

@@ -53,7 +53,7 @@ namespace App.Views
                 body = new BinaryBody(defaultContentType.c());
             }
 
-            H.A(stream, body.GetRawStream(), stream.b());
+            ValueRules.A(stream, body.GetRawStream(), stream.b());
 
             return body;
         }

@@ -12,7 +12,7 @@ namespace Connector.Core{
         #region Texts
             /// <summary>
             /// Static initializers run in declaration order, so the lookups run from Text1 to
-            /// Text23.
+            /// StartTls.
             /// </summary>
             public static readonly string Text1   = Lookup.LookupTables.OptionText1();
                         public static readonly string Text2   = Lookup.LookupTables.OptionText2();
@@ -36,7 +36,7 @@ namespace Connector.Core{
             public static readonly string Text20   = Lookup.LookupTables.OptionText20();
          public static readonly string Text21  = Lookup.LookupTables.OptionText21();
           public static readonly string Text22   = Lookup.LookupTables.OptionText22();
-         public static readonly string Text23  = Lookup.LookupTables.OptionText23();
+         public static readonly string StartTls  = Lookup.LookupTables.OptionText23();
             
         #endregion
     }

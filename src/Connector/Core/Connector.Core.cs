@@ -2,7 +2,7 @@ namespace Connector.Core
 {
     public enum AccessMode
     {
-        A = 0,
+        None = 0,
         ReadWrite = 1,
         Append = 2,
         Truncate = 3

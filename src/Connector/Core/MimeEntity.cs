@@ -4,6 +4,7 @@ using System.Text;
 using App.Dialogs;
 using App.MailRules;
 using App.Views;
+using LumiSoft.Net.MIME;
 
 namespace Connector.Core
 {
@@ -238,7 +239,7 @@ namespace Connector.Core
             // In every factory here, the body is attached to the entity before its data or text is
             // set.
             retVal.SetBody(content);
-            content.SetData(fileStream, ParserSettings.Base64);
+            content.LoadAs(fileStream, z.BY);
 
             // A Content-Type field must exist once the body is attached, since GetContentType
             // returns null when there is none. Path.GetFileName keeps only the last segment, so
@@ -455,7 +456,7 @@ namespace Connector.Core
             // caller.
             using (Stream strm = ((StreamContent)GetBody()).MediaType())
             {
-                MimeWriter.Decode(strm, storeStream, 64000);
+                ValueRules.A(strm, storeStream, 64000);
             }
         }
 
@@ -502,7 +503,7 @@ namespace Connector.Core
                 // empty or partly written.
                 using (Stream encStream = defaultContent.MediaType())
                 {
-                    MimeWriter.Decode(encStream, storeStream, 64000);
+                    ValueRules.A(encStream, storeStream, 64000);
                 }
             }
         }
@@ -535,7 +536,7 @@ namespace Connector.Core
             {
                 using (Stream encStream = defaultContent.MediaType())
                 {
-                    MimeWriter.Decode(encStream, storeStream, 64000);
+                    ValueRules.A(encStream, storeStream, 64000);
                 }
 
                 // Read after the inner using has closed the source, so every decoded byte has been
@@ -683,13 +684,13 @@ namespace Connector.Core
                 throw new ObjectDisposedException(GetType().Name);
             }
 
-            Header hField = m_pHeader.GetFirst(HeaderFieldNames.ContentID);
+            MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.ContentID);
             if (hField != null)
             {
                 // Only the first field of this name is read, and later duplicates are ignored. A
-                // field of a type other than TextHeader makes this cast throw
+                // field of a type other than MIME_h_Unstructured makes this cast throw
                 // InvalidCastException, unlike the TextException from GetContentType.
-                return ((TextHeader)hField).Value;
+                return ((MIME_h_Unstructured)hField).Value;
             }
 
             return null;
@@ -716,15 +717,15 @@ namespace Connector.Core
             {
                 // An existing field is updated in place, so its position in the header is kept.
                 // Only the first field of this name changes, and any duplicates stay.
-                Header hField = m_pHeader.GetFirst(HeaderFieldNames.ContentID);
+                MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.ContentID);
                 if (hField == null)
                 {
-                    hField = new TextHeader(HeaderFieldNames.ContentID, value);
+                    hField = new MIME_h_Unstructured(HeaderFieldNames.ContentID, value);
                     m_pHeader.Add(hField);
                 }
                 else
                 {
-                    ((TextHeader)hField).Value = value;
+                    ((MIME_h_Unstructured)hField).Value = value;
                 }
             }
         }
@@ -744,10 +745,10 @@ namespace Connector.Core
                 throw new ObjectDisposedException(GetType().Name);
             }
 
-            Header hField = m_pHeader.GetFirst(HeaderFieldNames.ContentDescription);
+            MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.ContentDescription);
             if (hField != null)
             {
-                return ((TextHeader)hField).Value;
+                return ((MIME_h_Unstructured)hField).Value;
             }
 
             return null;
@@ -770,15 +771,15 @@ namespace Connector.Core
             }
             else
             {
-                Header hField = m_pHeader.GetFirst(HeaderFieldNames.ContentDescription);
+                MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.ContentDescription);
                 if (hField == null)
                 {
-                    hField = new TextHeader(HeaderFieldNames.ContentDescription, value);
+                    hField = new MIME_h_Unstructured(HeaderFieldNames.ContentDescription, value);
                     m_pHeader.Add(hField);
                 }
                 else
                 {
-                    ((TextHeader)hField).Value = value;
+                    ((MIME_h_Unstructured)hField).Value = value;
                 }
             }
         }
@@ -798,10 +799,10 @@ namespace Connector.Core
                 throw new ObjectDisposedException(GetType().Name);
             }
 
-            Header hField = m_pHeader.GetFirst(HeaderFieldNames.ContentLocation);
+            MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.ContentLocation);
             if (hField != null)
             {
-                return ((TextHeader)hField).Value;
+                return ((MIME_h_Unstructured)hField).Value;
             }
 
             return null;
@@ -824,15 +825,15 @@ namespace Connector.Core
             }
             else
             {
-                Header hField = m_pHeader.GetFirst(HeaderFieldNames.ContentLocation);
+                MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.ContentLocation);
                 if (hField == null)
                 {
-                    hField = new TextHeader(HeaderFieldNames.ContentLocation, value);
+                    hField = new MIME_h_Unstructured(HeaderFieldNames.ContentLocation, value);
                     m_pHeader.Add(hField);
                 }
                 else
                 {
-                    ((TextHeader)hField).Value = value;
+                    ((MIME_h_Unstructured)hField).Value = value;
                 }
             }
         }
@@ -852,12 +853,12 @@ namespace Connector.Core
                 throw new ObjectDisposedException(GetType().Name);
             }
 
-            Header hField = m_pHeader.GetFirst(HeaderFieldNames.ContentMD5);
+            MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.ContentMD5);
             if (hField != null)
             {
                 // Surrounding whitespace is trimmed on read only. SetContentMd5 stores the value
                 // as given.
-                return ((TextHeader)hField).Value.Trim();
+                return ((MIME_h_Unstructured)hField).Value.Trim();
             }
 
             return null;
@@ -880,15 +881,15 @@ namespace Connector.Core
             }
             else
             {
-                Header hField = m_pHeader.GetFirst(HeaderFieldNames.ContentMD5);
+                MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.ContentMD5);
                 if (hField == null)
                 {
-                    hField = new TextHeader(HeaderFieldNames.ContentMD5, value);
+                    hField = new MIME_h_Unstructured(HeaderFieldNames.ContentMD5, value);
                     m_pHeader.Add(hField);
                 }
                 else
                 {
-                    ((TextHeader)hField).Value = value;
+                    ((MIME_h_Unstructured)hField).Value = value;
                 }
             }
         }
@@ -909,7 +910,7 @@ namespace Connector.Core
                 throw new ObjectDisposedException(GetType().Name);
             }
 
-            Header field = m_pHeader.GetFirst(HeaderFieldNames.ContentType);
+            MIME_h field = m_pHeader.GetFirst(HeaderFieldNames.ContentType);
             if (field != null)
             {
                 // A Content-Type field that is not held as a ContentType object raises
@@ -970,10 +971,10 @@ namespace Connector.Core
                 throw new ObjectDisposedException(GetType().Name);
             }
 
-            Header hField = m_pHeader.GetFirst(HeaderFieldNames.ContentBase);
+            MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.ContentBase);
             if (hField != null)
             {
-                return ((TextHeader)hField).Value;
+                return ((MIME_h_Unstructured)hField).Value;
             }
 
             return null;
@@ -996,15 +997,15 @@ namespace Connector.Core
             }
             else
             {
-                Header hField = m_pHeader.GetFirst(HeaderFieldNames.ContentBase);
+                MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.ContentBase);
                 if (hField == null)
                 {
-                    hField = new TextHeader(HeaderFieldNames.ContentBase, value);
+                    hField = new MIME_h_Unstructured(HeaderFieldNames.ContentBase, value);
                     m_pHeader.Add(hField);
                 }
                 else
                 {
-                    ((TextHeader)hField).Value = value;
+                    ((MIME_h_Unstructured)hField).Value = value;
                 }
             }
         }
@@ -1024,10 +1025,10 @@ namespace Connector.Core
                 throw new ObjectDisposedException(GetType().Name);
             }
 
-            Header hField = m_pHeader.GetFirst(HeaderFieldNames.ContentLanguage);
+            MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.ContentLanguage);
             if (hField != null)
             {
-                return ((TextHeader)hField).Value;
+                return ((MIME_h_Unstructured)hField).Value;
             }
 
             return null;
@@ -1050,15 +1051,15 @@ namespace Connector.Core
             }
             else
             {
-                Header hField = m_pHeader.GetFirst(HeaderFieldNames.ContentLanguage);
+                MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.ContentLanguage);
                 if (hField == null)
                 {
-                    hField = new TextHeader(HeaderFieldNames.ContentLanguage, value);
+                    hField = new MIME_h_Unstructured(HeaderFieldNames.ContentLanguage, value);
                     m_pHeader.Add(hField);
                 }
                 else
                 {
-                    ((TextHeader)hField).Value = value;
+                    ((MIME_h_Unstructured)hField).Value = value;
                 }
             }
         }
@@ -1078,10 +1079,10 @@ namespace Connector.Core
                 throw new ObjectDisposedException(GetType().Name);
             }
 
-            Header hField = m_pHeader.GetFirst(HeaderFieldNames.Subject);
+            MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.Subject);
             if (hField != null)
             {
-                return ((TextHeader)hField).Value;
+                return ((MIME_h_Unstructured)hField).Value;
             }
 
             return null;
@@ -1104,15 +1105,15 @@ namespace Connector.Core
             }
             else
             {
-                Header hField = m_pHeader.GetFirst(HeaderFieldNames.Subject);
+                MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.Subject);
                 if (hField == null)
                 {
-                    hField = new TextHeader(HeaderFieldNames.Subject, value);
+                    hField = new MIME_h_Unstructured(HeaderFieldNames.Subject, value);
                     m_pHeader.Add(hField);
                 }
                 else
                 {
-                    ((TextHeader)hField).Value = value;
+                    ((MIME_h_Unstructured)hField).Value = value;
                 }
             }
         }
@@ -1133,7 +1134,7 @@ namespace Connector.Core
                 throw new ObjectDisposedException(GetType().Name);
             }
 
-            Header field = m_pHeader.GetFirst(HeaderFieldNames.ContentDisposition);
+            MIME_h field = m_pHeader.GetFirst(HeaderFieldNames.ContentDisposition);
             if (field != null)
             {
                 // A Content-Disposition field held as some other header type raises TextException
@@ -1194,10 +1195,10 @@ namespace Connector.Core
                 throw new ObjectDisposedException(GetType().Name);
             }
 
-            Header hField = m_pHeader.GetFirst(HeaderFieldNames.Sender);
+            MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.Sender);
             if (hField != null)
             {
-                return ((TextHeader)hField).Value;
+                return ((MIME_h_Unstructured)hField).Value;
             }
 
             return null;
@@ -1220,15 +1221,15 @@ namespace Connector.Core
             }
             else
             {
-                Header hField = m_pHeader.GetFirst(HeaderFieldNames.Sender);
+                MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.Sender);
                 if (hField == null)
                 {
-                    hField = new TextHeader(HeaderFieldNames.Sender, value);
+                    hField = new MIME_h_Unstructured(HeaderFieldNames.Sender, value);
                     m_pHeader.Add(hField);
                 }
                 else
                 {
-                    ((TextHeader)hField).Value = value;
+                    ((MIME_h_Unstructured)hField).Value = value;
                 }
             }
         }
@@ -1248,10 +1249,10 @@ namespace Connector.Core
                 throw new ObjectDisposedException(GetType().Name);
             }
 
-            Header hField = m_pHeader.GetFirst(HeaderFieldNames.Date);
+            MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.Date);
             if (hField != null)
             {
-                return ((TextHeader)hField).Value;
+                return ((MIME_h_Unstructured)hField).Value;
             }
 
             return null;
@@ -1274,15 +1275,15 @@ namespace Connector.Core
             }
             else
             {
-                Header hField = m_pHeader.GetFirst(HeaderFieldNames.Date);
+                MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.Date);
                 if (hField == null)
                 {
-                    hField = new TextHeader(HeaderFieldNames.Date, value);
+                    hField = new MIME_h_Unstructured(HeaderFieldNames.Date, value);
                     m_pHeader.Add(hField);
                 }
                 else
                 {
-                    ((TextHeader)hField).Value = value;
+                    ((MIME_h_Unstructured)hField).Value = value;
                 }
             }
         }
@@ -1302,10 +1303,10 @@ namespace Connector.Core
                 throw new ObjectDisposedException(GetType().Name);
             }
 
-            Header hField = m_pHeader.GetFirst(HeaderFieldNames.Comments);
+            MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.Comments);
             if (hField != null)
             {
-                return ((TextHeader)hField).Value;
+                return ((MIME_h_Unstructured)hField).Value;
             }
 
             return null;
@@ -1328,15 +1329,15 @@ namespace Connector.Core
             }
             else
             {
-                Header hField = m_pHeader.GetFirst(HeaderFieldNames.Comments);
+                MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.Comments);
                 if (hField == null)
                 {
-                    hField = new TextHeader(HeaderFieldNames.Comments, value);
+                    hField = new MIME_h_Unstructured(HeaderFieldNames.Comments, value);
                     m_pHeader.Add(hField);
                 }
                 else
                 {
-                    ((TextHeader)hField).Value = value;
+                    ((MIME_h_Unstructured)hField).Value = value;
                 }
             }
         }
@@ -1356,10 +1357,10 @@ namespace Connector.Core
                 throw new ObjectDisposedException(GetType().Name);
             }
 
-            Header hField = m_pHeader.GetFirst(HeaderFieldNames.Keywords);
+            MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.Keywords);
             if (hField != null)
             {
-                return ((TextHeader)hField).Value;
+                return ((MIME_h_Unstructured)hField).Value;
             }
 
             return null;
@@ -1382,15 +1383,15 @@ namespace Connector.Core
             }
             else
             {
-                Header hField = m_pHeader.GetFirst(HeaderFieldNames.Keywords);
+                MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.Keywords);
                 if (hField == null)
                 {
-                    hField = new TextHeader(HeaderFieldNames.Keywords, value);
+                    hField = new MIME_h_Unstructured(HeaderFieldNames.Keywords, value);
                     m_pHeader.Add(hField);
                 }
                 else
                 {
-                    ((TextHeader)hField).Value = value;
+                    ((MIME_h_Unstructured)hField).Value = value;
                 }
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using Connector.Core;
 
 namespace LumiSoft.Net.MIME
 {
@@ -72,7 +73,7 @@ namespace LumiSoft.Net.MIME
             // Only a blank or whitespace-only name is rejected here, as in ": x". A line without
             // any colon passes, with the whole line as the name.
             if(name_value[0].Trim() == string.Empty){
-                throw new MimeException("Header field 'n/v' part must contain ':' char ! Field value: " + value + ".");
+                throw new TextException("Header field 'n/v' part must contain ':' char ! Field value: " + value + ".");
             }
 
             // The name is stored untrimmed, so "Subject " keeps its trailing space.
@@ -80,7 +81,7 @@ namespace LumiSoft.Net.MIME
             // Leading whitespace after the colon is dropped. The value is then unfolded before
             // decoding, so a value spread over continuation lines is decoded as one line. A
             // missing colon yields an empty value.
-            retVal.m_Value = WordEncoder.DecodeU(TextCodec.Unfold(name_value.Length == 2 ? name_value[1].TrimStart() : string.Empty));
+            retVal.m_Value = EncodingOptions.DecodeWords(TextCodec.Unfold(name_value.Length == 2 ? name_value[1].TrimStart() : string.Empty));
             // The raw source is kept so an unmodified field can be written back exactly as it was
             // read.
             retVal.m_OrigString = value;
@@ -99,14 +100,14 @@ namespace LumiSoft.Net.MIME
         /// <param name="parmetersCharset">Charset to use to encode 8-bit parameters. For example: file name.</param>
         /// <param name="reEncode">If true always generates new <b>n/v</b> pair. Otherwise returns original source(eg. if parsed from source). NOTE: field m_OrigString.</param>
         /// <returns>Returns this header field as string.</returns>
-        public override string ToString(WordEncoder wordEncoder, Encoding parmetersCharset, bool reEncode)
+        public override string ToString(EncodingOptions wordEncoder, Encoding parmetersCharset, bool reEncode)
         {
             // A field built by the constructor, or one whose Value was assigned, has no source and
             // is always rebuilt. A rebuilt field always ends with "\r\n". A returned source string
             // ends however the parsed input did.
             if(reEncode || m_OrigString == null){
                 if(wordEncoder != null){
-                    return m_Name + ": " + wordEncoder.EncodeU(m_Value) + "\r\n";
+                    return m_Name + ": " + wordEncoder.EncodeText(m_Value) + "\r\n";
                 }
                 else{
                     return m_Name + ": " + m_Value + "\r\n";
