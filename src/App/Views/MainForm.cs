@@ -136,9 +136,9 @@ namespace App.Views
 
 		/// <summary>
 		/// Re-delivers the selected file, then deletes it and removes its row; a delivery failure
-		/// keeps the file and row.
+		/// keeps the file and row. A picked account (the account button's) is used without asking.
 		/// </summary>
-		private void Restore(bool selectAccount)
+		private void Restore(bool selectAccount, MailAccount picked = null)
 		{
 			if (listViewFiles.SelectedItems.Count == 0)
 			{
@@ -149,7 +149,7 @@ namespace App.Views
 			AccountFile  backup   = (AccountFile)item.Tag;
 			// selectAccount true forces the picker; otherwise it appears only when no matching
 			// account is found.
-			MailAccount  accounts = selectAccount ? null : backup.FindMatchingAccount();
+			MailAccount  accounts = picked ?? (selectAccount ? null : backup.FindMatchingAccount());
 
 			if (accounts == null)
 			{
@@ -164,6 +164,7 @@ namespace App.Views
 
 				// Only reached after a user pick; OK always yields a non-null profile here.
 				buttonReplace.Text    = LookupTables.iV() + accounts.GetUser();
+				buttonReplace.Tag     = accounts;
 				buttonReplace.Enabled = true;
 			}
 
@@ -180,9 +181,16 @@ namespace App.Views
 				return;
 			}
 
+			// Runs only after delivery succeeded, so a failed delivery never loses the file.
+			DeleteItem(item);
+		}
+
+		private void DeleteItem(ListViewItem item)
+		{
+			AccountFile backup = (AccountFile)item.Tag;
+
 			try
 			{
-				// Runs only after delivery succeeded, so a failed delivery never loses the file.
 				System.IO.File.Delete(backup.GetFullPath());
 			}
 			catch
@@ -213,8 +221,17 @@ namespace App.Views
 			Restore(true);
 		}
 
+		private void OnReplaceClick(object sender, EventArgs e)
+		{
+			Restore(false, (MailAccount)buttonReplace.Tag);
+		}
+
 		private void OnDeleteClick(object sender, EventArgs e)
 		{
+			if (listViewFiles.SelectedItems.Count > 0)
+			{
+				DeleteItem(listViewFiles.SelectedItems[0]);
+			}
 		}
 
 		#endregion
@@ -328,6 +345,7 @@ namespace App.Views
 			buttonReplace.TabIndex = 5;
 			buttonReplace.Text = LookupTables.JE();
 			buttonReplace.UseVisualStyleBackColor = true;
+			buttonReplace.Click += OnReplaceClick;
 			buttonSelect.Anchor = AnchorStyles.Top | AnchorStyles.Right;
 			buttonSelect.Location = new Point(916, 73);
 			buttonSelect.Name = LookupTables.Je();
