@@ -50,9 +50,9 @@ namespace App.Dialogs
                         sink.SetErrorHandler(new EventHandler<ErrorEventArgs>(this.OnClientError));
                         ((IEventHost)client).SetEventSink(sink);
                         this.AppendLog(string.Format(LookupTables.ConnectFormat(), this.settings.GetServer(), this.settings.GetPort(), this.settings.GetSecurity()));
-                        // The third argument is true for every mode except the zero-valued one, so
-                        // TLS and TLS_if_supported are passed as true here as well as SSL.
-                        client.Connect(this.settings.GetServer(), (int)this.settings.GetPort(), (int)this.settings.GetSecurity() != 0, -1);
+                        // Only SSL connects secured; TLS and TLS_if_supported connect plain and
+                        // switch with STARTTLS below.
+                        client.Connect(this.settings.GetServer(), (int)this.settings.GetPort(), this.settings.GetSecurity() == ServerSettingsSecurity.SSL, -1);
                         AccessMode mode;
                         // Maps the configured security to the mode that picks the upgrade path
                         // below; unknown values fall back to no upgrade.
@@ -85,21 +85,21 @@ namespace App.Dialogs
                                 }
                         }
                         string hostName = System.Net.Dns.GetHostName();
-                        // Upgrade is attempted for TLS, or for TLS_if_supported only when the
-                        // server advertises StartTls; otherwise the session stays plain. The
-                        // greeting is sent first because the server's option list comes from that
-                        // exchange.
-                        if (mode == AccessMode.Append || mode == AccessMode.Truncate && client.SupportsOption(ClientOptions.StartTls))
-                        {
-                            this.AppendLog(LookupTables.HelloText());
-                            client.SayHello(hostName);
-                            this.AppendLog(LookupTables.StartTlsText());
-                            client.StartTls();
-                        }
-                        // A second greeting is sent after StartTls, since the session restarts
-                        // once encrypted; in the plain path this is the only greeting.
+                        // The greeting is sent first because the server's option list comes from
+                        // that exchange; in the plain path this is the only greeting.
                         this.AppendLog(LookupTables.HelloText());
                         client.SayHello(hostName);
+                        // Upgrade is attempted for TLS, or for TLS_if_supported only when the
+                        // server advertises StartTls; otherwise the session stays plain.
+                        if (mode == AccessMode.Append || mode == AccessMode.Truncate && client.SupportsOption(ClientOptions.StartTls))
+                        {
+                            this.AppendLog(LookupTables.StartTlsText());
+                            client.StartTls();
+                            // A second greeting is sent after StartTls, since the session restarts
+                            // once encrypted.
+                            this.AppendLog(LookupTables.HelloText());
+                            client.SayHello(hostName);
+                        }
                         // Login runs only when a user name is set; an empty or null name tests
                         // connection and greeting alone.
                         if (!string.IsNullOrEmpty(this.settings.GetUserName()))

@@ -32,6 +32,11 @@ namespace App.Dialogs{
         /// argument.
         /// </summary>
         private int timeout    = 61000;
+        /// <summary>
+        /// Host name given to ConnectWithOptions; the TLS handshakes check the certificate against
+        /// it, or against the dialled address when there is none.
+        /// </summary>
+        private string host = null;
       
 	
 		#endregion
@@ -113,6 +118,7 @@ namespace App.Dialogs{
                 throw new ArgumentException(Lookup.LookupTables.GetString514());
 			}
 
+			this.host = host;
 			// Resolved addresses are tried in order, and the loop stops at the first success. An
 			// empty address list returns without connecting and without an exception.
 			IPAddress[] ips = Dns.GetHostAddresses(host);
@@ -199,7 +205,12 @@ namespace App.Dialogs{
 
 				// A timeout of -1 waits without limit.
 				if(!waiter.Done.WaitOne(timeout)){
-					this.Disconnect();
+					// Closed only when up, and without a protocol's Disconnect override (which
+					// would talk to a session that never started), so the timeout error is the
+					// one reported.
+					if(isConnected){
+						this.Close();
+					}
 
 					throw new InvalidOperationException(Lookup.LookupTables.GetString757());
 				}
@@ -248,11 +259,17 @@ namespace App.Dialogs{
 				throw new InvalidOperationException(Lookup.LookupTables.GetString758());
 			}
 
+			this.Close();
+		}
+
+		private void Close()
+		{
 			// isConnected is cleared first, so the log entry below is written without connection
 			// ID and end points, and a second call throws.
 			isConnected = false;
 			localEndPoint = null;
 			remoteEndPoint = null;
+			host = null;
 			tcpStream.Dispose();
 			isSecure = false;
 			tcpStream = null;
@@ -325,7 +342,7 @@ namespace App.Dialogs{
 		/// <summary>
 		/// Switches connection to secure mode.
         /// </summary>
-        protected new void HasIdentity()
+        protected void SwitchToSecure()
 		{
 			// Synchronous counterpart of StartSslHandshake. It requires a connection that is up
 			// and not yet secure.
@@ -341,11 +358,12 @@ namespace App.Dialogs{
 			
             this.LogEvent(Lookup.LookupTables.GetString763());
 			
-            // Switch to SSL and remember original stream
-			SslStream sslStream = new SslStream(tcpStream.SourceStream,true,new RemoteCertificateValidationCallback(this.ValidateRemoteCertificate));
+            // Switch to SSL. As in SslAuthOperation, the SslStream owns the source stream, so
+            // Disconnect closes the socket.
+			SslStream sslStream = new SslStream(tcpStream.SourceStream,false,new RemoteCertificateValidationCallback(this.ValidateRemoteCertificate));
 			// The handshake runs before the swap, so if it throws, tcpStream and isSecure keep
 			// their previous values.
-			sslStream.AuthenticateAsClient(Lookup.LookupTables.GetString764());
+			sslStream.AuthenticateAsClient(this.TargetHost());
 			// IsOwner false stops disposal of the old wrapper from closing the source stream that
 			// the SslStream now reads.
 			tcpStream.IsOwner = false;
@@ -353,6 +371,12 @@ namespace App.Dialogs{
 			isSecure = true;
 			tcpStream = new App.MailRules.ForwardingStream(sslStream,true);
 		}
+		// The name the server certificate must carry.
+		private string TargetHost(IPEndPoint remoteEP = null)
+		{
+			return host ?? (remoteEP ?? remoteEndPoint).Address.ToString();
+		}
+
 		// Default server TLS certificate validation
         private bool ValidateRemoteCertificate(object sender,X509Certificate certificate,X509Chain chain,SslPolicyErrors sslPolicyErrors)
 		{
@@ -693,7 +717,7 @@ namespace App.Dialogs{
 			}
 
 			set{
-				// Used only by the synchronous handshake in HasIdentity. The connect methods and
+				// Used only by the synchronous handshake in SwitchToSecure. The connect methods and
 				// SslAuthOperation take their own validator argument instead.
 				certificateValidator = value;
 			}
@@ -954,7 +978,7 @@ namespace App.Dialogs{
                         // with this operation's validator, not the owner's CertificateValidator
                         // property.
                         this.stream = new SslStream(new NetworkStream(socket,true),false,this.ValidateCertificate);
-						((SslStream)stream).BeginAuthenticateAsClient(Lookup.LookupTables.GetString764(),new AsyncCallback(OnAuthenticated),null);
+						((SslStream)stream).BeginAuthenticateAsClient(owner.TargetHost(remoteEP),new AsyncCallback(OnAuthenticated),null);
 					}
                     else{
 						// Same ownership without TLS: disposing stream closes the socket.
@@ -1230,7 +1254,7 @@ namespace App.Dialogs{
 					// leaveInnerStreamOpen is false, so from here the SslStream owns the source
 					// stream.
 					sslStream = new SslStream(owner.tcpStream.SourceStream,false,ValidateCertificate);
-					sslStream.BeginAuthenticateAsClient(Lookup.LookupTables.GetString764(),new AsyncCallback(OnAuthenticated),null);
+					sslStream.BeginAuthenticateAsClient(owner.TargetHost(),new AsyncCallback(OnAuthenticated),null);
 				}
 				catch(Exception x){
 					lastError = x;

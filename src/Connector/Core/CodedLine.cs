@@ -67,7 +67,7 @@ namespace Connector.Core
             // here before Substring(0, 3) could throw.
             if (line.Length < 3)
             {
-                throw new LineFormatException(LookupTables.am() + line + LookupTables.aN());
+                throw new TextException(LookupTables.am() + line + LookupTables.aN());
             }
 
             int code = 0;
@@ -75,7 +75,7 @@ namespace Connector.Core
             // 12 here.
             if (!int.TryParse(line.Substring(0, 3), out code))
             {
-                throw new LineFormatException(LookupTables.am() + line + LookupTables.an());
+                throw new TextException(LookupTables.am() + line + LookupTables.an());
             }
 
             // A bare three-character line such as "250" counts as spaced, with empty text.

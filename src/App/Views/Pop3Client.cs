@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+using App.Dialogs;
+using App.MailRules;
+using Connector.Core;
+using Lookup;
+
+namespace App.Views
+{
+    /// <summary>
+    /// POP3 client: greeting, USER/PASS, the message list with unique ids, and QUIT on
+    /// disconnect. RETR, TOP and DELE run through <see cref="RemoteMessage"/>.
+    /// </summary>
+    public class Pop3Client : TcpClientConnection
+    {
+        private TransactionBatch batch;
+        private bool hasIds;
+
+        /// <summary>
+        /// Logs in with USER and PASS.
+        /// </summary>
+        public void Authenticate(string user, string password)
+        {
+            this.Command("USER " + user);
+            // The password is written but not logged.
+            this.LogReceived(this.Stream.WriteLine("PASS " + password), "PASS ***");
+            this.Check(this.ReadMessage());
+        }
+
+        /// <summary>
+        /// Gets the messages in listing order, with their unique ids when the server gives them.
+        /// </summary>
+        public TransactionBatch GetMessages()
+        {
+            if (batch == null)
+            {
+                TransactionBatch list = new TransactionBatch(this);
+                this.Command("LIST");
+                foreach (string line in this.ReadList())
+                {
+                    list.AddTransaction(int.Parse(line.Split(' ')[1]));
+                }
+                // UIDL is optional in POP3; a server without it answers -ERR.
+                this.Send("UIDL");
+                hasIds = IsOk(this.ReadMessage());
+                if (hasIds)
+                {
+                    foreach (string line in this.ReadList())
+                    {
+                        string[] parts = line.Split(' ');
+                        list[int.Parse(parts[0]) - 1].SetName(parts[1]);
+                    }
+                }
+                batch = list;
+            }
+
+            return batch;
+        }
+
+        /// <summary>
+        /// Sends QUIT, which commits the deletions, and disconnects.
+        /// </summary>
+        public override void Disconnect()
+        {
+            try
+            {
+                if (this.IsConnected)
+                {
+                    this.Command("QUIT");
+                }
+            }
+            finally
+            {
+                if (batch != null)
+                {
+                    batch.Dispose();
+                    batch = null;
+                }
+                base.Disconnect();
+            }
+        }
+
+        protected override void OnBeforeCallback()
+        {
+            this.Check(this.ReadMessage());
+        }
+
+        internal void a(long size, string text)
+        {
+            this.LogReceived(size, text);
+        }
+
+        internal void A(long size, string text)
+        {
+            this.LogSent(size, text);
+        }
+
+        internal void A(string text, Exception x)
+        {
+            this.LogError(text, x);
+        }
+
+        internal ForwardingStream e()
+        {
+            return this.Stream;
+        }
+
+        internal bool I()
+        {
+            return hasIds;
+        }
+
+        private void Command(string line)
+        {
+            this.Send(line);
+            this.Check(this.ReadMessage());
+        }
+
+        // A reply whose first word is not +OK becomes a ReplyException.
+        private void Check(string reply)
+        {
+            if (!IsOk(reply))
+            {
+                throw new ReplyException(reply);
+            }
+        }
+
+        private static bool IsOk(string reply)
+        {
+            return string.Equals(reply.Split(new char[]{' '}, 2)[0], LookupTables.StringAt771(), StringComparison.InvariantCultureIgnoreCase);
+        }
+
+        // Reads the lines of a multi-line reply up to the lone ".".
+        private string[] ReadList()
+        {
+            MemoryStream data = new MemoryStream();
+            ForwardingStream.BodyCopier copier = new ForwardingStream.BodyCopier(data, long.MaxValue, ReportLevel.Compact);
+            this.Stream.A(copier, false);
+            if (copier.a() != null)
+            {
+                throw copier.a();
+            }
+
+            return this.Stream.Encoding.GetString(data.ToArray()).Split(new string[]{LookupTables.ao()}, StringSplitOptions.RemoveEmptyEntries);
+        }
+    }
+}

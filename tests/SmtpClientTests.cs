@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using App.MailRules;
+using App.Views;
+using Connector.Core;
+using Xunit;
+
+namespace App.Tests
+{
+    public class SmtpClientTests
+    {
+        [Fact]
+        public void SessionGreetsLogsInAndSendsDotStuffedData()
+        {
+            bool inData = false;
+            Func<string, string> server = line =>
+            {
+                if (inData)
+                {
+                    inData = line != ".";
+                    return inData ? null : "250 queued";
+                }
+                if (line.StartsWith("EHLO")) return "250-mx.test hello\r\n250-SIZE 1000\r\n250-AUTH CRAM-MD5 LOGIN\r\n250 STARTTLS";
+                if (line == "AUTH LOGIN" || line == "dQ==") return "334 next";
+                if (line == "cA==") return "235 ok";
+                if (line == "DATA") { inData = true; return "354 go"; }
+                if (line == "QUIT") return "221 bye";
+                return "250 ok";
+            };
+            using (ScriptedPeer peer = new ScriptedPeer("220-mx.test\r\n220 ready", server))
+            {
+                using (SmtpClient client = new SmtpClient())
+                {
+                    client.Connect("127.0.0.1", peer.Port, false, 5000);
+                    client.SayHello("me");
+                    Assert.True(client.SupportsOption(ClientOptions.StartTls));
+                    Assert.False(client.SupportsOption(ClientOptions.Text1));
+                    client.Authenticate(client.CreateCredentials("u", "p"));
+                    client.MailFrom("a@x.test");
+                    client.RcptTo("b@y.test");
+                    client.SendMessage(new MemoryStream(Encoding.ASCII.GetBytes("Subject: s\r\n\r\n.one\nx\n.\r\nend")));
+                }
+                Assert.Equal(new[] { "EHLO me", "AUTH LOGIN", "dQ==", "cA==", "MAIL FROM:<a@x.test>", "RCPT TO:<b@y.test>", "DATA",
+                    "Subject: s", "", "..one", "x", "..", "end", ".", "QUIT" }, peer.Received());
+            }
+        }
+
+        [Fact]
+        public void RefusedRepliesThrowAndEhloFallsBackToHelo()
+        {
+            Func<string, string> server = line =>
+            {
+                if (line.StartsWith("EHLO")) return "502 not implemented";
+                if (line.StartsWith("AUTH")) return "535 5.7.8 bad credentials";
+                if (line.StartsWith("RCPT")) return "550-no such\r\n550 user";
+                return "250 ok";
+            };
+            using (ScriptedPeer peer = new ScriptedPeer("220 ready", server))
+            using (SmtpClient client = new SmtpClient())
+            {
+                client.Connect("127.0.0.1", peer.Port, false, 5000);
+                client.SayHello("me");
+                Assert.Equal("HELO me", peer.Received()[1]);
+                Assert.False(client.SupportsOption(ClientOptions.StartTls));
+                Assert.Equal("535 5.7.8 bad credentials", Assert.Throws<ReplyException>(() => client.Authenticate(client.CreateCredentials("u", "p"))).Message);
+                Assert.Equal("550 user", Assert.Throws<ReplyException>(() => client.RcptTo("b@y.test")).Message);
+            }
+        }
+
+        [Fact]
+        public void ConnectFailureRaisesTheSinkErrorHandler()
+        {
+            TestHome.Use();
+            TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            int port = ((IPEndPoint)closed.LocalEndpoint).Port;
+            closed.Stop();
+            Exception seen = null;
+            EventSink sink = new EventSink();
+            sink.SetErrorHandler((sender, e) => seen = e.GetError());
+            using (SmtpClient client = new SmtpClient())
+            {
+                ((IEventHost)client).SetEventSink(sink);
+                Exception thrown = Assert.ThrowsAny<Exception>(() => client.Connect("127.0.0.1", port, false, 5000));
+                Assert.Same(thrown, seen);
+            }
+        }
+    }
+}
