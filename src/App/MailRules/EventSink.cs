@@ -65,11 +65,18 @@ namespace App.MailRules
     {
         private Exception error;
 
+        /// <summary>
+        /// Default constructor.
+        /// </summary>
+        /// <param name="error">The logged exception.</param>
         public ErrorEventArgs(Exception error)
         {
             this.error = error;
         }
 
+        /// <summary>
+        /// Gets the logged exception.
+        /// </summary>
         public Exception GetError()
         {
             return error;

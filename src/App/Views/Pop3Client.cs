@@ -85,6 +85,8 @@ namespace App.Views
             this.Check(this.ReadMessage());
         }
 
+        // What RemoteMessage calls: log a written command, log a read, log an error, the current
+        // stream (replaced after TLS), and whether the server gave unique ids.
         internal void a(long size, string text)
         {
             this.LogReceived(size, text);
