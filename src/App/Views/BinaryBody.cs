@@ -26,6 +26,15 @@ namespace App.Views
         /// </summary>
         protected static new BodyPart Parse(MimeEntity owner, ContentType defaultContentType, ForwardingStream stream)
         {
+            return Load(owner, defaultContentType, stream, mediaType => new BinaryBody(mediaType));
+        }
+
+        /// <summary>
+        /// The Parse of every body kept as raw data: create makes the body for the media type, and
+        /// the rest of the stream is its data.
+        /// </summary>
+        protected static BodyPart Load(MimeEntity owner, ContentType defaultContentType, ForwardingStream stream, Func<string, BinaryBody> create)
+        {
             if (owner == null)
             {
                 throw new System.ArgumentNullException(LookupTables.au());
@@ -46,11 +55,11 @@ namespace App.Views
             // owner has none.
             if (owner.GetContentType() != null)
             {
-                body = new BinaryBody(owner.GetContentType().c());
+                body = create(owner.GetContentType().c());
             }
             else
             {
-                body = new BinaryBody(defaultContentType.c());
+                body = create(defaultContentType.c());
             }
 
             ValueRules.A(stream, body.GetRawStream(), stream.b());

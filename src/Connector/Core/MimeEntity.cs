@@ -117,7 +117,8 @@ namespace Connector.Core
             retVal.SetBody(bContent);
 
             // Text is set after the body is attached, the same order FromStream uses for its data.
-            bContent.SetText(text, textEncoding, charset);
+            // SetText writes textEncoding's own name as the charset parameter.
+            bContent.SetText(z.Bx, textEncoding, text);
 
 
             return retVal;
@@ -153,11 +154,11 @@ namespace Connector.Core
             }
 
             MimeEntity retVal = new MimeEntity();
-            // Differs from FromText only in the provider passed to TextContent.
+            // Differs from FromText in the transfer encoding: base64 instead of quoted-printable.
             TextContent bContent = new TextContent(Providers.TextProviders.PlainEncoded);
             retVal.SetBody(bContent);
 
-            bContent.SetText(text, textEncoding, charset);
+            bContent.SetText(z.BY, textEncoding, text);
 
 
             return retVal;
@@ -885,6 +886,60 @@ namespace Connector.Core
                 if (hField == null)
                 {
                     hField = new MIME_h_Unstructured(HeaderFieldNames.ContentMD5, value);
+                    m_pHeader.Add(hField);
+                }
+                else
+                {
+                    ((MIME_h_Unstructured)hField).Value = value;
+                }
+            }
+        }
+
+        #endregion
+
+        #region method ContentTransferEncoding
+
+        /// <summary>
+        /// Gets content transfer encoding. This value is null if not specified.
+        /// </summary>
+        /// <exception cref="ObjectDisposedException">Is raised when this method is accessed and this object has been disposed.</exception>
+        public string GetContentTransferEncoding()
+        {
+            if (m_IsDisposed)
+            {
+                throw new ObjectDisposedException(GetType().Name);
+            }
+
+            MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.ContentTransferEncoding);
+            if (hField != null)
+            {
+                return ((MIME_h_Unstructured)hField).Value.Trim();
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Sets content transfer encoding. Value null removes the header field.
+        /// </summary>
+        /// <exception cref="ObjectDisposedException">Is raised when this method is accessed and this object has been disposed.</exception>
+        public void SetContentTransferEncoding(string value)
+        {
+            if (m_IsDisposed)
+            {
+                throw new ObjectDisposedException(GetType().Name);
+            }
+
+            if (value == null)
+            {
+                m_pHeader.Remove(HeaderFieldNames.ContentTransferEncoding);
+            }
+            else
+            {
+                MIME_h hField = m_pHeader.GetFirst(HeaderFieldNames.ContentTransferEncoding);
+                if (hField == null)
+                {
+                    hField = new MIME_h_Unstructured(HeaderFieldNames.ContentTransferEncoding, value);
                     m_pHeader.Add(hField);
                 }
                 else

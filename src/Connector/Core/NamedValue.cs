@@ -56,15 +56,15 @@ namespace Connector.Core
         /// <returns>Returns a string that represents the current object.</returns>
         public override string ToString()
         {
-            // KeyRules.a decides whether the key can be written as is; otherwise KeyEscaper.A
-            // escapes it. The value side is handled the same way in both branches and is quoted
-            // only when ValueRules.a returns true.
-            if (KeyRules.a(_key))
+            // A key of letters, digits and safe specials is written as is; otherwise it is quoted.
+            // The value side is handled the same way in both branches and is quoted only when
+            // ValueRules.a returns true.
+            if (StringUtil.IsUnreservedString(_key))
             {
                 return _key + LookupTables.aL() + (ValueRules.a(_value) ? LookupTables.T() + _value + LookupTables.al() : _value);
             }
 
-            return KeyEscaper.A(_key) + LookupTables.aL() + (ValueRules.a(_value) ? LookupTables.T() + _value + LookupTables.al() : _value);
+            return StringUtil.Quote(_key) + LookupTables.aL() + (ValueRules.a(_value) ? LookupTables.T() + _value + LookupTables.al() : _value);
         }
     }
 }

@@ -136,7 +136,7 @@ namespace App.Dialogs
 
             // Each entity starts with its own empty buffer. Parsers fill it through
             // GetRawStream().
-            data = new MemoryBuffer();
+            data = new MemoryStream();
         }
 
         /// <summary>
@@ -255,9 +255,8 @@ namespace App.Dialogs
                 base.Owner().SetContentType(new ContentType(base.MediaType()));
             }
 
-            // The value stored through SetContentMd5 is what MediaType() reads back through
-            // GetContentMd5 to choose the decoder. Both sides must use the same header.
-            base.Owner().SetContentMd5(transferEncoding);
+            // The value stored here is what MediaType() reads back to choose the decoder.
+            base.Owner().SetContentTransferEncoding(transferEncoding);
             // Truncate first so no bytes from a longer previous content are left after the new
             // data.
             data.SetLength(0);
@@ -288,10 +287,10 @@ namespace App.Dialogs
             }
 
 			string transferEncoding = global::Connector.Core.z.Bw;
-            if (base.Owner().GetContentMd5() != null) {
+            if (base.Owner().GetContentTransferEncoding() != null) {
                 // Lowercased because the checks below use ordinal ==. The header's casing does not
                 // matter, as long as the constants compared against are lower case.
-                transferEncoding = base.Owner().GetContentMd5().ToLowerInvariant();
+                transferEncoding = base.Owner().GetContentTransferEncoding().ToLowerInvariant();
             }
             // Every returned stream reads the live buffer from the start. Any later call that
             // moves data.Position affects a stream that is still open.
@@ -320,7 +319,7 @@ namespace App.Dialogs
             }
 
             // The message uses the header value in its original case, not the lowercased copy.
-            throw new NotSupportedException(LookupTables.StringAt790() + base.Owner().GetContentMd5() + LookupTables.aN());
+            throw new NotSupportedException(LookupTables.StringAt790() + base.Owner().GetContentTransferEncoding() + LookupTables.aN());
         }
 
         /// <summary>
@@ -346,7 +345,7 @@ namespace App.Dialogs
             // MediaType() lowercases it on read.
             if (string.Equals(transferEncoding, global::Connector.Core.z.Bx, StringComparison.InvariantCultureIgnoreCase))
             {
-                using (MemoryBuffer buffer = new MemoryBuffer())
+                using (MemoryStream buffer = new MemoryStream())
                 {
                     ReadWriteStream encoder = new ReadWriteStream(new ForwardingStream(buffer,false),FileAccess.ReadWrite);
                     ValueRules.A(stream, encoder, 84000);
@@ -362,7 +361,7 @@ namespace App.Dialogs
             }
             else if (string.Equals(transferEncoding, global::Connector.Core.z.BY, StringComparison.InvariantCultureIgnoreCase))
             {
-                using (MemoryBuffer buffer = new MemoryBuffer())
+                using (MemoryStream buffer = new MemoryStream())
                 {
                     CompressedStream encoder = new CompressedStream(buffer,false,true,FileAccess.ReadWrite);
                     ValueRules.A(stream, encoder, 84000);
