@@ -39,7 +39,7 @@ namespace App.Views
 
         public List<MailAccount> GetMessages()
         {
-            return SettingsStore2.b();
+            return SettingsStore2.GetAccounts();
         }
 
         public void SetMessages(List<MailAccount> d)

@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using App.Dialogs;
+using App.MailRules;
+using Lookup;
+using Pop3Connector;
+using Xunit;
+
+namespace App.Tests
+{
+    public class SettingsTests
+    {
+        /// <summary>
+        /// Points the data folders at the test run's folder and starts the IPC server (Logger's static
+        /// constructor) on a port of this run, with an idle engine behind it.
+        /// </summary>
+        internal static void StartService()
+        {
+            TestHome.Use();
+            SettingsStore store = SettingsStore2.A();
+            if (store.a(LookupTables.ED(), 0) == 0)
+                store.A(LookupTables.ED(), 20000 + System.Diagnostics.Process.GetCurrentProcess().Id % 20000);
+            if (Logger.OutputSink() == null)
+                Logger.SetOutputSink(new LicenseChecker());
+            Assert.True(Logger.IsServerRunning());
+            Assert.True(RemoteLogClient.Connect());
+            // SaveSettings and SubmitEntry wait for the engine to be idle; fail here rather than wait forever.
+            Assert.False(RemoteLogClient.IsActive() ?? true);
+        }
+
+        internal static MailAccount Account(string server, string user, string password)
+        {
+            MailAccount account = new MailAccount();
+            account.SetServer(server);
+            account.SetUser(user);
+            account.SetPassword(password);
+            account.SetTargetMailbox("box@example.org");
+            return account;
+        }
+
+        [Fact]
+        public void SavedSettingsAreReadBackThroughIpc()
+        {
+            StartService();
+
+            Assert.True(RemoteLogClient.SaveSettings(new List<MailAccount> { Account("pop.one.test", "u1", "secret-1"), Account("pop.two.test", "u2", "p2") }));
+            Assert.True(RemoteLogClient.SaveSettings(new List<MailAccount> { Account("pop.one.test", "u1", "secret-1") }));
+            List<MailAccount> accounts = RemoteLogClient.GetSettings();
+            Assert.Single(accounts);
+            Assert.Equal("pop.one.test", accounts[0].GetServer());
+            Assert.Equal("secret-1", accounts[0].GetPassword());
+
+            ConnectionSettings smtp = default(ConnectionSettings);
+            smtp.SetServer("smtp.example.test");
+            smtp.SetPort(587);
+            smtp.SetSecurity(ServerSettingsSecurity.TLS);
+            smtp.SetUserName("sender");
+            smtp.SetPassword("secret-2");
+            smtp.SetTimeout(30);
+            smtp.SetKeepCopies(true);
+            Assert.True(RemoteLogClient.SubmitEntry(smtp));
+            Assert.Equal(smtp, RemoteLogClient.ReceiveEntry());
+
+            // Passwords are stored encrypted only.
+            foreach (string file in Directory.GetFiles(AppData.GetFolder(), "*", SearchOption.AllDirectories))
+                Assert.DoesNotContain("secret-", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public void AccountWithoutUserOrPasswordIsDroppedOnLoad()
+        {
+            TestHome.Use();
+            SettingsStore2.A(new List<MailAccount> { Account("pop.a.test", "", "p"), Account("pop.b.test", "u", "p"), Account("pop.c.test", "u", "") });
+
+            List<MailAccount> accounts = SettingsStore2.GetAccounts();
+
+            Assert.Single(accounts);
+            Assert.Equal("pop.b.test", accounts[0].GetServer());
+        }
+
+        [Fact]
+        public void EntryEditorListsStoredServersBesidePresets()
+        {
+            TestHome.Use();
+            SettingsStore2.A(new List<MailAccount> { Account("pop.stored.test", "u", "p") });
+
+            using (EntryEditorForm form = new EntryEditorForm())
+            {
+                form.Show();
+                ComboBox servers = (ComboBox) typeof (EntryEditorForm).GetField("cbServer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+
+                Assert.Equal(new object[] { "pop.stored.test", "Other", "mail.t-online.de" }, new[] { servers.Items[0], servers.Items[1], servers.Items[2] });
+            }
+        }
+
+        [Fact]
+        public void AccountFormShowsAndReturnsConnectionSettings()
+        {
+            ConnectionSettings smtp = default(ConnectionSettings);
+            smtp.SetServer("smtp.example.test");
+            smtp.SetPort(465);
+            smtp.SetSecurity(ServerSettingsSecurity.SSL);
+            smtp.SetUserName("sender");
+            smtp.SetPassword("pw");
+            smtp.SetTimeout(40);
+            smtp.SetKeepCopies(true);
+
+            using (AccountForm form = new AccountForm())
+            {
+                form.SetSelectedAccount(smtp);
+                form.Show();
+                ((Button) form.AcceptButton).PerformClick();
+
+                Assert.Equal(smtp, form.GetSelectedAccount());
+            }
+        }
+    }
+}
