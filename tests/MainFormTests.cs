@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Windows.Forms;
 using App.Dialogs;
 using App.MailRules;
@@ -23,7 +22,7 @@ namespace App.Tests
         private static string StoreFile(string user, string subject)
         {
             string path = Path.Combine(AppData.GetStoredFolder(), subject + ".eml");
-            File.WriteAllText(path, "Ek: 127.0.0.1" + Environment.NewLine + "EL: " + user + Environment.NewLine + EngineTests.Mail(subject, "x@example.org"), Encoding.UTF8);
+            File.WriteAllText(path, "Ek: 127.0.0.1" + Environment.NewLine + "EL: " + user + Environment.NewLine + EngineTests.Mail(subject, "x@example.org"));
             return path;
         }
 
