@@ -50,7 +50,9 @@ namespace App.Views
 
 		private void OnFormLoad(object sender, EventArgs e)
 		{
-			RefreshItems();
+			// Mono can raise Load while the window is still being created, when Invoke would not
+			// yet marshal to this thread; the refresh is posted to start after creation.
+			BeginInvoke(new Action(RefreshItems));
 		}
 
 		private void RefreshItems()
