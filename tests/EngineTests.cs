@@ -80,17 +80,11 @@ namespace App.Tests
         }
 
         /// <summary>
-        /// Saves the SMTP settings and the accounts, and empties the stored folder. The IPC port of
-        /// this run is set first (as SettingsTests.StartService sets it): the engine's log starts the
-        /// IPC server.
+        /// Saves the SMTP settings and the accounts, and empties the stored folder.
         /// </summary>
         internal static void Save(int smtpPort, params MailAccount[] accounts)
         {
             TestHome.Use();
-            if (SettingsStore2.A().a(LookupTables.ED(), 0) == 0)
-            {
-                SettingsStore2.A().A(LookupTables.ED(), 20000 + System.Diagnostics.Process.GetCurrentProcess().Id % 20000);
-            }
             ConnectionSettings settings = default(ConnectionSettings);
             settings.SetServer("127.0.0.1");
             settings.SetPort((uint)smtpPort);

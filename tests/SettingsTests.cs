@@ -19,9 +19,6 @@ namespace App.Tests
         internal static void StartService()
         {
             TestHome.Use();
-            SettingsStore store = SettingsStore2.A();
-            if (store.a(LookupTables.ED(), 0) == 0)
-                store.A(LookupTables.ED(), 20000 + System.Diagnostics.Process.GetCurrentProcess().Id % 20000);
             if (Logger.OutputSink() == null)
                 Logger.SetOutputSink(new LicenseChecker());
             Assert.True(Logger.IsServerRunning());

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using App.MailRules;
+using Lookup;
 using Xunit;
 
 // Tests share the data folders and the IPC server of one process, so they run one at a time.
@@ -19,6 +21,10 @@ namespace App.Tests
         {
             Directory.CreateDirectory(folder);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
+            if (SettingsStore2.A().a(LookupTables.ED(), 0) == 0)
+            {
+                SettingsStore2.A().A(LookupTables.ED(), 20000 + System.Diagnostics.Process.GetCurrentProcess().Id % 20000);
+            }
 
             return folder;
         }
