@@ -3,9 +3,13 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Linq;
+using App.Dialogs;
 using App.MailRules;
 using App.Views;
 using Connector.Core;
+using Lookup;
+using Pop3Connector;
 using Xunit;
 
 namespace App.Tests
@@ -71,21 +75,33 @@ namespace App.Tests
         }
 
         [Fact]
-        public void ConnectFailureRaisesTheSinkErrorHandler()
+        public void ConnectionTestFormLogsEachStepAFailedLoginAndAServerEvent()
         {
             TestHome.Use();
-            TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
-            closed.Start();
-            int port = ((IPEndPoint)closed.LocalEndpoint).Port;
-            closed.Stop();
-            Exception seen = null;
-            EventSink sink = new EventSink();
-            sink.SetErrorHandler((sender, e) => seen = e.GetError());
-            using (SmtpClient client = new SmtpClient())
+            Func<string, string> server = line =>
             {
-                ((IEventHost)client).SetEventSink(sink);
-                Exception thrown = Assert.ThrowsAny<Exception>(() => client.Connect("127.0.0.1", port, false, 5000));
-                Assert.Same(thrown, seen);
+                if (line.StartsWith("EHLO")) return "250-mx.test\r\n250 AUTH PLAIN";
+                if (line.StartsWith("AUTH")) return "535 5.7.8 bad credentials";
+                return "221 bye";
+            };
+            ConnectionSettings settings = default(ConnectionSettings);
+            settings.SetServer("127.0.0.1");
+            settings.SetSecurity(ServerSettingsSecurity.TLS_if_supported);
+            settings.SetUserName("u");
+            settings.SetPassword("p");
+            ScriptedPeer peer = new ScriptedPeer("220 ready", server);
+            settings.SetPort((uint)peer.Port);
+            using (ConnectionTestForm form = new ConnectionTestForm(settings))
+            {
+                form.RunTest(null, null);
+                string[] log = form.Controls.Find(LookupTables.LogBoxName(), true)[0].Text.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+                Assert.Equal(new[] { "TestStartText", "127.0.0.1:" + peer.Port + " TLS_if_supported", "HelloText", "LoginText" }, log.Take(4));
+                Assert.StartsWith("ErrorText" + typeof(ReplyException).FullName + ": 535 5.7.8 bad credentials", log[4]);
+                Assert.Equal(new[] { "EHLO " + Dns.GetHostName(), "AUTH PLAIN AHUAcA==", "QUIT" }, peer.Received());
+
+                peer.Dispose();
+                form.RunTest(null, null);
+                Assert.Contains(LookupTables.ServerEventText(), form.Controls.Find(LookupTables.LogBoxName(), true)[0].Text);
             }
         }
     }
