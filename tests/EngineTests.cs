@@ -46,13 +46,15 @@ namespace App.Tests
         }
 
         /// <summary>
-        /// An SMTP peer that accepts everything, or refuses every recipient.
+        /// An SMTP peer that accepts everything, or refuses every recipient; each line is first
+        /// handed to onLine, when given.
         /// </summary>
-        internal static ScriptedPeer Smtp(bool refuse = false)
+        internal static ScriptedPeer Smtp(bool refuse = false, Action<string> onLine = null)
         {
             bool data = false;
             return new ScriptedPeer("220 ready", line =>
             {
+                onLine?.Invoke(line);
                 if (data)
                 {
                     data = line != ".";
@@ -168,6 +170,53 @@ namespace App.Tests
                 Assert.StartsWith("Ek: 127.0.0.1" + Environment.NewLine + "EL: " + user + Environment.NewLine, file.GetContentText());
                 Assert.Equal(user, file.FindMatchingAccount().GetUser());
                 Assert.Equal("kept", file.GetSubject().Trim());
+            }
+        }
+
+        [Fact]
+        public void CheckRequestedOverIpcReportsCountAndProgress()
+        {
+            List<uint> progress = new List<uint>();
+            using (ScriptedPeer pop = Pop3(Mail("one", "someone@example.org"), Mail("two", "someone@example.org")))
+            using (ScriptedPeer smtp = Smtp(false, l => { if (l.StartsWith("MAIL")) progress.Add(RemoteLogClient.GetRemoteCount()); }))
+            {
+                Save(smtp.Port, Account("ipc-" + Guid.NewGuid().ToString("N"), pop.Port));
+                Logger.SetOutputSink(new LicenseChecker());
+                Assert.True(RemoteLogClient.Connect());
+
+                RemoteLogClient.Configure();
+                for (int i = 0; i < 300 && RemoteLogClient.IsActive() != false; i++)
+                {
+                    Thread.Sleep(100);
+                }
+
+                Assert.Equal(2u, RemoteLogClient.TryGetCount());
+                Assert.Equal(new uint[] { 0, 50, 100 }, progress.Concat(new[] { RemoteLogClient.GetRemoteCount() }));
+            }
+        }
+
+        [Fact]
+        public void UndeliveredMessagesAreStoredBeforeTheyAreDeleted()
+        {
+            string broken = "From: sender@example.org\r\n: no name\r\n\r\nBody\r\n";
+            using (ScriptedPeer pop = Pop3(broken, Mail("unsent", "someone@example.org")))
+            using (ScriptedPeer smtp = Smtp())
+            {
+                MailAccount account = Account("raw-" + Guid.NewGuid().ToString("N"), pop.Port);
+                account.SetParseTarget(false);
+                account.SetDeleteAfterDays(0);
+                Save(smtp.Port, account);
+                SettingsStore2.A().A("SmtpPort", "25x");
+
+                Check();
+
+                List<AccountFile> files = LicenseChecker.GetStoredFiles().ToList();
+                Assert.Equal(2, files.Count);
+                AccountFile raw = Assert.Single(files, f => f.GetStatus() == LookupTables.N());
+                Assert.EndsWith("EL: " + account.GetUser() + Environment.NewLine + broken, raw.GetContentText());
+                Assert.Contains(files, f => f.GetSubject().Trim() == "unsent");
+                Assert.Equal(2, pop.Received().Count(l => l.StartsWith("DELE")));
+                Assert.Empty(smtp.Received());
             }
         }
 

@@ -88,6 +88,9 @@ namespace App.Tests
             Assert.Equal(raw, message.ToBytes(null, Encoding.UTF8));
             message.SetSubject("Grüße");
             Assert.Contains("Subject: =?utf-8?Q?Gr=C3=BC=C3=9Fe?=\r\n", message.ToText(new EncodingOptions(Visibility.Public, Encoding.UTF8), Encoding.UTF8));
+            string emoji = new string('é', 29) + "\U0001F600 end";
+            message.SetSubject(emoji);
+            Assert.Equal(emoji, Message.A(message.ToBytes(new EncodingOptions(Visibility.Public, Encoding.UTF8), Encoding.UTF8)).B());
         }
 
         [Fact]

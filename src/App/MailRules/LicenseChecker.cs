@@ -96,12 +96,15 @@ namespace App.MailRules
         }
 
         /// <summary>
-        /// Delivers each message not seen before and deletes from the server what the account says
-        /// to delete ("Delete retrieved mails from server" is stored as !GetParseTarget()).
+        /// Delivers each message not seen before (one that doesn't parse is stored as retrieved) and
+        /// deletes from the server what the account says to delete ("Delete retrieved mails from
+        /// server" is stored as !GetParseTarget()). The progress through the listed messages, in
+        /// percent, is handed on as the log's session count.
         /// </summary>
         private void CheckAccount(MailAccount account)
         {
             Logger.LogInfo("Checking " + account.GetUser() + " on " + account.GetServer() + ":" + account.GetPort());
+            Logger.SetSessionCount(0);
             using (Pop3Client client = new Pop3Client())
             {
                 client.ConnectWithOptions(account.GetServer(), (int)account.GetPort(), account.GetUseSsl());
@@ -116,6 +119,7 @@ namespace App.MailRules
                     Logger.LogDebug(ids.Count + " messages on the server");
                     account.RemoveMissingKeys(ids);
 
+                    int handled = 0;
                     foreach (RemoteMessage message in messages)
                     {
                         if (account.MarkIfNew(message.Name()))
@@ -123,8 +127,19 @@ namespace App.MailRules
                             Logger.LogDebug("Retrieving message " + message.Name());
                             try
                             {
+                                byte[] raw = message.ReadAllBytes();
+                                Message parsed;
+                                try
+                                {
+                                    parsed = Message.A(raw);
+                                }
+                                catch
+                                {
+                                    Store(account, raw);
+                                    throw;
+                                }
                                 #pragma warning disable 618
-                                ProcessMessage(false, account, Message.A(message.ReadAllBytes()));
+                                ProcessMessage(false, account, parsed);
                                 #pragma warning restore 618
                                 Interlocked.Increment(ref processed);
                             }
@@ -139,6 +154,7 @@ namespace App.MailRules
                             Logger.LogDebug("Deleting message " + message.Name() + " from the server");
                             message.SendTextAndWait();
                         }
+                        Logger.SetSessionCount((uint)(++handled * 100 / ids.Count));
                     }
                 }
                 client.Disconnect();
@@ -160,9 +176,10 @@ namespace App.MailRules
                 message.GetHeaders().Remove(LookupTables.EL());
             }
             byte[] data = message.ToBytes(null, Encoding.UTF8);
-            ConnectionSettings settings = SettingsStore2.B();
+            ConnectionSettings settings;
             try
             {
+                settings = SettingsStore2.B();
                 Send(settings, account, message, data);
             }
             catch (Exception ex)

@@ -29,8 +29,10 @@ namespace App.Views
 
 		private void OnCopyClick(object sender, EventArgs e)
 		{
-			// Clipboard.SetText throws on an empty string, so copying with no text fails.
-			Clipboard.SetText(textBoxText.Text);
+			if (textBoxText.Text.Length > 0)
+			{
+				Clipboard.SetText(textBoxText.Text);
+			}
 		}
 
 		protected override void Dispose(bool disposing)

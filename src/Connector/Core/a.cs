@@ -943,10 +943,13 @@ namespace Connector.Core {
                 // Folding enabld
                 if(split){
                     // Splits by UTF-16 code units. For example, 70 characters become pieces of 30,
-                    // 30 and 10. A surrogate pair straddling a boundary ends up in two separately
-                    // encoded pieces.
-                    for(int offset=0;offset < word.Length;offset += 30){
-                        int count = System.Math.Min(30,word.Length - offset);
+                    // 30 and 10. A piece never ends between the two halves of a surrogate pair: it
+                    // ends before the pair instead.
+                    for(int offset=0,count;offset < word.Length;offset += count){
+                        count = System.Math.Min(30,word.Length - offset);
+                        if(char.IsHighSurrogate(word[offset + count - 1]) && offset + count < word.Length){
+                            count--;
+                        }
                         parts.Add(word.Substring(offset,count));
                     }
                 }
