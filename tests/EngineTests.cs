@@ -184,10 +184,19 @@ namespace App.Tests
                 Logger.SetOutputSink(new LicenseChecker());
                 Assert.True(RemoteLogClient.Connect());
 
-                RemoteLogClient.Configure();
-                for (int i = 0; i < 300 && RemoteLogClient.IsActive() != false; i++)
+                // The debug level also sets how many log entries are kept, here fewer than 100.
+                SettingsStore2.A().A("DebugLevel", 1u);
+                try
                 {
-                    Thread.Sleep(100);
+                    RemoteLogClient.Configure();
+                    for (int i = 0; i < 300 && RemoteLogClient.IsActive() != false; i++)
+                    {
+                        Thread.Sleep(100);
+                    }
+                }
+                finally
+                {
+                    SettingsStore2.A().A("DebugLevel", 0u);
                 }
 
                 Assert.Equal(2u, RemoteLogClient.TryGetCount());

@@ -2,6 +2,7 @@ using System.IO;
 using System.Text;
 using System.Threading;
 using App.MailRules;
+using Connector.Core;
 using Xunit;
 
 namespace App.Tests
@@ -34,6 +35,14 @@ namespace App.Tests
             Assert.True(stream.A(reader, false));
             Assert.Equal("next line", reader.d());
             Assert.Equal(11, reader.C());
+        }
+
+        [Fact]
+        public void LineReaderEndsLinesAtCrlfAndAtABareLfWhenAllowed()
+        {
+            LineReader reader = new LineReader(new MemoryStream(Encoding.ASCII.GetBytes("a\n\nb\r\n\r\nc")));
+            reader.AllowBareLf = true;
+            Assert.Equal(new[] { "a", "", "b", "", "c", null }, new[] { reader.ReadLine(), reader.ReadLine(), reader.ReadLine(), reader.ReadLine(), reader.ReadLine(), reader.ReadLine() });
         }
 
         [Theory]

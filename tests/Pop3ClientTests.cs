@@ -1,7 +1,10 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using App.Views;
 using Connector.Core;
+using Lookup;
 using Xunit;
 
 namespace App.Tests
@@ -51,8 +54,34 @@ namespace App.Tests
         }
 
         [Fact]
-        public void ErrRepliesBecomeReplyExceptions()
+        public void ErrRepliesAndSilentServersFailTheSession()
         {
+            // A refused greeting leaves the client unconnected, so it can connect again.
+            using (ScriptedPeer busy = new ScriptedPeer("-ERR busy", Server))
+            using (ScriptedPeer peer = new ScriptedPeer("+OK ready", Server))
+            {
+                Pop3Client client = new Pop3Client();
+                Assert.Throws<ReplyException>(() => client.ConnectWithOptions("127.0.0.1", busy.Port, false, 5000));
+                Assert.False(client.IsConnected);
+                client.ConnectWithOptions("127.0.0.1", peer.Port, false, 5000);
+                client.Dispose();
+            }
+
+            // A server that sends no greeting in time: the timeout is reported.
+            TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            try
+            {
+                Pop3Client client = new Pop3Client();
+                InvalidOperationException timeout = Assert.Throws<InvalidOperationException>(() => client.ConnectWithOptions("127.0.0.1", ((IPEndPoint)silent.LocalEndpoint).Port, false, 300));
+                Assert.Equal(LookupTables.GetString757(), timeout.Message);
+                Assert.False(client.IsConnected);
+            }
+            finally
+            {
+                silent.Stop();
+            }
+
             using (ScriptedPeer peer = new ScriptedPeer("+OK ready", line => line == "UIDL" ? "-ERR not supported" : Server(line)))
             {
                 Pop3Client client = new Pop3Client();

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using App.Dialogs;
 using App.MailRules;
@@ -63,6 +64,22 @@ namespace App.Tests
             // Passwords are stored encrypted only.
             foreach (string file in Directory.GetFiles(AppData.GetFolder(), "*", SearchOption.AllDirectories))
                 Assert.DoesNotContain("secret-", File.ReadAllText(file));
+
+            // With the service out of reach, saving fails instead of waiting for it forever.
+            int port = IpcEndpoint.GetPort();
+            SettingsStore2.A().A(LookupTables.ED(), port + 1);
+            try
+            {
+                Assert.False(RemoteLogClient.Connect());
+                Task<bool> save = Task.Run(() => RemoteLogClient.SaveSettings(accounts));
+                Assert.True(save.Wait(10000));
+                Assert.False(save.Result);
+            }
+            finally
+            {
+                SettingsStore2.A().A(LookupTables.ED(), port);
+                RemoteLogClient.Connect();
+            }
         }
 
         [Fact]
@@ -111,6 +128,16 @@ namespace App.Tests
                 ((Button) form.AcceptButton).PerformClick();
 
                 Assert.Equal(smtp, form.GetSelectedAccount());
+            }
+
+            // A new account saved without a pick in the security box has no security.
+            using (AccountForm form = new AccountForm())
+            {
+                form.Show();
+                ((TextBox) typeof (AccountForm).GetField("textServer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Text = "smtp.new.test";
+                ((Button) form.AcceptButton).PerformClick();
+
+                Assert.Equal(ServerSettingsSecurity.No_security, form.GetSelectedAccount().Value.GetSecurity());
             }
         }
     }

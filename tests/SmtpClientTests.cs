@@ -1,9 +1,12 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Linq;
+using System.Threading;
 using App.Dialogs;
 using App.MailRules;
 using App.Views;
@@ -75,6 +78,58 @@ namespace App.Tests
         }
 
         [Fact]
+        public void StartTlsSwitchesToTlsAndDisconnectClosesTheConnection()
+        {
+            // localhost.pfx: a self-made certificate for CN=localhost, without a password.
+            X509Certificate2 certificate = new X509Certificate2(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "localhost.pfx"), "");
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            string afterQuit = null;
+            Thread server = new Thread(() =>
+            {
+                using (TcpClient peer = listener.AcceptTcpClient())
+                {
+                    Stream stream = peer.GetStream();
+                    StreamReader plain = new StreamReader(stream);
+                    Action<Stream, string> write = (s, text) => s.Write(Encoding.ASCII.GetBytes(text + "\r\n"), 0, text.Length + 2);
+                    write(stream, "220 ready");
+                    plain.ReadLine();
+                    write(stream, "250-mx.test\r\n250 STARTTLS");
+                    plain.ReadLine();
+                    write(stream, "220 go ahead");
+                    SslStream tls = new SslStream(stream);
+                    tls.AuthenticateAsServer(certificate);
+                    StreamReader reader = new StreamReader(tls);
+                    reader.ReadLine();
+                    write(tls, "221 bye");
+                    peer.ReceiveTimeout = 5000;
+                    try
+                    {
+                        afterQuit = reader.ReadLine() ?? "closed";
+                    }
+                    catch (Exception)
+                    {
+                        afterQuit = "left open";
+                    }
+                }
+            });
+            server.Start();
+
+            using (SmtpClient client = new SmtpClient())
+            {
+                client.CertificateValidator = (sender, cert, chain, errors) => cert.GetCertHashString() == certificate.GetCertHashString();
+                client.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, false, 5000);
+                client.SayHello("me");
+                client.StartTls();
+                Assert.True(client.IsSecure);
+                client.Disconnect();
+            }
+            Assert.True(server.Join(10000));
+            listener.Stop();
+            Assert.Equal("closed", afterQuit);
+        }
+
+        [Fact]
         public void ConnectionTestFormLogsEachStepAFailedLoginAndAServerEvent()
         {
             TestHome.Use();
@@ -102,6 +157,17 @@ namespace App.Tests
                 peer.Dispose();
                 form.RunTest(null, null);
                 Assert.Contains(LookupTables.ServerEventText(), form.Controls.Find(LookupTables.LogBoxName(), true)[0].Text);
+            }
+
+            // A server that offers STARTTLS in its greeting reply is asked for it.
+            using (ScriptedPeer tls = new ScriptedPeer("220 ready", line => line.StartsWith("EHLO") ? "250-mx.test\r\n250 STARTTLS" : line == "STARTTLS" ? "454 not now" : "221 bye"))
+            {
+                settings.SetPort((uint)tls.Port);
+                using (ConnectionTestForm form = new ConnectionTestForm(settings))
+                {
+                    form.RunTest(null, null);
+                    Assert.Equal("STARTTLS", tls.Received()[1]);
+                }
             }
         }
     }

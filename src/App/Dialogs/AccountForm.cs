@@ -116,8 +116,9 @@ namespace App.Dialogs
             ConnectionSettings result = default(ConnectionSettings);
             result.SetServer(this.textServer.Text.Trim());
             result.SetPort(portNumber);
-            // With nothing picked, SelectedIndex is -1 and is cast as is.
-            result.SetSecurity((ServerSettingsSecurity)this.comboSecurity.SelectedIndex);
+            // With nothing picked, SelectedIndex is -1, which stands for no security, as in
+            // OnSecurityChanged.
+            result.SetSecurity((ServerSettingsSecurity)Math.Max(0, this.comboSecurity.SelectedIndex));
             result.SetUserName(this.textLogin.Text.Trim());
             // The password is trimmed, so leading or trailing spaces in it are lost.
             result.SetPassword(this.textPassword.Text.Trim());

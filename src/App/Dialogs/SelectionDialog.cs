@@ -86,7 +86,8 @@ namespace App.Dialogs
 						item.Selected = true;
 					}
 
-					// Enabled accounts are drawn in dark gray.
+					// Deactivated accounts are drawn in dark gray: GetEnabled holds the flag that the
+					// account dialog shows as Disabled and the mail check skips.
 					if (profile.GetEnabled())
 					{
 						item.ForeColor = Color.DarkGray;

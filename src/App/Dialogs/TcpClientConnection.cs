@@ -1080,8 +1080,12 @@ namespace App.Dialogs{
 			private void OnCallbackDone(Exception x)
 			{
 				// x is null on success. Setting Both raises Completed, which releases a waiting
-				// connect.
+				// connect. A failed post-processing step closes the connection again, so the
+				// failed connect leaves the client unconnected.
 				lastError   = x;
+				if(x != null && owner != null && owner.isConnected){
+					owner.Close();
+				}
 
 				this.SetState(Connector.Core.Direction.Both);
 			}

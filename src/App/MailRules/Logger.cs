@@ -192,7 +192,7 @@ namespace App.MailRules
                     entryHandler(entry);
 
                 if (entries.Count > (SettingsStore2.C() > 0 ? (int) SettingsStore2.C() : 1100))
-                    entries.RemoveRange(0, 100);
+                    entries.RemoveRange(0, Math.Min(100, entries.Count));
             }
         }
 

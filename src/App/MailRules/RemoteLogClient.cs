@@ -39,8 +39,9 @@ namespace App.MailRules
 
                 return result;
             }
-            catch
+            catch (Exception ex)
             {
+                ReportError(nameof(GetRemoteCount), ex);
                 return 0;
             }
         }
@@ -235,7 +236,8 @@ namespace App.MailRules
 
         private static void WaitIdleWorker(object state)
         {
-            while (IsActive() ?? true)
+            // An unreachable service (null) ends the wait; the call that follows then fails.
+            while (IsActive() ?? false)
                 Thread.Sleep(500);
 
             idleEvent.Set();

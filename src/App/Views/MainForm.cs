@@ -159,10 +159,12 @@ namespace App.Views
 
 				if (dialog.ShowDialog() == DialogResult.Cancel)
 				{
+					dialog.Dispose();
 					return;
 				}
 
 				accounts = dialog.SelectedProfile;
+				dialog.Dispose();
 
 				// Only reached after a user pick; OK always yields a non-null profile here.
 				buttonReplace.Text    = LookupTables.iV() + accounts.GetUser();
@@ -460,8 +462,10 @@ namespace App.Views
 					BeginInvoke(new Action(() =>  { labelStatus.Text = string.Format(LookupTables.Lg(), backupProcessed, backupCount); }));
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				// The rows read so far are shown, and the error says that the list is not complete.
+				BeginInvoke(new Action(() => MessageBox.Show(ex.Message, LookupTables.EM(), MessageBoxButtons.OK, MessageBoxIcon.Hand)));
 			}
 
 			return items;

@@ -254,7 +254,9 @@ namespace Connector.Core{
 			
 			long c = 0;
 			// TryGetValue leaves c at 0 for an address with no counted connection.
-			connectionsPerAddress.TryGetValue(ip.ToString(),out c);
+			lock(sessions){
+				connectionsPerAddress.TryGetValue(ip.ToString(),out c);
+			}
 
 			return c;
 		}
@@ -277,7 +279,9 @@ namespace Connector.Core{
 		{
 			get{
 				// An unknown ID throws KeyNotFoundException.
-				return sessions[sessionID];
+				lock(sessions){
+					return sessions[sessionID];
+				}
 			}
 		}
 

@@ -50,6 +50,11 @@ namespace Connector.Core{
 			
 			int readedCount    = 0;
 			int i			   = source.ReadByte();
+			// With crlfOnly false, an LF at the start is an empty line. It is tested before the
+			// look-ahead byte is read, so that byte stays for the next line.
+			if(!crlfOnly && i == 10){
+				return new byte[0];
+			}
 			// One byte of look-ahead: i is the current byte and j the next, so a CR ends the line
 			// only when an LF follows it.
 			int j              = source.ReadByte();
@@ -137,16 +142,16 @@ namespace Connector.Core{
 		}
  
         /// <summary>
-		/// Gets or sets if lines data ends with CRLF.
+		/// Gets or sets if a bare LF also ends a line; false: only CRLF does.
 		/// </summary>
 		public bool AllowBareLf
 		{
 			get{
-				return crlfOnly;
+				return !crlfOnly;
 			}
 
 			set{
-				crlfOnly = value;
+				crlfOnly = !value;
 			}
 		}
 

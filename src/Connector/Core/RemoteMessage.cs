@@ -76,7 +76,8 @@ namespace Connector.Core
                     }
 
                     // A timeout of -1 waits without limit. On timeout the using block disposes the
-                    // query, which clears completed, so a late reply raises nothing.
+                    // query, which clears completed and client, so a late reply raises nothing
+                    // and is only read.
                     if (done.WaitOne(timeout) == false)
                     {
                         throw new InvalidOperationException(LookupTables.aQ());
@@ -652,7 +653,11 @@ namespace Connector.Core
                 catch (Exception x)
                 {
                     this.error = x;
-                    this.client.A(LookupTables.GetString471() + x.Message, x);
+                    // After a timeout Dispose has cleared client, and a late callback only ends.
+                    if (this.client != null)
+                    {
+                        this.client.A(LookupTables.GetString471() + x.Message, x);
+                    }
                     this.SetState(Direction.Both);
                 }
             }
@@ -689,7 +694,10 @@ namespace Connector.Core
                 catch (Exception x)
                 {
                     this.error = x;
-                    this.client.A(LookupTables.GetString471() + x.Message, x);
+                    if (this.client != null)
+                    {
+                        this.client.A(LookupTables.GetString471() + x.Message, x);
+                    }
                     this.SetState(Direction.Both);
                 }
 
