@@ -23,18 +23,18 @@ namespace App.Tests
             MemoryStream body = new MemoryStream();
             ForwardingStream.BodyCopier copier = new ForwardingStream.BodyCopier(body, long.MaxValue, ReportLevel.Compact);
             ManualResetEvent raised = new ManualResetEvent(false);
-            copier.A((sender, e) => raised.Set());
+            copier.AddCompleted((sender, e) => raised.Set());
 
-            Assert.True(stream.A(copier, async) || raised.WaitOne(5000));
-            Assert.Null(copier.a());
+            Assert.True(stream.ReadPeriodTerminated(copier, async) || raised.WaitOne(5000));
+            Assert.Null(copier.GetError());
             Assert.Equal("a\r\n.b\r\nc\r\n.\r\n\r\n", Encoding.ASCII.GetString(body.ToArray()));
-            Assert.Equal(body.Length, copier.C());
+            Assert.Equal(body.Length, copier.GetBytesCopied());
 
             // The line after the end is left for the next read.
             ForwardingStream.ReplyReader reader = new ForwardingStream.ReplyReader(new ByteBuffer(100), ReportLevel.Detailed);
-            Assert.True(stream.A(reader, false));
-            Assert.Equal("next line", reader.d());
-            Assert.Equal(11, reader.C());
+            Assert.True(stream.ReadLine(reader, false));
+            Assert.Equal("next line", reader.GetLine());
+            Assert.Equal(11, reader.GetBytesRead());
         }
 
         [Fact]
@@ -52,19 +52,19 @@ namespace App.Tests
         {
             ForwardingStream stream = Over("+OK\r\nhalf a bo");
             ForwardingStream.ReplyReader reader = new ForwardingStream.ReplyReader(new ByteBuffer(100), ReportLevel.Detailed);
-            Assert.True(stream.A(reader, false));
-            Assert.Equal("+OK", reader.d());
+            Assert.True(stream.ReadLine(reader, false));
+            Assert.Equal("+OK", reader.GetLine());
 
             ForwardingStream.BodyCopier copier = new ForwardingStream.BodyCopier(new MemoryStream(), long.MaxValue, ReportLevel.Compact);
             ManualResetEvent raised = new ManualResetEvent(false);
-            copier.A((sender, e) => raised.Set());
-            Assert.True(stream.A(copier, async) || raised.WaitOne(5000));
-            Assert.IsType<EndOfStreamException>(copier.a());
+            copier.AddCompleted((sender, e) => raised.Set());
+            Assert.True(stream.ReadPeriodTerminated(copier, async) || raised.WaitOne(5000));
+            Assert.IsType<EndOfStreamException>(copier.GetError());
 
             // A line read at the end reads 0 bytes: the remote side has closed.
             ForwardingStream.ReplyReader last = new ForwardingStream.ReplyReader(new ByteBuffer(100), ReportLevel.Detailed);
-            Assert.True(stream.A(last, false));
-            Assert.Equal(0, last.C());
+            Assert.True(stream.ReadLine(last, false));
+            Assert.Equal(0, last.GetBytesRead());
         }
     }
 }

@@ -87,8 +87,8 @@ namespace App.Tests
                 Pop3Client client = new Pop3Client();
                 client.ConnectWithOptions("127.0.0.1", peer.Port, false, 5000);
                 ReplyException login = Assert.Throws<ReplyException>(() => client.Authenticate("u", "wrong"));
-                Assert.Equal("-ERR", login.Command());
-                Assert.Equal("no such message", login.Argument());
+                Assert.Equal("-ERR", login.GetStatusCode());
+                Assert.Equal("no such message", login.GetStatusText());
 
                 client.Authenticate("u", "p");
                 TransactionBatch batch = client.GetMessages();

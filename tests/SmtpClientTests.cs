@@ -44,7 +44,7 @@ namespace App.Tests
                     client.Connect("127.0.0.1", peer.Port, false, 5000);
                     client.SayHello("me");
                     Assert.True(client.SupportsOption(ClientOptions.StartTls));
-                    Assert.False(client.SupportsOption(ClientOptions.Text1));
+                    Assert.False(client.SupportsOption(ClientOptions.EightBitMime));
                     client.Authenticate(client.CreateCredentials("u", "p"));
                     client.MailFrom("a@x.test");
                     client.RcptTo("b@y.test");

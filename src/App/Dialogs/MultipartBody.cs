@@ -50,7 +50,7 @@ namespace App.Dialogs
 
             BO body = create(owner.GetContentType() ?? defaultContentType);
             MemoryStream data = new MemoryStream();
-            ValueRules.A(stream, data, stream.b());
+            ValueRules.A(stream, data, stream.GetBufferSize());
             body.Split(owner, data.ToArray(), stream.Encoding);
 
             return body;

@@ -317,13 +317,13 @@ namespace App.Dialogs{
 			}
             Connector.Core.AsyncOperationResult ar = asyncResult as Connector.Core.AsyncOperationResult;
             // Only a result from this instance's BeginDisconnect is accepted, and only once.
-            if(ar == null || ar.GetState() != (object)this){
+            if(ar == null || ar.GetSender() != this){
                 throw new ArgumentException(Lookup.LookupTables.GetString760());
             }
-            if(ar.GetCompleted()){
+            if(ar.GetEndCalled()){
                 throw new InvalidOperationException(Lookup.LookupTables.GetString761());
             }
-			ar.SetCompleted(true);
+			ar.SetEndCalled(true);
 			
             // EndInvoke waits for Disconnect to finish and rethrows its exception.
             if(ar.GetDelegate() is TcpClientConnection.DisconnectDelegate){
@@ -452,22 +452,20 @@ namespace App.Dialogs{
 		/// Reads line text.
 		/// </summary>
 		/// <returns>Returns line text.</returns>
-		protected string ReadMessage()
+		protected string ReadLine()
 		{
             // Read line
-			App.MailRules.ForwardingStream.ReplyReader argsFromStream = new App.MailRules.ForwardingStream.ReplyReader(new App.MailRules.ByteBuffer(32000),App.MailRules.ReportLevel.Detailed);
+			App.MailRules.ForwardingStream.ReplyReader reader = new App.MailRules.ForwardingStream.ReplyReader(new App.MailRules.ByteBuffer(32000),App.MailRules.ReportLevel.Detailed);
 			
 			// The reader's error is thrown rather than returned.
-			this.Stream.A(argsFromStream,false);
-			if(argsFromStream.a() != null){
-				throw argsFromStream.a();
+			this.Stream.ReadLine(reader,false);
+			if(reader.GetError() != null){
+				throw reader.GetError();
 			}
 			
-            string retVal = argsFromStream.d();
-            if(argsFromStream.C() > 0){
-                // A line read from the remote side is logged through LogSent, which records it
-                // with AddRead.
-                this.LogSent(argsFromStream.C(),retVal);
+            string retVal = reader.GetLine();
+            if(reader.GetBytesRead() > 0){
+                this.LogRead(reader.GetBytesRead(),retVal);
             }
 			else{
                 // A read of zero bytes logs an event instead of a line.
@@ -487,11 +485,10 @@ namespace App.Dialogs{
 				throw new ArgumentNullException(Lookup.LookupTables.LineParamName());
 			}
 			
-            // The line goes through LogReceived, which records it with AddWrite, using the byte
-            // count WriteLine reports.
+            // The line is logged with the byte count WriteLine reports.
             int bytesSent = this.Stream.WriteLine(line);
 
-			this.LogReceived(bytesSent,line);
+			this.LogWrite(bytesSent,line);
 		}
 
 		#endregion
@@ -501,7 +498,7 @@ namespace App.Dialogs{
 		/// <summary>
         /// Logs read line text.
 		/// </summary>
-        protected internal void LogSent(long size,string text)
+        protected internal void LogRead(long size,string text)
 		{
 			// Logging errors are swallowed so that a failing logger never breaks the connection.
 			// With no logger set, nothing is logged.
@@ -517,7 +514,7 @@ namespace App.Dialogs{
 		/// <summary>
 		/// Logs written line text.
 		/// </summary>
-        protected internal void LogReceived(long size,string text)
+        protected internal void LogWrite(long size,string text)
 		{
 			try{
 				if(logger != null){
@@ -756,13 +753,13 @@ namespace App.Dialogs{
                 throw new ArgumentNullException(Lookup.LookupTables.AsyncResultParamName());
             }
             Connector.Core.AsyncOperationResult ar = asyncResult as Connector.Core.AsyncOperationResult;
-            if(ar == null || ar.GetState() != (object)this){
+            if(ar == null || ar.GetSender() != this){
                 throw new ArgumentException(Lookup.LookupTables.GetString768());
             }
-            if(ar.GetCompleted()){
+            if(ar.GetEndCalled()){
                 throw new InvalidOperationException(Lookup.LookupTables.GetString769());
             }
-            ar.SetCompleted(true);
+            ar.SetEndCalled(true);
 
             // Results from both connect delegate kinds are accepted. EndInvoke waits and rethrows
             // the connect error.
@@ -890,14 +887,14 @@ namespace App.Dialogs{
             /// Runs on the caller's thread up to BeginConnect. The rest continues in OnConnected
             /// and OnAuthenticated on callback threads.
             /// </summary>
-            internal bool Start(TcpClientConnection server)
+            internal bool Start(TcpClientConnection client)
 			{
-				if(server == null){
+				if(client == null){
 					throw new ArgumentNullException(Lookup.LookupTables.OwnerParamName());
 				}
 				
 				// owner is set before anything can fail, so the catch below can log through it.
-				owner = server;
+				owner = client;
 
 				this.SetState(Connector.Core.Direction.Outgoing);
 
@@ -1245,13 +1242,13 @@ namespace App.Dialogs{
 
 			#region Atom methods
 			
-            internal bool Start(TcpClientConnection server)
+            internal bool Start(TcpClientConnection client)
 			{
-				if(server == null){
+				if(client == null){
 					throw new ArgumentNullException(Lookup.LookupTables.OwnerParamName());
 				}
 				
-				owner = server;
+				owner = client;
 				this.SetState(Connector.Core.Direction.Outgoing);
 				
 				try{					

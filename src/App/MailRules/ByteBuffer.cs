@@ -9,10 +9,10 @@ namespace App.MailRules
         private int growth;
         private int lastIndex = -1;
 
-        public ByteBuffer(int c)
+        public ByteBuffer(int capacity)
         {
-            growth = c;
-            bytes = new List<byte>(c);
+            growth = capacity;
+            bytes = new List<byte>(capacity);
         }
 
         public int Size()
@@ -25,45 +25,45 @@ namespace App.MailRules
             return lastIndex + 1;
         }
 
-        private void EnsureCapacity(int c)
+        private void EnsureCapacity(int index)
         {
-            if (c >= bytes.Capacity)
+            if (index >= bytes.Capacity)
                 bytes.Capacity += growth;
 
-            while (c >= bytes.Count)
+            while (index >= bytes.Count)
                 bytes.Add(0);
         }
 
-        public byte this[int c]
+        public byte this[int index]
         {
             get
             {
-                EnsureCapacity(c);
+                EnsureCapacity(index);
 
-                return bytes[c];
+                return bytes[index];
             }
             set
             {
-                EnsureCapacity(c);
-                lastIndex = c;
-                bytes[c] = value;
+                EnsureCapacity(index);
+                lastIndex = index;
+                bytes[index] = value;
             }
         }
 
-        public static explicit operator byte[](ByteBuffer c)
+        public static explicit operator byte[](ByteBuffer buffer)
         {
-            return c.bytes.ToArray();
+            return buffer.bytes.ToArray();
         }
 
-        internal void CopyFrom(ByteBuffer c, int d)
+        internal void CopyFrom(ByteBuffer source, int count)
         {
-            CopyRange(c, 0, 0, d);
+            CopyRange(source, 0, 0, count);
         }
 
-        internal void CopyRange(ByteBuffer c, int d, int e, int f)
+        internal void CopyRange(ByteBuffer source, int sourceIndex, int targetIndex, int count)
         {
-            for (int i = 0; i < f; i++)
-                this[e + i] = c[d + i];
+            for (int i = 0; i < count; i++)
+                this[targetIndex + i] = source[sourceIndex + i];
         }
     }
 }

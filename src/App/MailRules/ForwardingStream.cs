@@ -74,7 +74,7 @@ namespace App.MailRules
         /// <summary>
         /// Gets the buffer size, the block size for copies out of this stream.
         /// </summary>
-        public int b()
+        public int GetBufferSize()
         {
             return BufferSize;
         }
@@ -95,7 +95,7 @@ namespace App.MailRules
         /// Reads one line. Returns true when the read finished at once; false when it goes on
         /// and the reader's completion handler will be raised.
         /// </summary>
-        public bool A(ReplyReader op, bool async)
+        public bool ReadLine(ReplyReader op, bool async)
         {
             return Run(op, async);
         }
@@ -104,7 +104,7 @@ namespace App.MailRules
         /// Copies a period-terminated body. Returns true when the copy finished at once; false
         /// when it goes on and the copier's completion handler will be raised.
         /// </summary>
-        public bool A(BodyCopier op, bool async)
+        public bool ReadPeriodTerminated(BodyCopier op, bool async)
         {
             return Run(op, async);
         }
@@ -294,7 +294,7 @@ namespace App.MailRules
             /// <summary>
             /// Gets the error, or null.
             /// </summary>
-            public Exception a()
+            public Exception GetError()
             {
                 return error;
             }
@@ -322,7 +322,7 @@ namespace App.MailRules
             /// <summary>
             /// Adds the completion handler.
             /// </summary>
-            public void A(EventHandler<SignalArgs<ReplyReader>> handler)
+            public void AddCompleted(EventHandler<SignalArgs<ReplyReader>> handler)
             {
                 completed += handler;
             }
@@ -330,7 +330,7 @@ namespace App.MailRules
             /// <summary>
             /// Gets the bytes read, CRLF included; 0 when the remote side has closed.
             /// </summary>
-            public int C()
+            public int GetBytesRead()
             {
                 return (int)data.Length;
             }
@@ -338,7 +338,7 @@ namespace App.MailRules
             /// <summary>
             /// Gets the line without CRLF.
             /// </summary>
-            public string d()
+            public string GetLine()
             {
                 return text;
             }
@@ -410,7 +410,7 @@ namespace App.MailRules
             /// <summary>
             /// Adds the completion handler.
             /// </summary>
-            public void A(EventHandler<SignalArgs<BodyCopier>> handler)
+            public void AddCompleted(EventHandler<SignalArgs<BodyCopier>> handler)
             {
                 completed += handler;
             }
@@ -418,7 +418,7 @@ namespace App.MailRules
             /// <summary>
             /// Gets the bytes copied.
             /// </summary>
-            public long C()
+            public long GetBytesCopied()
             {
                 return copied;
             }

@@ -62,7 +62,7 @@ namespace App.Views
                 body = create(defaultContentType.c());
             }
 
-            ValueRules.A(stream, body.GetRawStream(), stream.b());
+            ValueRules.A(stream, body.GetRawStream(), stream.GetBufferSize());
 
             return body;
         }

@@ -23,8 +23,8 @@ namespace App.Views
         {
             this.Command("USER " + user);
             // The password is written but not logged.
-            this.LogReceived(this.Stream.WriteLine("PASS " + password), "PASS ***");
-            this.Check(this.ReadMessage());
+            this.LogWrite(this.Stream.WriteLine("PASS " + password), "PASS ***");
+            this.Check(this.ReadLine());
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace App.Views
                 }
                 // UIDL is optional in POP3; a server without it answers -ERR.
                 this.Send("UIDL");
-                hasIds = IsOk(this.ReadMessage());
+                hasIds = IsOk(this.ReadLine());
                 if (hasIds)
                 {
                     foreach (string line in this.ReadList())
@@ -82,19 +82,19 @@ namespace App.Views
 
         protected override void OnBeforeCallback()
         {
-            this.Check(this.ReadMessage());
+            this.Check(this.ReadLine());
         }
 
         // What RemoteMessage calls: log a written command, log a read, log an error, the current
         // stream (replaced after TLS), and whether the server gave unique ids.
         internal void a(long size, string text)
         {
-            this.LogReceived(size, text);
+            this.LogWrite(size, text);
         }
 
         internal void A(long size, string text)
         {
-            this.LogSent(size, text);
+            this.LogRead(size, text);
         }
 
         internal void A(string text, Exception x)
@@ -115,7 +115,7 @@ namespace App.Views
         private void Command(string line)
         {
             this.Send(line);
-            this.Check(this.ReadMessage());
+            this.Check(this.ReadLine());
         }
 
         // A reply whose first word is not +OK becomes a ReplyException.
@@ -137,10 +137,10 @@ namespace App.Views
         {
             MemoryStream data = new MemoryStream();
             ForwardingStream.BodyCopier copier = new ForwardingStream.BodyCopier(data, long.MaxValue, ReportLevel.Compact);
-            this.Stream.A(copier, false);
-            if (copier.a() != null)
+            this.Stream.ReadPeriodTerminated(copier, false);
+            if (copier.GetError() != null)
             {
-                throw copier.a();
+                throw copier.GetError();
             }
 
             return this.Stream.Encoding.GetString(data.ToArray()).Split(new string[]{LookupTables.ao()}, StringSplitOptions.RemoveEmptyEntries);

@@ -84,7 +84,7 @@ namespace App.Views
         /// </summary>
         public void Authenticate(NetworkCredential credentials)
         {
-            string mechanisms = " " + this.GetOption(ClientOptions.Text3) + " ";
+            string mechanisms = " " + this.GetOption(ClientOptions.Auth) + " ";
             if (mechanisms.IndexOf(" PLAIN ", StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 this.Secret("AUTH PLAIN " + Base64("\0" + credentials.UserName + "\0" + credentials.Password), "AUTH PLAIN ***", 235);
@@ -175,7 +175,7 @@ namespace App.Views
         // Writes a line that holds credentials; the log shows only the given text.
         private void Secret(string line, string shown, int code)
         {
-            this.LogReceived(this.Stream.WriteLine(line), shown);
+            this.LogWrite(this.Stream.WriteLine(line), shown);
             this.Reply(code);
         }
 
@@ -186,7 +186,7 @@ namespace App.Views
             string text;
             do
             {
-                text = this.ReadMessage();
+                text = this.ReadLine();
                 reply.Add(CodedLine.Parse(text));
             }
             while (!reply[reply.Count - 1].Spaced);

@@ -15,7 +15,7 @@ namespace Connector.Core {
 		private AsyncCallback callback;
 		private object userState;
 		private IAsyncResult innerResult;
-		private bool completed = false;
+		private bool endCalled = false;
 		
 		#endregion
 
@@ -63,9 +63,9 @@ namespace Connector.Core {
 		#region Accessors
 
 		/// <summary>
-		/// Returns the sender from the constructor, not AsyncState.
+		/// Returns the sender from the constructor.
 		/// </summary>
-		public object GetState() {
+		public object GetSender() {
 			return sender;
 		}
 
@@ -77,12 +77,12 @@ namespace Connector.Core {
 			return innerResult;
 		}
 
-		public bool GetCompleted() {
-			return completed;
+		public bool GetEndCalled() {
+			return endCalled;
 		}
 
-		public void SetCompleted(bool value) {
-			completed = value;
+		public void SetEndCalled(bool value) {
+			endCalled = value;
 		}
 
 		#endregion

@@ -252,13 +252,13 @@ namespace Connector.Core{
 				throw new ArgumentNullException(Lookup.LookupTables.AddressParamName());
 			}
 			
-			long c = 0;
+			long count = 0;
 			// TryGetValue leaves c at 0 for an address with no counted connection.
 			lock(sessions){
-				connectionsPerAddress.TryGetValue(ip.ToString(),out c);
+				connectionsPerAddress.TryGetValue(ip.ToString(),out count);
 			}
 
-			return c;
+			return count;
 		}
 		
 		/// <summary>

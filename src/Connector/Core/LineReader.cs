@@ -49,17 +49,17 @@ namespace Connector.Core{
 			byte[] bufferToUse = lineBuffer;
 			
 			int readedCount    = 0;
-			int i			   = source.ReadByte();
+			int current			   = source.ReadByte();
 			// With crlfOnly false, an LF at the start is an empty line. It is tested before the
 			// look-ahead byte is read, so that byte stays for the next line.
-			if(!crlfOnly && i == 10){
+			if(!crlfOnly && current == 10){
 				return new byte[0];
 			}
-			// One byte of look-ahead: i is the current byte and j the next, so a CR ends the line
+			// One byte of look-ahead: current is this byte and next the following one, so a CR ends the line
 			// only when an LF follows it.
-			int j              = source.ReadByte();
-			while(i > -1){   
-                if(i == 13 && (byte)j == 10){
+			int next              = source.ReadByte();
+			while(current > -1){   
+                if(current == 13 && next == 10){
 					// CR and LF are both consumed and left out. An empty line gives an empty
 					// array, not null.
 					byte[] ret = new byte[readedCount];
@@ -68,10 +68,10 @@ namespace Connector.Core{
 				}
 				// With crlfOnly false, a bare LF also ends the line. The byte before it is kept
 				// and the LF is dropped.
-				if(!crlfOnly && j == 10){
+				if(!crlfOnly && next == 10){
 					byte[] ret    = new byte[readedCount + 1];
 					Array.Copy(bufferToUse,ret,readedCount);
-					ret[readedCount] = (byte)i;
+					ret[readedCount] = (byte)current;
 					return ret;
 				}
 
@@ -83,11 +83,11 @@ namespace Connector.Core{
 					bufferToUse = newbuffer;
 				}
 
-				bufferToUse[readedCount] = (byte)i;
+				bufferToUse[readedCount] = (byte)current;
 				readedCount++;
 
-				i = j;
-				j = source.ReadByte();
+				current = next;
+				next = source.ReadByte();
 			}
 
 			// At end of stream a partial last line is returned, a trailing lone CR included. Null

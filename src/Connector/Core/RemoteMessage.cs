@@ -639,13 +639,13 @@ namespace Connector.Core
                     this.client.e().EndWrite(result);
 
                     ForwardingStream.ReplyReader reply = new ForwardingStream.ReplyReader(new ByteBuffer(8000), ReportLevel.Detailed);
-                    reply.A(new EventHandler<SignalArgs<ForwardingStream.ReplyReader>>(delegate
+                    reply.AddCompleted(new EventHandler<SignalArgs<ForwardingStream.ReplyReader>>(delegate
                     {
                         this.OnReplyRead(reply);
                     }
                     ));
 
-                    if (this.client.e().A(reply, true))
+                    if (this.client.e().ReadLine(reply, true))
                     {
                         this.OnReplyRead(reply);
                     }
@@ -666,18 +666,18 @@ namespace Connector.Core
             {
                 try
                 {
-                    if (reply.a() != null)
+                    if (reply.GetError() != null)
                     {
-                        this.error = reply.a();
-                        this.client.A(LookupTables.GetString471() + reply.a().Message, reply.a());
+                        this.error = reply.GetError();
+                        this.client.A(LookupTables.GetString471() + reply.GetError().Message, reply.GetError());
                         this.SetState(Direction.Both);
                     }
                     else
                     {
-                        this.client.A(reply.C(), reply.d());
+                        this.client.A(reply.GetBytesRead(), reply.GetLine());
                         // Only the first space-separated word of the reply is compared, ignoring
                         // case. Any other word turns the whole reply line into a ReplyException.
-                        if (string.Equals(reply.d().Split(new char[]{' '}, 2)[0], LookupTables.StringAt771(), StringComparison.InvariantCultureIgnoreCase))
+                        if (string.Equals(reply.GetLine().Split(new char[]{' '}, 2)[0], LookupTables.StringAt771(), StringComparison.InvariantCultureIgnoreCase))
                         {
                             // skipped is set before the state change, so a waiter woken by
                             // completed already sees the message as marked.
@@ -686,7 +686,7 @@ namespace Connector.Core
                         }
                         else
                         {
-                            this.error = new ReplyException(reply.d());
+                            this.error = new ReplyException(reply.GetLine());
                             this.SetState(Direction.Both);
                         }
                     }
@@ -896,13 +896,13 @@ namespace Connector.Core
                     this.client.e().EndWrite(result);
 
                     ForwardingStream.ReplyReader reply = new ForwardingStream.ReplyReader(new ByteBuffer(8000), ReportLevel.Detailed);
-                    reply.A(new EventHandler<SignalArgs<ForwardingStream.ReplyReader>>(delegate
+                    reply.AddCompleted(new EventHandler<SignalArgs<ForwardingStream.ReplyReader>>(delegate
                     {
                         this.OnReplyRead(reply);
                     }
                     ));
 
-                    if (this.client.e().A(reply, true))
+                    if (this.client.e().ReadLine(reply, true))
                     {
                         this.OnReplyRead(reply);
                     }
@@ -919,34 +919,34 @@ namespace Connector.Core
             {
                 try
                 {
-                    if (reply.a() != null)
+                    if (reply.GetError() != null)
                     {
-                        this.error = reply.a();
-                        this.client.A(LookupTables.GetString471() + reply.a().Message, reply.a());
+                        this.error = reply.GetError();
+                        this.client.A(LookupTables.GetString471() + reply.GetError().Message, reply.GetError());
                         this.SetState(Direction.Both);
                     }
                     else
                     {
-                        this.client.A(reply.C(), reply.d());
+                        this.client.A(reply.GetBytesRead(), reply.GetLine());
                         // On a matching reply the state stays Outgoing. Only OnBodyCopied moves it
                         // to Both, so waiters are not released before the copy ends.
-                        if (string.Equals(reply.d().Split(new char[]{' '}, 2)[0], LookupTables.StringAt771(), StringComparison.InvariantCultureIgnoreCase))
+                        if (string.Equals(reply.GetLine().Split(new char[]{' '}, 2)[0], LookupTables.StringAt771(), StringComparison.InvariantCultureIgnoreCase))
                         {
                             ForwardingStream.BodyCopier copier = new ForwardingStream.BodyCopier(this.stream, Int64.MaxValue, ReportLevel.Compact);
-                            copier.A(new EventHandler<SignalArgs<ForwardingStream.BodyCopier>>(delegate
+                            copier.AddCompleted(new EventHandler<SignalArgs<ForwardingStream.BodyCopier>>(delegate
                             {
                                 this.OnBodyCopied(copier);
                             }
                             ));
 
-                            if (this.client.e().A(copier, true))
+                            if (this.client.e().ReadPeriodTerminated(copier, true))
                             {
                                 this.OnBodyCopied(copier);
                             }
                         }
                         else
                         {
-                            this.error = new ReplyException(reply.d());
+                            this.error = new ReplyException(reply.GetLine());
                             this.SetState(Direction.Both);
                         }
                     }
@@ -967,15 +967,15 @@ namespace Connector.Core
                 try
                 {
                     // Either outcome ends the query. A copy error is kept as the query error.
-                    if (copier.a() != null)
+                    if (copier.GetError() != null)
                     {
-                        this.error = copier.a();
-                        this.client.A(LookupTables.GetString471() + copier.a().Message, copier.a());
+                        this.error = copier.GetError();
+                        this.client.A(LookupTables.GetString471() + copier.GetError().Message, copier.GetError());
                         this.SetState(Direction.Both);
                     }
                     else
                     {
-                        this.client.A(copier.C(), LookupTables.StringAt774() + copier.C().ToString() + LookupTables.StringAt775());
+                        this.client.A(copier.GetBytesCopied(), LookupTables.StringAt774() + copier.GetBytesCopied().ToString() + LookupTables.StringAt775());
                         this.SetState(Direction.Both);
                     }
                 }
@@ -1178,13 +1178,13 @@ namespace Connector.Core
                     this.client.e().EndWrite(result);
 
                     ForwardingStream.ReplyReader reply = new ForwardingStream.ReplyReader(new ByteBuffer(8000), ReportLevel.Detailed);
-                    reply.A(new EventHandler<SignalArgs<ForwardingStream.ReplyReader>>(delegate
+                    reply.AddCompleted(new EventHandler<SignalArgs<ForwardingStream.ReplyReader>>(delegate
                     {
                         this.OnReplyRead(reply);
                     }
                     ));
 
-                    if (this.client.e().A(reply, true))
+                    if (this.client.e().ReadLine(reply, true))
                     {
                         this.OnReplyRead(reply);
                     }
@@ -1201,33 +1201,33 @@ namespace Connector.Core
             {
                 try
                 {
-                    if (reply.a() != null)
+                    if (reply.GetError() != null)
                     {
-                        this.error = reply.a();
-                        this.client.A(LookupTables.GetString471() + reply.a().Message, reply.a());
+                        this.error = reply.GetError();
+                        this.client.A(LookupTables.GetString471() + reply.GetError().Message, reply.GetError());
                         this.SetState(Direction.Both);
                     }
                     else
                     {
-                        this.client.A(reply.C(), reply.d());
+                        this.client.A(reply.GetBytesRead(), reply.GetLine());
                         // As in StreamSender, the state stays Outgoing until the copy ends.
-                        if (string.Equals(reply.d().Split(new char[]{' '}, 2)[0], LookupTables.StringAt771(), StringComparison.InvariantCultureIgnoreCase))
+                        if (string.Equals(reply.GetLine().Split(new char[]{' '}, 2)[0], LookupTables.StringAt771(), StringComparison.InvariantCultureIgnoreCase))
                         {
                             ForwardingStream.BodyCopier copier = new ForwardingStream.BodyCopier(this.stream, Int64.MaxValue, ReportLevel.Compact);
-                            copier.A(new EventHandler<SignalArgs<ForwardingStream.BodyCopier>>(delegate
+                            copier.AddCompleted(new EventHandler<SignalArgs<ForwardingStream.BodyCopier>>(delegate
                             {
                                 this.OnBodyCopied(copier);
                             }
                             ));
 
-                            if (this.client.e().A(copier, true))
+                            if (this.client.e().ReadPeriodTerminated(copier, true))
                             {
                                 this.OnBodyCopied(copier);
                             }
                         }
                         else
                         {
-                            this.error = new ReplyException(reply.d());
+                            this.error = new ReplyException(reply.GetLine());
                             this.SetState(Direction.Both);
                         }
                     }
@@ -1246,15 +1246,15 @@ namespace Connector.Core
             {
                 try
                 {
-                    if (copier.a() != null)
+                    if (copier.GetError() != null)
                     {
-                        this.error = copier.a();
-                        this.client.A(LookupTables.GetString471() + copier.a().Message, copier.a());
+                        this.error = copier.GetError();
+                        this.client.A(LookupTables.GetString471() + copier.GetError().Message, copier.GetError());
                         this.SetState(Direction.Both);
                     }
                     else
                     {
-                        this.client.A(copier.C(), LookupTables.StringAt774() + copier.C().ToString() + LookupTables.StringAt775());
+                        this.client.A(copier.GetBytesCopied(), LookupTables.StringAt774() + copier.GetBytesCopied().ToString() + LookupTables.StringAt775());
                         this.SetState(Direction.Both);
                     }
                 }

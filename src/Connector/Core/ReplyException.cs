@@ -9,24 +9,24 @@ namespace Connector.Core
     /// </summary>
     public class ReplyException : Exception
     {
-        private string command = LookupTables.c();
+        private string statusCode = LookupTables.c();
 
-        private string argument = LookupTables.c();
+        private string statusText = LookupTables.c();
 
         /// <summary>
         /// Gets status code.
         /// </summary>
-        public string Command()
+        public string GetStatusCode()
         {
-            return command;
+            return statusCode;
         }
 
         /// <summary>
         /// Gets status code description.
         /// </summary>
-        public string Argument()
+        public string GetStatusText()
         {
-            return argument;
+            return statusText;
         }
 
         /// <summary>
@@ -43,11 +43,11 @@ namespace Connector.Core
             // An empty separator array splits on whitespace, and the limit of 2 keeps the
             // description whole: "-ERR invalid user" gives "-ERR" and "invalid user".
             string[] parts = message.Split(new char[0], 2);
-            this.command = parts[0];
-            // A one-word reply leaves argument at its initial value.
+            this.statusCode = parts[0];
+            // A one-word reply leaves statusText at its initial value.
             if (parts.Length == 2)
             {
-                this.argument = parts[1];
+                this.statusText = parts[1];
             }
         }
     }

@@ -90,13 +90,13 @@ namespace Connector.Core
         internal static string ReadLine(ForwardingStream stream, ByteBuffer buffer, out int count)
         {
             using (ForwardingStream.ReplyReader reader = new ForwardingStream.ReplyReader(buffer, ReportLevel.Detailed)) {
-                stream.A(reader, false);
-                if (reader.a() != null) {
-                    throw reader.a();
+                stream.ReadLine(reader, false);
+                if (reader.GetError() != null) {
+                    throw reader.GetError();
                 }
-                count = reader.C();
+                count = reader.GetBytesRead();
 
-                return reader.d();
+                return reader.GetLine();
             }
         }
     }

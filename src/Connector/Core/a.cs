@@ -574,7 +574,7 @@ namespace App.Views
             }
             
             // Parse stream and return entity
-            ValueRules.A(stream, entity.GetRawStream(), stream.b());
+            ValueRules.A(stream, entity.GetRawStream(), stream.GetBufferSize());
             // A freshly parsed entity reports unmodified, so its data is taken as it was read.
             entity.SetModified(false);
 
@@ -729,7 +729,7 @@ namespace App.Views
 			GenericContent entity = new GenericContent(contentType);
 
             // Parse stream and return entity.
-            ValueRules.A(stream, entity.GetRawStream(), stream.b());
+            ValueRules.A(stream, entity.GetRawStream(), stream.GetBufferSize());
 
             return entity;
         }
@@ -791,7 +791,7 @@ namespace App.Views
             }
             
             // Parse stream and return entity.
-            ValueRules.A(stream, entity.GetRawStream(), stream.b());            
+            ValueRules.A(stream, entity.GetRawStream(), stream.GetBufferSize());            
 
             return entity;
         }
