@@ -39,13 +39,13 @@ namespace App.Tests
 
                 Assert.Equal(2, batch.Count());
                 Assert.Equal(50, batch.TotalLength());
-                Assert.Equal("uid-b", batch[1].Name());
+                Assert.Equal("uid-b", batch[1].GetUid());
                 Assert.Same(batch[1], batch["uid-b"]);
                 Assert.Equal("Subject: x\r\n\r\n.dot\r\nbody\r\n", Encoding.ASCII.GetString(batch[1].ReadAllBytes()));
-                Assert.Equal("Subject: x\r\n\r\n.dot\r\n", Encoding.ASCII.GetString(batch[1].ReadBytesFrom(1)));
+                Assert.Equal("Subject: x\r\n\r\n.dot\r\n", Encoding.ASCII.GetString(batch[1].ReadTopBytes(1)));
                 RemoteMessage first = batch[0];
-                first.SendTextAndWait();
-                Assert.True(first.IsSkipped());
+                first.MarkForDeletion();
+                Assert.True(first.IsMarkedForDeletion());
 
                 client.Disconnect();
                 Assert.True(first.IsDisposed());
@@ -93,7 +93,7 @@ namespace App.Tests
                 client.Authenticate("u", "p");
                 TransactionBatch batch = client.GetMessages();
                 // Without UIDL the messages have no unique ids.
-                Assert.Throws<NotSupportedException>(() => batch[0].Name());
+                Assert.Throws<NotSupportedException>(() => batch[0].GetUid());
                 ReplyException retr = Assert.Throws<ReplyException>(() => batch[0].ReadAllBytes());
                 Assert.Equal("-ERR no such message", retr.Message);
                 client.Dispose();

@@ -114,7 +114,7 @@ namespace App.MailRules
                     List<string> ids = new List<string>();
                     foreach (RemoteMessage message in messages)
                     {
-                        ids.Add(message.Name());
+                        ids.Add(message.GetUid());
                     }
                     Logger.LogDebug(ids.Count + " messages on the server");
                     account.RemoveMissingKeys(ids);
@@ -122,9 +122,9 @@ namespace App.MailRules
                     int handled = 0;
                     foreach (RemoteMessage message in messages)
                     {
-                        if (account.MarkIfNew(message.Name()))
+                        if (account.MarkIfNew(message.GetUid()))
                         {
-                            Logger.LogDebug("Retrieving message " + message.Name());
+                            Logger.LogDebug("Retrieving message " + message.GetUid());
                             try
                             {
                                 byte[] raw = message.ReadAllBytes();
@@ -145,14 +145,14 @@ namespace App.MailRules
                             }
                             catch (Exception ex)
                             {
-                                Logger.LogError("Message " + message.Name() + " not delivered: " + ex.Message);
+                                Logger.LogError("Message " + message.GetUid() + " not delivered: " + ex.Message);
                             }
                         }
 
-                        if (!account.GetParseTarget() && (account.GetDeleteAfterDays() == 0 || account.IsSeenExpired(message.Name())))
+                        if (!account.GetParseTarget() && (account.GetDeleteAfterDays() == 0 || account.IsSeenExpired(message.GetUid())))
                         {
-                            Logger.LogDebug("Deleting message " + message.Name() + " from the server");
-                            message.SendTextAndWait();
+                            Logger.LogDebug("Deleting message " + message.GetUid() + " from the server");
+                            message.MarkForDeletion();
                         }
                         Logger.SetSessionCount((uint)(++handled * 100 / ids.Count));
                     }

@@ -14,7 +14,7 @@ namespace App.Views
     public class Pop3Client : TcpClientConnection
     {
         private TransactionBatch batch;
-        private bool hasIds;
+        private bool hasUids;
 
         /// <summary>
         /// Logs in with USER and PASS.
@@ -38,17 +38,17 @@ namespace App.Views
                 this.Command("LIST");
                 foreach (string line in this.ReadList())
                 {
-                    list.AddTransaction(int.Parse(line.Split(' ')[1]));
+                    list.AddMessage(int.Parse(line.Split(' ')[1]));
                 }
                 // UIDL is optional in POP3; a server without it answers -ERR.
                 this.Send("UIDL");
-                hasIds = IsOk(this.ReadLine());
-                if (hasIds)
+                hasUids = IsOk(this.ReadLine());
+                if (hasUids)
                 {
                     foreach (string line in this.ReadList())
                     {
                         string[] parts = line.Split(' ');
-                        list[int.Parse(parts[0]) - 1].SetName(parts[1]);
+                        list[int.Parse(parts[0]) - 1].SetUid(parts[1]);
                     }
                 }
                 batch = list;
@@ -87,29 +87,29 @@ namespace App.Views
 
         // What RemoteMessage calls: log a written command, log a read, log an error, the current
         // stream (replaced after TLS), and whether the server gave unique ids.
-        internal void a(long size, string text)
+        internal void LogCommand(long size, string text)
         {
             this.LogWrite(size, text);
         }
 
-        internal void A(long size, string text)
+        internal void LogReply(long size, string text)
         {
             this.LogRead(size, text);
         }
 
-        internal void A(string text, Exception x)
+        internal void LogFailure(string text, Exception x)
         {
             this.LogError(text, x);
         }
 
-        internal ForwardingStream e()
+        internal ForwardingStream GetStream()
         {
             return this.Stream;
         }
 
-        internal bool I()
+        internal bool HasUids()
         {
-            return hasIds;
+            return hasUids;
         }
 
         private void Command(string line)

@@ -122,19 +122,19 @@ namespace App.Views
             this.Command("DATA", 354);
             MemoryStream data = new MemoryStream();
             int previous = '\n';
-            int b;
-            while ((b = message.ReadByte()) != -1)
+            int current;
+            while ((current = message.ReadByte()) != -1)
             {
-                if (b == '\n' && previous != '\r')
+                if (current == '\n' && previous != '\r')
                 {
                     data.WriteByte((byte)'\r');
                 }
-                if (b == '.' && previous == '\n')
+                if (current == '.' && previous == '\n')
                 {
                     data.WriteByte((byte)'.');
                 }
-                data.WriteByte((byte)b);
-                previous = b;
+                data.WriteByte((byte)current);
+                previous = current;
             }
             byte[] end = Encoding.ASCII.GetBytes(previous == '\n' ? ".\r\n" : "\r\n.\r\n");
             data.Write(end, 0, end.Length);

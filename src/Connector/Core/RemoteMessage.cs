@@ -20,11 +20,11 @@ namespace Connector.Core
 
         private int size;
 
-        private bool skipped = false;
+        private bool markedForDeletion = false;
 
         private bool disposed = false;
 
-        private string name = LookupTables.c();
+        private string uid = LookupTables.c();
 
         /// <summary>
         /// sequenceNumber is one-based. TransactionBatch passes its list count plus one, so the
@@ -41,16 +41,16 @@ namespace Connector.Core
         /// Deletes this message from POP3 mailbox.
         /// </summary>
         /// <param name="timeout">Operation timeout in milliseconds. Value -1 means to wait infinite.</param>
-        public void SendTextAndWait(int timeout = -1)
+        public void MarkForDeletion(int timeout = -1)
         {
             if (this.IsDisposed())
             {
                 throw new ObjectDisposedException(this.GetType().Name);
             }
 
-            // A message that is already marked returns quietly here, while StartTextSend throws
+            // A message that is already marked returns quietly here, while StartMarkForDeletion throws
             // for it. Repeating this call therefore does nothing more.
-            if (this.IsSkipped())
+            if (this.IsMarkedForDeletion())
             {
                 return;
             }
@@ -70,7 +70,7 @@ namespace Connector.Core
                     // Start returns false when the query already left Outgoing before started was
                     // set. In that case completed is never raised, so the event is set here, or
                     // WaitOne would block until the timeout.
-                    if (this.StartTextSend(query) == false)
+                    if (this.StartMarkForDeletion(query) == false)
                     {
                         done.Set();
                     }
@@ -108,15 +108,15 @@ namespace Connector.Core
         /// </summary>
         /// <param name="query">Asynchronous operation object.</param>
         /// <returns>Returns true if the operation is started, false when there is no need to wait.</returns>
-        public bool StartTextSend(TextSender query)
+        public bool StartMarkForDeletion(TextSender query)
         {
             if (this.IsDisposed())
             {
                 throw new ObjectDisposedException(this.GetType().Name);
             }
 
-            // Unlike SendTextAndWait, a message that is already marked is an error here.
-            if (this.IsSkipped())
+            // Unlike MarkForDeletion, a message that is already marked is an error here.
+            if (this.IsMarkedForDeletion())
             {
                 throw new InvalidOperationException(LookupTables.aq());
             }
@@ -137,51 +137,51 @@ namespace Connector.Core
         }
 
         /// <summary>
-        /// Gets message data as string.
+        /// Gets message header as string.
         /// </summary>
-        public string ReadText()
+        public string ReadHeaderText()
         {
             if (this.IsDisposed())
             {
                 throw new ObjectDisposedException(this.GetType().Name);
             }
 
-            if (this.IsSkipped())
+            if (this.IsMarkedForDeletion())
             {
                 throw new InvalidOperationException(LookupTables.aS());
             }
 
             // Encoding.Default is the system ANSI code page on .NET Framework, so characters
             // outside that page do not round-trip.
-            return Encoding.Default.GetString(this.ReadBytes());
+            return Encoding.Default.GetString(this.ReadHeaderBytes());
         }
 
         /// <summary>
-        /// Gets message data as byte[].
+        /// Gets message header as byte[].
         /// </summary>
-        public byte[] ReadBytes()
+        public byte[] ReadHeaderBytes()
         {
             if (this.IsDisposed())
             {
                 throw new ObjectDisposedException(this.GetType().Name);
             }
 
-            if (this.IsSkipped())
+            if (this.IsMarkedForDeletion())
             {
                 throw new InvalidOperationException(LookupTables.aS());
             }
 
             MemoryStream buffer = new MemoryStream();
-            this.SendStreamFrom(buffer, 0);
+            this.ReadTopTo(buffer, 0);
 
             return buffer.ToArray();
         }
 
         /// <summary>
-        /// Gets message data by writing data to the specified stream.
+        /// Gets message header by writing it to the specified stream.
         /// </summary>
         /// <param name="stream">Stream where data is written.</param>
-        public void SendStream(Stream stream)
+        public void ReadHeaderTo(Stream stream)
         {
             if (this.IsDisposed())
             {
@@ -193,12 +193,12 @@ namespace Connector.Core
                 throw new ArgumentNullException(LookupTables.@as());
             }
 
-            if (this.IsSkipped())
+            if (this.IsMarkedForDeletion())
             {
                 throw new InvalidOperationException(LookupTables.aS());
             }
 
-            this.SendStreamFrom(stream, 0);
+            this.ReadTopTo(stream, 0);
         }
 
         /// <summary>
@@ -211,13 +211,13 @@ namespace Connector.Core
                 throw new ObjectDisposedException(this.GetType().Name);
             }
 
-            if (this.IsSkipped())
+            if (this.IsMarkedForDeletion())
             {
                 throw new InvalidOperationException(LookupTables.aS());
             }
 
             MemoryStream buffer = new MemoryStream();
-            this.SendStreamFully(buffer);
+            this.ReadAllTo(buffer);
 
             return buffer.ToArray();
         }
@@ -226,7 +226,7 @@ namespace Connector.Core
         /// Gets message data by writing data to the specified stream.
         /// </summary>
         /// <param name="stream">Stream where data is written.</param>
-        public void SendStreamFully(Stream stream)
+        public void ReadAllTo(Stream stream)
         {
             if (this.IsDisposed())
             {
@@ -238,7 +238,7 @@ namespace Connector.Core
                 throw new ArgumentNullException(LookupTables.@as());
             }
 
-            if (this.IsSkipped())
+            if (this.IsMarkedForDeletion())
             {
                 throw new InvalidOperationException(LookupTables.aS());
             }
@@ -253,12 +253,12 @@ namespace Connector.Core
                         done.Set();
                     }
                     );
-                    if (this.StartStreamSend(query) == false)
+                    if (this.StartReadAll(query) == false)
                     {
                         done.Set();
                     }
 
-                    // Unlike SendTextAndWait, this waits without a timeout.
+                    // Unlike MarkForDeletion, this waits without a timeout.
                     done.WaitOne();
                     done.Close();
                     if (query.GetLastError() != null)
@@ -285,14 +285,14 @@ namespace Connector.Core
         /// </summary>
         /// <param name="query">Asynchronous operation object.</param>
         /// <returns>Returns true if the operation is started, false when there is no need to wait.</returns>
-        public bool StartStreamSend(StreamSender query)
+        public bool StartReadAll(StreamSender query)
         {
             if (this.IsDisposed())
             {
                 throw new ObjectDisposedException(this.GetType().Name);
             }
 
-            if (this.IsSkipped())
+            if (this.IsMarkedForDeletion())
             {
                 throw new InvalidOperationException(LookupTables.aq());
             }
@@ -314,7 +314,7 @@ namespace Connector.Core
         /// Gets message header and specified number of message body lines as byte[].
         /// </summary>
         /// <param name="bodyLines">Number of message body lines to get.</param>
-        public byte[] ReadBytesFrom(int bodyLines)
+        public byte[] ReadTopBytes(int bodyLines)
         {
             if (this.IsDisposed())
             {
@@ -327,13 +327,13 @@ namespace Connector.Core
                 throw new ArgumentException(LookupTables.aT());
             }
 
-            if (this.IsSkipped())
+            if (this.IsMarkedForDeletion())
             {
                 throw new InvalidOperationException(LookupTables.aS());
             }
 
             MemoryStream buffer = new MemoryStream();
-            this.SendStreamFrom(buffer, bodyLines);
+            this.ReadTopTo(buffer, bodyLines);
 
             return buffer.ToArray();
         }
@@ -343,7 +343,7 @@ namespace Connector.Core
         /// </summary>
         /// <param name="stream">Stream where data is written.</param>
         /// <param name="bodyLines">Number of message body lines to get.</param>
-        public void SendStreamFrom(Stream stream, int bodyLines)
+        public void ReadTopTo(Stream stream, int bodyLines)
         {
             if (this.IsDisposed())
             {
@@ -355,7 +355,7 @@ namespace Connector.Core
                 throw new ArgumentNullException(LookupTables.@as());
             }
 
-            if (this.IsSkipped())
+            if (this.IsMarkedForDeletion())
             {
                 throw new InvalidOperationException(LookupTables.aS());
             }
@@ -370,7 +370,7 @@ namespace Connector.Core
                         done.Set();
                     }
                     );
-                    if (this.StartRangeSend(query) == false)
+                    if (this.StartReadTop(query) == false)
                     {
                         done.Set();
                     }
@@ -401,14 +401,14 @@ namespace Connector.Core
         /// </summary>
         /// <param name="query">Asynchronous operation object.</param>
         /// <returns>Returns true if the operation is started, false when there is no need to wait.</returns>
-        public bool StartRangeSend(RangeSender query)
+        public bool StartReadTop(RangeSender query)
         {
             if (this.IsDisposed())
             {
                 throw new ObjectDisposedException(this.GetType().Name);
             }
 
-            if (this.IsSkipped())
+            if (this.IsMarkedForDeletion())
             {
                 throw new InvalidOperationException(LookupTables.aq());
             }
@@ -441,14 +441,14 @@ namespace Connector.Core
             client = null;
         }
 
-        internal void SetName(string value)
+        internal void SetUid(string value)
         {
-            this.name = value;
+            this.uid = value;
         }
 
-        internal void SetSkipped(bool value)
+        internal void SetMarkedForDeletion(bool value)
         {
-            this.skipped = value;
+            this.markedForDeletion = value;
         }
 
         /// <summary>
@@ -462,7 +462,7 @@ namespace Connector.Core
         /// <summary>
         /// Gets sequence number of this message. First message has sequence number 1.
         /// </summary>
-        public int Id()
+        public int GetSequenceNumber()
         {
             if (this.IsDisposed())
             {
@@ -476,20 +476,20 @@ namespace Connector.Core
         /// Gets unique id assigned to this message by the POP3 server.
         /// If the server doesn't support unique ids, then this method throws exception.
         /// </summary>
-        public string Name()
+        public string GetUid()
         {
             if (this.IsDisposed())
             {
                 throw new ObjectDisposedException(this.GetType().Name);
             }
 
-            if (this.client.I() == false)
+            if (this.client.HasUids() == false)
             {
                 throw new NotSupportedException(LookupTables.at());
             }
 
-            // name keeps its initial value until SetName is called.
-            return this.name;
+            // uid keeps its initial value until SetUid is called.
+            return this.uid;
         }
 
         /// <summary>
@@ -508,18 +508,18 @@ namespace Connector.Core
         /// <summary>
         /// Gets if this message is marked for deletion.
         /// </summary>
-        public bool IsSkipped()
+        public bool IsMarkedForDeletion()
         {
             if (this.IsDisposed())
             {
                 throw new ObjectDisposedException(this.GetType().Name);
             }
 
-            return this.skipped;
+            return this.markedForDeletion;
         }
 
         /// <summary>
-        /// Runs one command against the owner's sequence number. It marks the message skipped when
+        /// Runs one command against the owner's sequence number. It marks the message for deletion when
         /// the first word of the reply matches LookupTables.StringAt771(). The state moves to
         /// Outgoing, then to Both when the command finishes or fails, and to None on Dispose.
         /// </summary>
@@ -583,20 +583,20 @@ namespace Connector.Core
                 try
                 {
                     // The command text is LookupTables.GetString770() plus the decimal sequence
-                    // number plus LookupTables.ao(). client.a receives the byte count and the same
+                    // number plus LookupTables.ao(). client.LogCommand receives the byte count and the same
                     // text without the ao() part.
-                    byte[] buffer = System.Text.Encoding.UTF8.GetBytes(LookupTables.GetString770() + owner.Id().ToString() + LookupTables.ao());
-                    this.client.a(buffer.Length, LookupTables.GetString770() + owner.Id().ToString());
+                    byte[] buffer = System.Text.Encoding.UTF8.GetBytes(LookupTables.GetString770() + owner.GetSequenceNumber().ToString() + LookupTables.ao());
+                    this.client.LogCommand(buffer.Length, LookupTables.GetString770() + owner.GetSequenceNumber().ToString());
                     // The rest runs in OnCommandSent, possibly on another thread and possibly
                     // before Start returns.
-                    this.client.e().BeginWrite(buffer, 0, buffer.Length, this.OnCommandSent, null);
+                    this.client.GetStream().BeginWrite(buffer, 0, buffer.Length, this.OnCommandSent, null);
                 }
                 catch (Exception x)
                 {
                     // A failure while sending ends the query in state Both with the error kept.
                     // started is still false here, so no handler runs and Start returns false.
                     this.error = x;
-                    this.client.A(LookupTables.GetString471() + x.Message, x);
+                    this.client.LogFailure(LookupTables.GetString471() + x.Message, x);
                     this.SetState(Direction.Both);
                 }
 
@@ -636,7 +636,7 @@ namespace Connector.Core
             {
                 try
                 {
-                    this.client.e().EndWrite(result);
+                    this.client.GetStream().EndWrite(result);
 
                     ForwardingStream.ReplyReader reply = new ForwardingStream.ReplyReader(new ByteBuffer(8000), ReportLevel.Detailed);
                     reply.AddCompleted(new EventHandler<SignalArgs<ForwardingStream.ReplyReader>>(delegate
@@ -645,7 +645,7 @@ namespace Connector.Core
                     }
                     ));
 
-                    if (this.client.e().ReadLine(reply, true))
+                    if (this.client.GetStream().ReadLine(reply, true))
                     {
                         this.OnReplyRead(reply);
                     }
@@ -656,7 +656,7 @@ namespace Connector.Core
                     // After a timeout Dispose has cleared client, and a late callback only ends.
                     if (this.client != null)
                     {
-                        this.client.A(LookupTables.GetString471() + x.Message, x);
+                        this.client.LogFailure(LookupTables.GetString471() + x.Message, x);
                     }
                     this.SetState(Direction.Both);
                 }
@@ -669,19 +669,19 @@ namespace Connector.Core
                     if (reply.GetError() != null)
                     {
                         this.error = reply.GetError();
-                        this.client.A(LookupTables.GetString471() + reply.GetError().Message, reply.GetError());
+                        this.client.LogFailure(LookupTables.GetString471() + reply.GetError().Message, reply.GetError());
                         this.SetState(Direction.Both);
                     }
                     else
                     {
-                        this.client.A(reply.GetBytesRead(), reply.GetLine());
+                        this.client.LogReply(reply.GetBytesRead(), reply.GetLine());
                         // Only the first space-separated word of the reply is compared, ignoring
                         // case. Any other word turns the whole reply line into a ReplyException.
                         if (string.Equals(reply.GetLine().Split(new char[]{' '}, 2)[0], LookupTables.StringAt771(), StringComparison.InvariantCultureIgnoreCase))
                         {
-                            // skipped is set before the state change, so a waiter woken by
+                            // markedForDeletion is set before the state change, so a waiter woken by
                             // completed already sees the message as marked.
-                            message.skipped = true;
+                            message.markedForDeletion = true;
                             this.SetState(Direction.Both);
                         }
                         else
@@ -696,7 +696,7 @@ namespace Connector.Core
                     this.error = x;
                     if (this.client != null)
                     {
-                        this.client.A(LookupTables.GetString471() + x.Message, x);
+                        this.client.LogFailure(LookupTables.GetString471() + x.Message, x);
                     }
                     this.SetState(Direction.Both);
                 }
@@ -852,14 +852,14 @@ namespace Connector.Core
                 {
                     // Uses the same layout as TextSender, but with LookupTables.StringAt773() as
                     // the prefix.
-                    byte[] buffer = System.Text.Encoding.UTF8.GetBytes(LookupTables.StringAt773() + owner.Id().ToString() + LookupTables.ao());
-                    this.client.a(buffer.Length, LookupTables.StringAt773() + owner.Id().ToString());
-                    this.client.e().BeginWrite(buffer, 0, buffer.Length, this.OnCommandSent, null);
+                    byte[] buffer = System.Text.Encoding.UTF8.GetBytes(LookupTables.StringAt773() + owner.GetSequenceNumber().ToString() + LookupTables.ao());
+                    this.client.LogCommand(buffer.Length, LookupTables.StringAt773() + owner.GetSequenceNumber().ToString());
+                    this.client.GetStream().BeginWrite(buffer, 0, buffer.Length, this.OnCommandSent, null);
                 }
                 catch (Exception x)
                 {
                     this.error = x;
-                    this.client.A(LookupTables.GetString471() + x.Message, x);
+                    this.client.LogFailure(LookupTables.GetString471() + x.Message, x);
                     this.SetState(Direction.Both);
                 }
 
@@ -893,7 +893,7 @@ namespace Connector.Core
             {
                 try
                 {
-                    this.client.e().EndWrite(result);
+                    this.client.GetStream().EndWrite(result);
 
                     ForwardingStream.ReplyReader reply = new ForwardingStream.ReplyReader(new ByteBuffer(8000), ReportLevel.Detailed);
                     reply.AddCompleted(new EventHandler<SignalArgs<ForwardingStream.ReplyReader>>(delegate
@@ -902,7 +902,7 @@ namespace Connector.Core
                     }
                     ));
 
-                    if (this.client.e().ReadLine(reply, true))
+                    if (this.client.GetStream().ReadLine(reply, true))
                     {
                         this.OnReplyRead(reply);
                     }
@@ -910,7 +910,7 @@ namespace Connector.Core
                 catch (Exception x)
                 {
                     this.error = x;
-                    this.client.A(LookupTables.GetString471() + x.Message, x);
+                    this.client.LogFailure(LookupTables.GetString471() + x.Message, x);
                     this.SetState(Direction.Both);
                 }
             }
@@ -922,12 +922,12 @@ namespace Connector.Core
                     if (reply.GetError() != null)
                     {
                         this.error = reply.GetError();
-                        this.client.A(LookupTables.GetString471() + reply.GetError().Message, reply.GetError());
+                        this.client.LogFailure(LookupTables.GetString471() + reply.GetError().Message, reply.GetError());
                         this.SetState(Direction.Both);
                     }
                     else
                     {
-                        this.client.A(reply.GetBytesRead(), reply.GetLine());
+                        this.client.LogReply(reply.GetBytesRead(), reply.GetLine());
                         // On a matching reply the state stays Outgoing. Only OnBodyCopied moves it
                         // to Both, so waiters are not released before the copy ends.
                         if (string.Equals(reply.GetLine().Split(new char[]{' '}, 2)[0], LookupTables.StringAt771(), StringComparison.InvariantCultureIgnoreCase))
@@ -939,7 +939,7 @@ namespace Connector.Core
                             }
                             ));
 
-                            if (this.client.e().ReadPeriodTerminated(copier, true))
+                            if (this.client.GetStream().ReadPeriodTerminated(copier, true))
                             {
                                 this.OnBodyCopied(copier);
                             }
@@ -954,7 +954,7 @@ namespace Connector.Core
                 catch (Exception x)
                 {
                     this.error = x;
-                    this.client.A(LookupTables.GetString471() + x.Message, x);
+                    this.client.LogFailure(LookupTables.GetString471() + x.Message, x);
                     this.SetState(Direction.Both);
                 }
 
@@ -970,19 +970,19 @@ namespace Connector.Core
                     if (copier.GetError() != null)
                     {
                         this.error = copier.GetError();
-                        this.client.A(LookupTables.GetString471() + copier.GetError().Message, copier.GetError());
+                        this.client.LogFailure(LookupTables.GetString471() + copier.GetError().Message, copier.GetError());
                         this.SetState(Direction.Both);
                     }
                     else
                     {
-                        this.client.A(copier.GetBytesCopied(), LookupTables.StringAt774() + copier.GetBytesCopied().ToString() + LookupTables.StringAt775());
+                        this.client.LogReply(copier.GetBytesCopied(), LookupTables.StringAt774() + copier.GetBytesCopied().ToString() + LookupTables.StringAt775());
                         this.SetState(Direction.Both);
                     }
                 }
                 catch (Exception x)
                 {
                     this.error = x;
-                    this.client.A(LookupTables.GetString471() + x.Message, x);
+                    this.client.LogFailure(LookupTables.GetString471() + x.Message, x);
                     this.SetState(Direction.Both);
                 }
             }
@@ -1134,14 +1134,14 @@ namespace Connector.Core
                 {
                     // The sequence number and bodyLines are joined by LookupTables.aO(). For
                     // message 3 and 10 lines the text is StringAt777() + "3" + aO() + "10" + ao().
-                    byte[] buffer = System.Text.Encoding.UTF8.GetBytes(LookupTables.StringAt777() + owner.Id().ToString() + LookupTables.aO() + bodyLines.ToString() + LookupTables.ao());
-                    this.client.a(buffer.Length, LookupTables.StringAt777() + owner.Id().ToString() + LookupTables.aO() + bodyLines.ToString());
-                    this.client.e().BeginWrite(buffer, 0, buffer.Length, this.OnCommandSent, null);
+                    byte[] buffer = System.Text.Encoding.UTF8.GetBytes(LookupTables.StringAt777() + owner.GetSequenceNumber().ToString() + LookupTables.aO() + bodyLines.ToString() + LookupTables.ao());
+                    this.client.LogCommand(buffer.Length, LookupTables.StringAt777() + owner.GetSequenceNumber().ToString() + LookupTables.aO() + bodyLines.ToString());
+                    this.client.GetStream().BeginWrite(buffer, 0, buffer.Length, this.OnCommandSent, null);
                 }
                 catch (Exception x)
                 {
                     this.error = x;
-                    this.client.A(LookupTables.GetString471() + x.Message, x);
+                    this.client.LogFailure(LookupTables.GetString471() + x.Message, x);
                     this.SetState(Direction.Both);
                 }
 
@@ -1175,7 +1175,7 @@ namespace Connector.Core
             {
                 try
                 {
-                    this.client.e().EndWrite(result);
+                    this.client.GetStream().EndWrite(result);
 
                     ForwardingStream.ReplyReader reply = new ForwardingStream.ReplyReader(new ByteBuffer(8000), ReportLevel.Detailed);
                     reply.AddCompleted(new EventHandler<SignalArgs<ForwardingStream.ReplyReader>>(delegate
@@ -1184,7 +1184,7 @@ namespace Connector.Core
                     }
                     ));
 
-                    if (this.client.e().ReadLine(reply, true))
+                    if (this.client.GetStream().ReadLine(reply, true))
                     {
                         this.OnReplyRead(reply);
                     }
@@ -1192,7 +1192,7 @@ namespace Connector.Core
                 catch (Exception x)
                 {
                     this.error = x;
-                    this.client.A(LookupTables.GetString471() + x.Message, x);
+                    this.client.LogFailure(LookupTables.GetString471() + x.Message, x);
                     this.SetState(Direction.Both);
                 }
             }
@@ -1204,12 +1204,12 @@ namespace Connector.Core
                     if (reply.GetError() != null)
                     {
                         this.error = reply.GetError();
-                        this.client.A(LookupTables.GetString471() + reply.GetError().Message, reply.GetError());
+                        this.client.LogFailure(LookupTables.GetString471() + reply.GetError().Message, reply.GetError());
                         this.SetState(Direction.Both);
                     }
                     else
                     {
-                        this.client.A(reply.GetBytesRead(), reply.GetLine());
+                        this.client.LogReply(reply.GetBytesRead(), reply.GetLine());
                         // As in StreamSender, the state stays Outgoing until the copy ends.
                         if (string.Equals(reply.GetLine().Split(new char[]{' '}, 2)[0], LookupTables.StringAt771(), StringComparison.InvariantCultureIgnoreCase))
                         {
@@ -1220,7 +1220,7 @@ namespace Connector.Core
                             }
                             ));
 
-                            if (this.client.e().ReadPeriodTerminated(copier, true))
+                            if (this.client.GetStream().ReadPeriodTerminated(copier, true))
                             {
                                 this.OnBodyCopied(copier);
                             }
@@ -1235,7 +1235,7 @@ namespace Connector.Core
                 catch (Exception x)
                 {
                     this.error = x;
-                    this.client.A(LookupTables.GetString471() + x.Message, x);
+                    this.client.LogFailure(LookupTables.GetString471() + x.Message, x);
                     this.SetState(Direction.Both);
                 }
 
@@ -1249,19 +1249,19 @@ namespace Connector.Core
                     if (copier.GetError() != null)
                     {
                         this.error = copier.GetError();
-                        this.client.A(LookupTables.GetString471() + copier.GetError().Message, copier.GetError());
+                        this.client.LogFailure(LookupTables.GetString471() + copier.GetError().Message, copier.GetError());
                         this.SetState(Direction.Both);
                     }
                     else
                     {
-                        this.client.A(copier.GetBytesCopied(), LookupTables.StringAt774() + copier.GetBytesCopied().ToString() + LookupTables.StringAt775());
+                        this.client.LogReply(copier.GetBytesCopied(), LookupTables.StringAt774() + copier.GetBytesCopied().ToString() + LookupTables.StringAt775());
                         this.SetState(Direction.Both);
                     }
                 }
                 catch (Exception x)
                 {
                     this.error = x;
-                    this.client.A(LookupTables.GetString471() + x.Message, x);
+                    this.client.LogFailure(LookupTables.GetString471() + x.Message, x);
                     this.SetState(Direction.Both);
                 }
             }

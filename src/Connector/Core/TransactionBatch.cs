@@ -43,7 +43,7 @@ namespace Connector.Core
             this.messages = null;
         }
 
-        internal void AddTransaction(int size)
+        internal void AddMessage(int size)
         {
             // Sequence numbers come from list position, so calls must follow the server listing:
             // the third call creates message 3.
@@ -60,7 +60,7 @@ namespace Connector.Core
                 throw new System.ObjectDisposedException(this.GetType().Name);
             }
 
-            return (IEnumerator)this.messages.GetEnumerator();
+            return this.messages.GetEnumerator();
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace Connector.Core
             long total = 0;
             for (int i = 0; i < this.messages.Count; i++)
             {
-                total += (this.messages[i] as RemoteMessage).Length();
+                total += this.messages[i].Length();
             }
 
             return total;
@@ -109,7 +109,8 @@ namespace Connector.Core
                     throw new System.ObjectDisposedException(this.GetType().Name);
                 }
 
-                // The index is zero-based while Id() is one-based, so this[0].Id() is 1.
+                // The index is zero-based while GetSequenceNumber() is one-based, so
+                // this[0].GetSequenceNumber() is 1.
                 if (index < 0 || index >= messages.Count)
                 {
                     throw new System.ArgumentOutOfRangeException();
@@ -133,7 +134,7 @@ namespace Connector.Core
                     throw new System.ObjectDisposedException(this.GetType().Name);
                 }
 
-                if (client.I() == false)
+                if (client.HasUids() == false)
                 {
                     throw new System.NotSupportedException();
                 }
@@ -142,9 +143,9 @@ namespace Connector.Core
                 // wins, and null means no match.
                 for (int i = 0; i < this.messages.Count; i++)
                 {
-                    if ((this.messages[i] as RemoteMessage).Name() == uid)
+                    if (this.messages[i].GetUid() == uid)
                     {
-                        return (this.messages[i] as RemoteMessage);
+                        return this.messages[i];
                     }
                 }
 
