@@ -21,7 +21,7 @@ namespace App.Tests
         [Fact]
         public void ParsesEncodedSubjectAndQuotedPrintableBody()
         {
-            Message message = Message.A(Bytes(
+            Message message = Message.FromBytes(Bytes(
                 "Subject: =?utf-8?B?R3LDvMOfZQ==?=",
                 "Content-Type: text/plain; charset=utf-8",
                 "Content-Transfer-Encoding: quoted-printable",
@@ -30,8 +30,8 @@ namespace App.Tests
                 "=C3=B6ln",
                 ""));
 
-            Assert.Equal("Grüße", message.B());
-            Assert.Equal("Grüße aus Köln\r\n", message.c());
+            Assert.Equal("Grüße", message.GetSubjectText());
+            Assert.Equal("Grüße aus Köln\r\n", message.GetBodyText());
         }
 
         [Fact]
@@ -63,7 +63,7 @@ namespace App.Tests
         public void MultipartGivesFirstTextPartAndAttachment()
         {
             byte[] attachment = Enumerable.Range(0, 300).Select(i => (byte)i).ToArray();
-            Message message = Message.A(Bytes(
+            Message message = Message.FromBytes(Bytes(
                 "Subject: report",
                 "MIME-Version: 1.0",
                 "Content-Type: multipart/mixed; boundary=\"=_part; 1\"",
@@ -81,9 +81,9 @@ namespace App.Tests
                 Convert.ToBase64String(attachment, Base64FormattingOptions.InsertLineBreaks),
                 "--=_part; 1--",
                 ""));
-            EntityCollection parts = ((BO)message.GetBody()).GetParts();
+            EntityCollection parts = ((MultipartBody)message.GetBody()).GetParts();
 
-            Assert.Equal("See the attached file – thanks.", message.c());
+            Assert.Equal("See the attached file – thanks.", message.GetBodyText());
             Assert.Equal(2, parts.Count());
             Assert.Equal(attachment, parts[1].GetBodyBytes());
             Assert.Same(message, parts[1].GetParent());
@@ -92,7 +92,7 @@ namespace App.Tests
         [Fact]
         public void EngineReadsSenderAndRecipients()
         {
-            Message message = Message.A(Bytes(
+            Message message = Message.FromBytes(Bytes(
                 "From: \"Doe, John\" <john.doe@example.org> (work)",
                 "To: =?utf-8?Q?J=C3=BCrgen_M=C3=BCller?= <jm@example.de>, plain@example.com,",
                 " team: a@example.net, \"Q, R\" <q.r@example.net>;, undisclosed-recipients:;",
@@ -103,8 +103,8 @@ namespace App.Tests
 
             Assert.Equal("john.doe@example.org", message.GetFrom());
             Assert.Equal(new List<string> { "jm@example.de", "plain@example.com", "a@example.net", "q.r@example.net", "cc@example.com" }, message.GetRecipients());
-            Assert.Null(Message.A(Bytes("Subject: none", "", "")).GetFrom());
-            Assert.Empty(Message.A(Bytes("Subject: none", "", "")).GetRecipients());
+            Assert.Null(Message.FromBytes(Bytes("Subject: none", "", "")).GetFrom());
+            Assert.Empty(Message.FromBytes(Bytes("Subject: none", "", "")).GetRecipients());
         }
 
         [Fact]
@@ -130,15 +130,15 @@ namespace App.Tests
                 "--b1--",
                 "" };
             byte[] stored = Bytes(new[] { LookupTables.Ek() + LookupTables.Ef() + "server", LookupTables.EL() + LookupTables.Ef() + "user" }.Concat(message).ToArray());
-            Message parsed = Message.A(stored);
+            Message parsed = Message.FromBytes(stored);
 
             parsed.GetHeaders().Remove(LookupTables.Ek());
             parsed.GetHeaders().Remove(LookupTables.EL());
             byte[] written = parsed.ToBytes(null, Encoding.UTF8);
 
             Assert.Equal(Encoding.UTF8.GetString(Bytes(message)), Encoding.UTF8.GetString(written));
-            Assert.Equal("Grüße", Message.A(written).B());
-            Assert.Equal("Hallo Welt", Message.A(written).c());
+            Assert.Equal("Grüße", Message.FromBytes(written).GetSubjectText());
+            Assert.Equal("Hallo Welt", Message.FromBytes(written).GetBodyText());
         }
     }
 }

@@ -34,9 +34,9 @@ namespace App.Tests
             string text = "Grüße,\r\n" + new string('x', 100) + " = end \r\nlast line without break ";
             foreach (MimeEntity entity in new[] { MimeEntity.FromText(text, Encoding.UTF8, "utf-8"), MimeEntity.FromEncodedText(text, Encoding.UTF8, "utf-8") }) {
                 string written = entity.ToText(null, Encoding.UTF8);
-                Message parsed = Message.A(Encoding.UTF8.GetBytes(written));
+                Message parsed = Message.FromBytes(Encoding.UTF8.GetBytes(written));
 
-                Assert.Equal(text, parsed.c());
+                Assert.Equal(text, parsed.GetBodyText());
                 Assert.Equal(written, parsed.ToText(null, Encoding.UTF8));
                 Assert.All(written.Split('\n'), line => Assert.True(line.Length <= 77));
             }
@@ -53,7 +53,7 @@ namespace App.Tests
                 MimeEntity entity = MimeEntity.FromFile(Path.Combine(folder, "report; final.pdf"));
                 entity.Save(Path.Combine(folder, "saved.eml"), null, Encoding.UTF8);
                 byte[] saved = File.ReadAllBytes(Path.Combine(folder, "saved.eml"));
-                Message parsed = Message.A(saved);
+                Message parsed = Message.FromBytes(saved);
                 MemoryStream body = new MemoryStream();
                 parsed.WriteBody(body);
                 parsed.SaveBody(Path.Combine(folder, "body.bin"));
@@ -81,16 +81,16 @@ namespace App.Tests
                 " b",
                 "",
                 "");
-            Message message = Message.A(raw);
+            Message message = Message.FromBytes(raw);
 
-            Assert.Equal("Café í and\tmore", message.B());
+            Assert.Equal("Café í and\tmore", message.GetSubjectText());
             Assert.Equal("a b", message.GetComments());
             Assert.Equal(raw, message.ToBytes(null, Encoding.UTF8));
             message.SetSubject("Grüße");
             Assert.Contains("Subject: =?utf-8?Q?Gr=C3=BC=C3=9Fe?=\r\n", message.ToText(new EncodingOptions(Visibility.Public, Encoding.UTF8), Encoding.UTF8));
             string emoji = new string('é', 29) + "\U0001F600 end";
             message.SetSubject(emoji);
-            Assert.Equal(emoji, Message.A(message.ToBytes(new EncodingOptions(Visibility.Public, Encoding.UTF8), Encoding.UTF8)).B());
+            Assert.Equal(emoji, Message.FromBytes(message.ToBytes(new EncodingOptions(Visibility.Public, Encoding.UTF8), Encoding.UTF8)).GetSubjectText());
         }
 
         [Fact]
@@ -117,7 +117,7 @@ namespace App.Tests
         {
             byte[] encoded = Encoding.ASCII.GetBytes("SGVs\r\nbG8g\r\n d29y\r\nbGQ=\r\nIQ==\r\n");
             CompressedStream decoder = new CompressedStream(new MemoryStream(encoded), true, true, FileAccess.Read);
-            decoder.A(true);
+            decoder.SetIgnoreInvalid(true);
 
             Assert.Equal("Hello world!", Encoding.ASCII.GetString(ReadAll(decoder, 1)));
             CompressedStream strict = new CompressedStream(new MemoryStream(Encoding.ASCII.GetBytes("SGVs*bG8=")), true, true, FileAccess.Read);
@@ -152,16 +152,16 @@ namespace App.Tests
                 "--outer--",
                 "epilogue",
                 "");
-            Message message = Message.A(raw);
-            EntityCollection parts = ((BO)message.GetBody()).GetParts();
-            EntityCollection alternatives = ((BO)parts[0].GetBody()).GetParts();
+            Message message = Message.FromBytes(raw);
+            EntityCollection parts = ((MultipartBody)message.GetBody()).GetParts();
+            EntityCollection alternatives = ((MultipartBody)parts[0].GetBody()).GetParts();
 
             Assert.Equal(2, parts.Count());
-            Assert.IsType<BN>(parts[0].GetBody());
-            Assert.IsType<Bn>(parts[1].GetBody());
+            Assert.IsType<MultipartAlternativeBody>(parts[0].GetBody());
+            Assert.IsType<MessageRfc822Body>(parts[1].GetBody());
             Assert.Equal(2, alternatives.Count());
-            Assert.Equal("plain text\r\n--outer-not-a-boundary", message.c());
-            Assert.Equal("<b>html</b>", ((App.Views.TextContent)alternatives[1].GetBody()).MediaType());
+            Assert.Equal("plain text\r\n--outer-not-a-boundary", message.GetBodyText());
+            Assert.Equal("<b>html</b>", ((App.Views.TextContent)alternatives[1].GetBody()).GetText());
             Assert.Equal(Encoding.UTF8.GetString(raw).Replace("--inner  ", "--inner"), message.ToText(null, Encoding.UTF8));
         }
 
@@ -174,10 +174,10 @@ namespace App.Tests
                 "Content-Type: text/plain",
                 "",
                 "body");
-            Message message = Message.A(raw);
+            Message message = Message.FromBytes(raw);
 
-            Assert.Equal("still read", message.B());
-            Assert.Equal("body", message.c());
+            Assert.Equal("still read", message.GetSubjectText());
+            Assert.Equal("body", message.GetBodyText());
             Assert.Equal(raw, message.ToBytes(null, Encoding.UTF8));
         }
     }

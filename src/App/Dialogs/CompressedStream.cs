@@ -40,7 +40,7 @@ namespace App.Dialogs
         /// Sets if characters outside the base64 alphabet are skipped when decoding. Otherwise only
         /// white space and padding are, and any other character raises an error.
         /// </summary>
-        public void A(bool ignoreInvalid)
+        public void SetIgnoreInvalid(bool ignoreInvalid)
         {
             this.ignoreInvalid = ignoreInvalid;
         }
@@ -48,7 +48,7 @@ namespace App.Dialogs
         /// <summary>
         /// Finishes encoding: writes the last, padded line.
         /// </summary>
-        public void A()
+        public void Finish()
         {
             if (blockCount > 0) {
                 WriteBlock();

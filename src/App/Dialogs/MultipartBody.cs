@@ -13,7 +13,7 @@ namespace App.Dialogs
     /// The text before the first and after the last boundary line is kept, so an unmodified body is
     /// written back as it was read. The multipart subtypes derive from it.
     /// </summary>
-    public class BO : BodyPart
+    public class MultipartBody : BodyPart
     {
         private EntityCollection parts = new EntityCollection();
         private byte[] preamble = new byte[0];
@@ -23,20 +23,20 @@ namespace App.Dialogs
         /// Default constructor.
         /// </summary>
         /// <param name="contentType">Content type; its boundary parameter separates the parts.</param>
-        public BO(ContentType contentType) : base(contentType)
+        public MultipartBody(ContentType contentType) : base(contentType)
         {
         }
 
         protected static new BodyPart Parse(MimeEntity owner, ContentType defaultContentType, ForwardingStream stream)
         {
-            return Load(owner, defaultContentType, stream, contentType => new BO(contentType));
+            return Load(owner, defaultContentType, stream, contentType => new MultipartBody(contentType));
         }
 
         /// <summary>
         /// The Parse of every multipart body: create makes the body for the owner's content type (or
         /// the default one), and the rest of the stream is split into its parts.
         /// </summary>
-        protected static BodyPart Load(MimeEntity owner, ContentType defaultContentType, ForwardingStream stream, Func<ContentType, BO> create)
+        protected static BodyPart Load(MimeEntity owner, ContentType defaultContentType, ForwardingStream stream, Func<ContentType, MultipartBody> create)
         {
             if (owner == null) {
                 throw new ArgumentNullException(LookupTables.au());
@@ -48,9 +48,9 @@ namespace App.Dialogs
                 throw new ArgumentNullException(LookupTables.av());
             }
 
-            BO body = create(owner.GetContentType() ?? defaultContentType);
+            MultipartBody body = create(owner.GetContentType() ?? defaultContentType);
             MemoryStream data = new MemoryStream();
-            ValueRules.A(stream, data, stream.GetBufferSize());
+            ValueRules.CopyStream(stream, data, stream.GetBufferSize());
             body.Split(owner, data.ToArray(), stream.Encoding);
 
             return body;
@@ -122,13 +122,13 @@ namespace App.Dialogs
             return retVal;
         }
 
-        protected internal override void WriteContent(Stream stream, EncodingOptions options, Encoding charset, bool reencode)
+        protected internal override void WriteContent(Stream stream, EncodingOptions options, Encoding charset, bool unfoldHeaders)
         {
             string boundary = ContentType().GetParameter("boundary");
             stream.Write(preamble, 0, preamble.Length);
             foreach (MimeEntity part in parts) {
                 Write(stream, "--" + boundary + "\r\n");
-                part.WriteTo(stream, options, charset, reencode);
+                part.WriteTo(stream, options, charset, unfoldHeaders);
                 Write(stream, "\r\n");
             }
             if (parts.Count() > 0 || epilogue != null) {
@@ -148,7 +148,7 @@ namespace App.Dialogs
         /// <summary>
         /// Gets if any part has been changed since it was parsed, or parts were added or removed.
         /// </summary>
-        public override bool IsInline()
+        public override bool IsModified()
         {
             return parts.HasChanges();
         }

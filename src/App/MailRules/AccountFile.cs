@@ -116,7 +116,7 @@ namespace App.MailRules
 				{
 					// The message is parsed once and cached; after a failure it stays null, so
 					// each later call parses again.
-					message = Message.A(GetContentBytes());
+					message = Message.FromBytes(GetContentBytes());
 				}
 				return message;
 			}
@@ -147,7 +147,7 @@ namespace App.MailRules
 		{
 			try
 			{
-				return (GetParsedMessage() == null || GetParsedMessage().B() == null) ? LookupTables.N() : GetParsedMessage().B().ToString();
+				return (GetParsedMessage() == null || GetParsedMessage().GetSubjectText() == null) ? LookupTables.N() : GetParsedMessage().GetSubjectText().ToString();
 			}
 			catch (Exception ex)
 			{
@@ -162,7 +162,7 @@ namespace App.MailRules
 		{
 			try
 			{
-				return (GetParsedMessage() == null || GetParsedMessage().c() == null) ? LookupTables.N() : GetParsedMessage().c().ToString();
+				return (GetParsedMessage() == null || GetParsedMessage().GetBodyText() == null) ? LookupTables.N() : GetParsedMessage().GetBodyText().ToString();
 			}
 			catch (Exception ex)
 			{

@@ -131,7 +131,7 @@ namespace App.MailRules
                                 Message parsed;
                                 try
                                 {
-                                    parsed = Message.A(raw);
+                                    parsed = Message.FromBytes(raw);
                                 }
                                 catch
                                 {

@@ -16,7 +16,7 @@ namespace App.MailRules
         /// <summary>
         /// Parses a raw message; header text is read as UTF-8.
         /// </summary>
-        public static Message A(byte[] raw)
+        public static Message FromBytes(byte[] raw)
         {
             Message message = new Message();
             message.Parse(new ForwardingStream(new MemoryStream(raw), true), Encoding.UTF8, new ContentType(Providers.TextProviders.Plain));
@@ -27,7 +27,7 @@ namespace App.MailRules
         /// <summary>
         /// Gets the subject, null if none.
         /// </summary>
-        public string B()
+        public string GetSubjectText()
         {
             return GetSubject();
         }
@@ -36,7 +36,7 @@ namespace App.MailRules
         /// Gets the body text: the text of a text body, or of the first text part of a multipart body
         /// (depth first); null if there is none.
         /// </summary>
-        public string c()
+        public string GetBodyText()
         {
             return GetText(this);
         }
@@ -44,10 +44,10 @@ namespace App.MailRules
         private static string GetText(MimeEntity entity)
         {
             if (entity.GetBody() is TextContent) {
-                return ((TextContent)entity.GetBody()).MediaType();
+                return ((TextContent)entity.GetBody()).GetText();
             }
-            if (entity.GetBody() is BO) {
-                foreach (MimeEntity part in ((BO)entity.GetBody()).GetParts()) {
+            if (entity.GetBody() is MultipartBody) {
+                foreach (MimeEntity part in ((MultipartBody)entity.GetBody()).GetParts()) {
                     string text = GetText(part);
                     if (text != null) {
                         return text;

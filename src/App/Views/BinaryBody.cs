@@ -55,14 +55,14 @@ namespace App.Views
             // owner has none.
             if (owner.GetContentType() != null)
             {
-                body = create(owner.GetContentType().c());
+                body = create(owner.GetContentType().GetMediaType());
             }
             else
             {
-                body = create(defaultContentType.c());
+                body = create(defaultContentType.GetMediaType());
             }
 
-            ValueRules.A(stream, body.GetRawStream(), stream.GetBufferSize());
+            ValueRules.CopyStream(stream, body.GetRawStream(), stream.GetBufferSize());
 
             return body;
         }

@@ -8,15 +8,15 @@ namespace App.Dialogs
     /// <summary>
     /// multipart/alternative (RFC 2046 5.1.4) body.
     /// </summary>
-    public class BN : BO
+    public class MultipartAlternativeBody : MultipartBody
     {
-        public BN(ContentType contentType) : base(contentType)
+        public MultipartAlternativeBody(ContentType contentType) : base(contentType)
         {
         }
 
         protected static new BodyPart Parse(MimeEntity owner, ContentType defaultContentType, ForwardingStream stream)
         {
-            return Load(owner, defaultContentType, stream, contentType => new BN(contentType));
+            return Load(owner, defaultContentType, stream, contentType => new MultipartAlternativeBody(contentType));
         }
     }
 }
@@ -26,15 +26,15 @@ namespace App.Views
     /// <summary>
     /// multipart/digest (RFC 2046 5.1.5) body; a part without a Content-Type field is a message/rfc822.
     /// </summary>
-    public class bF : BO
+    public class MultipartDigestBody : MultipartBody
     {
-        public bF(ContentType contentType) : base(contentType)
+        public MultipartDigestBody(ContentType contentType) : base(contentType)
         {
         }
 
         protected static new BodyPart Parse(MimeEntity owner, ContentType defaultContentType, ForwardingStream stream)
         {
-            return Load(owner, defaultContentType, stream, contentType => new bF(contentType));
+            return Load(owner, defaultContentType, stream, contentType => new MultipartDigestBody(contentType));
         }
 
         protected override string GetPartType()
@@ -46,105 +46,105 @@ namespace App.Views
     /// <summary>
     /// multipart/encrypted (RFC 1847) body.
     /// </summary>
-    public class bf : BO
+    public class MultipartEncryptedBody : MultipartBody
     {
-        public bf(ContentType contentType) : base(contentType)
+        public MultipartEncryptedBody(ContentType contentType) : base(contentType)
         {
         }
 
         protected static new BodyPart Parse(MimeEntity owner, ContentType defaultContentType, ForwardingStream stream)
         {
-            return Load(owner, defaultContentType, stream, contentType => new bf(contentType));
+            return Load(owner, defaultContentType, stream, contentType => new MultipartEncryptedBody(contentType));
         }
     }
 
     /// <summary>
     /// multipart/form-data (RFC 7578) body.
     /// </summary>
-    public class bG : BO
+    public class MultipartFormDataBody : MultipartBody
     {
-        public bG(ContentType contentType) : base(contentType)
+        public MultipartFormDataBody(ContentType contentType) : base(contentType)
         {
         }
 
         protected static new BodyPart Parse(MimeEntity owner, ContentType defaultContentType, ForwardingStream stream)
         {
-            return Load(owner, defaultContentType, stream, contentType => new bG(contentType));
+            return Load(owner, defaultContentType, stream, contentType => new MultipartFormDataBody(contentType));
         }
     }
 
     /// <summary>
     /// multipart/mixed (RFC 2046 5.1.3) body.
     /// </summary>
-    public class bg : BO
+    public class MultipartMixedBody : MultipartBody
     {
-        public bg(ContentType contentType) : base(contentType)
+        public MultipartMixedBody(ContentType contentType) : base(contentType)
         {
         }
 
         protected static new BodyPart Parse(MimeEntity owner, ContentType defaultContentType, ForwardingStream stream)
         {
-            return Load(owner, defaultContentType, stream, contentType => new bg(contentType));
+            return Load(owner, defaultContentType, stream, contentType => new MultipartMixedBody(contentType));
         }
     }
 
     /// <summary>
     /// multipart/parallel (RFC 2046 5.1.6) body.
     /// </summary>
-    public class bH : BO
+    public class MultipartParallelBody : MultipartBody
     {
-        public bH(ContentType contentType) : base(contentType)
+        public MultipartParallelBody(ContentType contentType) : base(contentType)
         {
         }
 
         protected static new BodyPart Parse(MimeEntity owner, ContentType defaultContentType, ForwardingStream stream)
         {
-            return Load(owner, defaultContentType, stream, contentType => new bH(contentType));
+            return Load(owner, defaultContentType, stream, contentType => new MultipartParallelBody(contentType));
         }
     }
 
     /// <summary>
     /// multipart/related (RFC 2387) body.
     /// </summary>
-    public class bh : BO
+    public class MultipartRelatedBody : MultipartBody
     {
-        public bh(ContentType contentType) : base(contentType)
+        public MultipartRelatedBody(ContentType contentType) : base(contentType)
         {
         }
 
         protected static new BodyPart Parse(MimeEntity owner, ContentType defaultContentType, ForwardingStream stream)
         {
-            return Load(owner, defaultContentType, stream, contentType => new bh(contentType));
+            return Load(owner, defaultContentType, stream, contentType => new MultipartRelatedBody(contentType));
         }
     }
 
     /// <summary>
     /// multipart/report (RFC 6522) body.
     /// </summary>
-    public class bI : BO
+    public class MultipartReportBody : MultipartBody
     {
-        public bI(ContentType contentType) : base(contentType)
+        public MultipartReportBody(ContentType contentType) : base(contentType)
         {
         }
 
         protected static new BodyPart Parse(MimeEntity owner, ContentType defaultContentType, ForwardingStream stream)
         {
-            return Load(owner, defaultContentType, stream, contentType => new bI(contentType));
+            return Load(owner, defaultContentType, stream, contentType => new MultipartReportBody(contentType));
         }
     }
 
     /// <summary>
     /// multipart/signed (RFC 1847) body.
     /// </summary>
-    public class bi : BO
+    public class MultipartSignedBody : MultipartBody
     {
-        public bi(ContentType contentType) : base(contentType)
+        public MultipartSignedBody(ContentType contentType) : base(contentType)
         {
         }
 
         protected static new BodyPart Parse(MimeEntity owner, ContentType defaultContentType, ForwardingStream stream)
         {
-            return Load(owner, defaultContentType, stream, contentType => new bi(contentType));
+            return Load(owner, defaultContentType, stream, contentType => new MultipartSignedBody(contentType));
         }
     }
 }

@@ -6,75 +6,75 @@ namespace App.Views
     /// <summary>
     /// application/pkcs7-mime body (RFC 5751), kept as raw data.
     /// </summary>
-    public class bl : BinaryBody
+    public class ApplicationPkcs7MimeBody : BinaryBody
     {
-        public bl(string mediaType) : base(mediaType)
+        public ApplicationPkcs7MimeBody(string mediaType) : base(mediaType)
         {
         }
 
         protected static new BodyPart Parse(MimeEntity owner, ContentType defaultContentType, ForwardingStream stream)
         {
-            return Load(owner, defaultContentType, stream, mediaType => new bl(mediaType));
+            return Load(owner, defaultContentType, stream, mediaType => new ApplicationPkcs7MimeBody(mediaType));
         }
     }
 
     /// <summary>
     /// message/delivery-status body (RFC 3464), kept as raw data.
     /// </summary>
-    public class bJ : BinaryBody
+    public class MessageDeliveryStatusBody : BinaryBody
     {
-        public bJ(string mediaType) : base(mediaType)
+        public MessageDeliveryStatusBody(string mediaType) : base(mediaType)
         {
         }
 
         protected static new BodyPart Parse(MimeEntity owner, ContentType defaultContentType, ForwardingStream stream)
         {
-            return Load(owner, defaultContentType, stream, mediaType => new bJ(mediaType));
+            return Load(owner, defaultContentType, stream, mediaType => new MessageDeliveryStatusBody(mediaType));
         }
     }
 
     /// <summary>
     /// audio/* body, kept as raw data.
     /// </summary>
-    public class bd : BinaryBody
+    public class AudioBody : BinaryBody
     {
-        public bd(string mediaType) : base(mediaType)
+        public AudioBody(string mediaType) : base(mediaType)
         {
         }
 
         protected static new BodyPart Parse(MimeEntity owner, ContentType defaultContentType, ForwardingStream stream)
         {
-            return Load(owner, defaultContentType, stream, mediaType => new bd(mediaType));
+            return Load(owner, defaultContentType, stream, mediaType => new AudioBody(mediaType));
         }
     }
 
     /// <summary>
     /// image/* body, kept as raw data.
     /// </summary>
-    public class bE : BinaryBody
+    public class ImageBody : BinaryBody
     {
-        public bE(string mediaType) : base(mediaType)
+        public ImageBody(string mediaType) : base(mediaType)
         {
         }
 
         protected static new BodyPart Parse(MimeEntity owner, ContentType defaultContentType, ForwardingStream stream)
         {
-            return Load(owner, defaultContentType, stream, mediaType => new bE(mediaType));
+            return Load(owner, defaultContentType, stream, mediaType => new ImageBody(mediaType));
         }
     }
 
     /// <summary>
     /// message/* body other than message/rfc822 and message/delivery-status, kept as raw data.
     /// </summary>
-    public class be : BinaryBody
+    public class MessageBody : BinaryBody
     {
-        public be(string mediaType) : base(mediaType)
+        public MessageBody(string mediaType) : base(mediaType)
         {
         }
 
         protected static new BodyPart Parse(MimeEntity owner, ContentType defaultContentType, ForwardingStream stream)
         {
-            return Load(owner, defaultContentType, stream, mediaType => new be(mediaType));
+            return Load(owner, defaultContentType, stream, mediaType => new MessageBody(mediaType));
         }
     }
 }

@@ -13,9 +13,9 @@ namespace Connector.Core
     {
         private MimeEntity owner = null;
 
-        protected internal abstract void WriteContent(Stream stream, EncodingOptions options, Encoding charset, bool reencode);
+        protected internal abstract void WriteContent(Stream stream, EncodingOptions options, Encoding charset, bool unfoldHeaders);
 
-        public abstract bool IsInline();
+        public abstract bool IsModified();
 
         private ContentType contentType;
 
@@ -74,7 +74,7 @@ namespace Connector.Core
                 // The owner's header is replaced only when it is missing or its media type
                 // differs, ignoring case. A matching header keeps the owner's own ContentType
                 // object.
-                if (owner.GetContentType() == null || !string.Equals(owner.GetContentType().c(), this.MediaType(), System.StringComparison.InvariantCultureIgnoreCase))
+                if (owner.GetContentType() == null || !string.Equals(owner.GetContentType().GetMediaType(), this.MediaType(), System.StringComparison.InvariantCultureIgnoreCase))
                 {
                     owner.SetContentType(this.contentType);
                 }
@@ -94,7 +94,7 @@ namespace Connector.Core
         /// </summary>
         public string MediaType()
         {
-            return contentType.c();
+            return contentType.GetMediaType();
         }
 
         internal ContentType ContentType()

@@ -16,7 +16,7 @@ namespace Connector.Core
         /// <summary>
         /// Gets the media type "type/subtype".
         /// </summary>
-        public string c()
+        public string GetMediaType()
         {
             return GetValue();
         }
@@ -24,7 +24,7 @@ namespace Connector.Core
         /// <summary>
         /// Gets the charset parameter, null if none.
         /// </summary>
-        public string E()
+        public string GetCharset()
         {
             return GetParameter("charset");
         }
@@ -32,7 +32,7 @@ namespace Connector.Core
         /// <summary>
         /// Sets the charset parameter.
         /// </summary>
-        public void a(string charset)
+        public void SetCharset(string charset)
         {
             SetParameter("charset", charset);
         }

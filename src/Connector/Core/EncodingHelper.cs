@@ -11,7 +11,7 @@ namespace Connector.Core
         /// <summary>
         /// Decodes the text of a "B" encoded word: base64 to bytes, then the bytes in the charset.
         /// </summary>
-        public static string A(Encoding charset, string base64Text)
+        public static string DecodeBEncoded(Encoding charset, string base64Text)
         {
             return charset.GetString(Convert.FromBase64String(base64Text));
         }

@@ -118,7 +118,7 @@ namespace Connector.Core
 
             // Text is set after the body is attached, the same order FromStream uses for its data.
             // SetText writes textEncoding's own name as the charset parameter.
-            bContent.SetText(z.Bx, textEncoding, text);
+            bContent.SetText(TransferEncodings.QuotedPrintable, textEncoding, text);
 
 
             return retVal;
@@ -158,7 +158,7 @@ namespace Connector.Core
             TextContent bContent = new TextContent(Providers.TextProviders.PlainEncoded);
             retVal.SetBody(bContent);
 
-            bContent.SetText(z.BY, textEncoding, text);
+            bContent.SetText(TransferEncodings.Base64, textEncoding, text);
 
 
             return retVal;
@@ -240,14 +240,14 @@ namespace Connector.Core
             // In every factory here, the body is attached to the entity before its data or text is
             // set.
             retVal.SetBody(content);
-            content.LoadAs(fileStream, z.BY);
+            content.LoadAs(fileStream, TransferEncodings.Base64);
 
             // A Content-Type field must exist once the body is attached, since GetContentType
             // returns null when there is none. Path.GetFileName keeps only the last segment, so
             // "C:\dir\a.txt" becomes "a.txt".
             retVal.GetContentType().Param_Name = Path.GetFileName(name);
 
-            ContentDisposition disposition = new ContentDisposition(FormatKeys.DefaultFormatAlias);
+            ContentDisposition disposition = new ContentDisposition(FormatKeys.Attachment);
             // The same bare name as in Content-Type, so both headers agree.
             disposition.SetFileName(Path.GetFileName(name));
             // May be -1 for an unseekable stream.
@@ -453,11 +453,11 @@ namespace Connector.Core
                 throw new InvalidOperationException("Method ExtractData isn't supported on current Body data, Body must be MimeDataEntity.");
             }
 
-            // Only the stream from MediaType is closed here. storeStream stays open for the
+            // Only the stream from GetDecodedStream is closed here. storeStream stays open for the
             // caller.
-            using (Stream strm = ((StreamContent)GetBody()).MediaType())
+            using (Stream strm = ((StreamContent)GetBody()).GetDecodedStream())
             {
-                ValueRules.A(strm, storeStream, 64000);
+                ValueRules.CopyStream(strm, storeStream, 64000);
             }
         }
 
@@ -502,9 +502,9 @@ namespace Connector.Core
             {
                 // The target file already exists at this point. If decoding throws, it is left
                 // empty or partly written.
-                using (Stream encStream = defaultContent.MediaType())
+                using (Stream encStream = defaultContent.GetDecodedStream())
                 {
-                    ValueRules.A(encStream, storeStream, 64000);
+                    ValueRules.CopyStream(encStream, storeStream, 64000);
                 }
             }
         }
@@ -535,9 +535,9 @@ namespace Connector.Core
             // Extract file
             using (MemoryStream storeStream = new MemoryStream())
             {
-                using (Stream encStream = defaultContent.MediaType())
+                using (Stream encStream = defaultContent.GetDecodedStream())
                 {
-                    ValueRules.A(encStream, storeStream, 64000);
+                    ValueRules.CopyStream(encStream, storeStream, 64000);
                 }
 
                 // Read after the inner using has closed the source, so every decoded byte has been
@@ -630,10 +630,10 @@ namespace Connector.Core
                 throw new ObjectDisposedException(GetType().Name);
             }
 
-            // A change is reported when the header list reports one or when the body's IsInline
+            // A change is reported when the header list reports one or when the body's IsModified
             // returns true. A body must be set or parsed first, because m_pBody is dereferenced
             // unconditionally.
-            return m_pHeader.IsChanged() || m_pBody.IsInline();
+            return m_pHeader.IsChanged() || m_pBody.IsModified();
         }
 
         #endregion

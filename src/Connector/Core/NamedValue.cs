@@ -58,13 +58,13 @@ namespace Connector.Core
         {
             // A key of letters, digits and safe specials is written as is; otherwise it is quoted.
             // The value side is handled the same way in both branches and is quoted only when
-            // ValueRules.a returns true.
+            // ValueRules.RequiresQuoting returns true.
             if (StringUtil.IsUnreservedString(_key))
             {
-                return _key + LookupTables.aL() + (ValueRules.a(_value) ? LookupTables.T() + _value + LookupTables.al() : _value);
+                return _key + LookupTables.aL() + (ValueRules.RequiresQuoting(_value) ? LookupTables.T() + _value + LookupTables.al() : _value);
             }
 
-            return StringUtil.Quote(_key) + LookupTables.aL() + (ValueRules.a(_value) ? LookupTables.T() + _value + LookupTables.al() : _value);
+            return StringUtil.Quote(_key) + LookupTables.aL() + (ValueRules.RequiresQuoting(_value) ? LookupTables.T() + _value + LookupTables.al() : _value);
         }
     }
 }

@@ -96,7 +96,7 @@ namespace Connector.Core
             StringBuilder retVal = new StringBuilder(name + ": " + value);
             foreach (KeyValuePair<string, string> parameter in parameters) {
                 string text = wordEncoder != null ? wordEncoder.EncodeText(parameter.Value) : parameter.Value;
-                retVal.Append("; " + parameter.Key + "=" + (ValueRules.a(text) ? StringUtil.Quote(text) : text));
+                retVal.Append("; " + parameter.Key + "=" + (ValueRules.RequiresQuoting(text) ? StringUtil.Quote(text) : text));
             }
 
             return retVal.Append("\r\n").ToString();

@@ -319,14 +319,14 @@ namespace Connector.Core
 
 			bool isQuoted = false;
 			for(int i=0;i<value.Length;i++){
-				char d = value[i];
+				char current = value[i];
 				// Unlike SplitLimited, a backslash before a quote does not stop the toggle here.
-				if(d == '\"'){
+				if(current == '\"'){
 					isQuoted = !isQuoted;
 				}
 
 				// Don't take char from quoted string.
-				if(!isQuoted && d == c){
+				if(!isQuoted && current == c){
 					return i;
 				}
 			}
@@ -349,17 +349,17 @@ namespace Connector.Core
 		{
 			ArrayList oArray = new ArrayList();
 
-			int c = 0;
+			int start = 0;
 			for(int i=0;i<value.Length;i++){
 				if(value[i] == splitChar){
-					oArray.Add(value.Substring(c,i-c));
+					oArray.Add(value.Substring(start,i-start));
 
-					c = i+1; // Skip split char
+					start = i+1; // Skip split char
 				}
 			}
 			// Store the last part.
-			if(c <= value.Length){
-				oArray.Add(value.Substring(c));
+			if(start <= value.Length){
+				oArray.Add(value.Substring(start));
 			}
 
 			string[] retVal = new string[oArray.Count];

@@ -15,7 +15,7 @@ namespace Connector.Core
         /// <param name="target">Stream to write.</param>
         /// <param name="blockSize">Size of each read.</param>
         /// <returns>Returns the number of bytes copied.</returns>
-        public static long A(Stream source, Stream target, int blockSize)
+        public static long CopyStream(Stream source, Stream target, int blockSize)
         {
             byte[] buffer = new byte[blockSize];
             long total = 0;
@@ -32,7 +32,7 @@ namespace Connector.Core
         /// Gets if the value must be quoted: it is empty or not an RFC 2045 token (it holds white space,
         /// control or not ASCII characters or one of ()&lt;&gt;@,;:\"/[]?=).
         /// </summary>
-        public static bool a(string value)
+        public static bool RequiresQuoting(string value)
         {
             if (value.Length == 0) {
                 return true;
@@ -49,7 +49,7 @@ namespace Connector.Core
         /// <summary>
         /// Decodes the text of an RFC 2047 "Q" encoded word: =XX is the byte XX, '_' is a space.
         /// </summary>
-        public static byte[] B(byte[] qText)
+        public static byte[] DecodeQEncoded(byte[] qText)
         {
             return Unhex(qText, true);
         }

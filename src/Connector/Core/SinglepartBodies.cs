@@ -17,18 +17,18 @@ namespace Connector.Core {
             // Keys match case-insensitively. Add throws on two keys that are equal under this
             // comparer, so such a pair fails the constructor.
             contentTypes = new Dictionary<string, Type>(StringComparer.CurrentCultureIgnoreCase);
-            contentTypes.Add(LookupTables.aw(), typeof(App.Views.bl));
-            contentTypes.Add(LookupTables.aX(), typeof(App.Dialogs.Bn));
-            contentTypes.Add(LookupTables.ax(), typeof(App.Dialogs.BN));
-            contentTypes.Add(LookupTables.aY(), typeof(App.Views.bF));
-            contentTypes.Add(LookupTables.ay(), typeof(App.Views.bf));
-            contentTypes.Add(LookupTables.aZ(), typeof(App.Views.bG));
-            contentTypes.Add(LookupTables.az(), typeof(App.Views.bg));
-            contentTypes.Add(LookupTables.BA(), typeof(App.Views.bH));
-            contentTypes.Add(LookupTables.Ba(), typeof(App.Views.bh));
-            contentTypes.Add(LookupTables.BB(), typeof(App.Views.bI));
-            contentTypes.Add(LookupTables.Bb(), typeof(App.Views.bi));
-            contentTypes.Add(LookupTables.BC(), typeof(App.Views.bJ));
+            contentTypes.Add(LookupTables.aw(), typeof(App.Views.ApplicationPkcs7MimeBody));
+            contentTypes.Add(LookupTables.aX(), typeof(App.Dialogs.MessageRfc822Body));
+            contentTypes.Add(LookupTables.ax(), typeof(App.Dialogs.MultipartAlternativeBody));
+            contentTypes.Add(LookupTables.aY(), typeof(App.Views.MultipartDigestBody));
+            contentTypes.Add(LookupTables.ay(), typeof(App.Views.MultipartEncryptedBody));
+            contentTypes.Add(LookupTables.aZ(), typeof(App.Views.MultipartFormDataBody));
+            contentTypes.Add(LookupTables.az(), typeof(App.Views.MultipartMixedBody));
+            contentTypes.Add(LookupTables.BA(), typeof(App.Views.MultipartParallelBody));
+            contentTypes.Add(LookupTables.Ba(), typeof(App.Views.MultipartRelatedBody));
+            contentTypes.Add(LookupTables.BB(), typeof(App.Views.MultipartReportBody));
+            contentTypes.Add(LookupTables.Bb(), typeof(App.Views.MultipartSignedBody));
+            contentTypes.Add(LookupTables.BC(), typeof(App.Views.MessageDeliveryStatusBody));
         }
 
         /// <summary>
@@ -56,13 +56,13 @@ namespace Connector.Core {
             }
 
             // Get stream content type
-            string contentType = defaultContentType.c();
+            string contentType = defaultContentType.GetMediaType();
             // Falls back in two steps. The default type is used when the owner has no content
             // type. A fixed value is used when reading the owner's content type throws.
             try 
             {
                 if (owner.GetContentType() != null) {
-                    contentType = owner.GetContentType().c();
+                    contentType = owner.GetContentType().GetMediaType();
                 }
             } 
             catch 
@@ -84,16 +84,16 @@ namespace Connector.Core {
                     entityType = typeof(App.Views.BinaryBody);
                 }
                 else if (mediaType == LookupTables.Bd()) {
-                    entityType = typeof(App.Views.bd);
+                    entityType = typeof(App.Views.AudioBody);
                 }
                 else if (mediaType == LookupTables.BE()) {
-                    entityType = typeof(App.Views.bE);
+                    entityType = typeof(App.Views.ImageBody);
                 }
                 else if (mediaType == LookupTables.Be()) {
-                    entityType = typeof(App.Views.be);
+                    entityType = typeof(App.Views.MessageBody);
                 }
                 else if (mediaType == LookupTables.BF()) {
-                    entityType = typeof(App.Dialogs.BO);
+                    entityType = typeof(App.Dialogs.MultipartBody);
                 }
                 else if (mediaType == LookupTables.n()) {
                     entityType = typeof(App.Views.TextContent);
@@ -167,7 +167,7 @@ namespace App.Dialogs
             if (setContentType)
             {     
                 // If content-type header is missing or stored content-type doesn't equal media type header value
-                if (base.Owner().GetContentType() == null || !string.Equals(base.Owner().GetContentType().c(), base.MediaType(), StringComparison.InvariantCultureIgnoreCase))
+                if (base.Owner().GetContentType() == null || !string.Equals(base.Owner().GetContentType().GetMediaType(), base.MediaType(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     base.Owner().SetContentType(new ContentType(base.MediaType()));
                 }
@@ -184,15 +184,15 @@ namespace App.Dialogs
         /// <param name="stream">Stream where to write data.</param>
         /// <param name="options">Header encoding options.</param>
         /// <param name="encoding">Header text encoding.</param>
-        /// <param name="flag">Write flag.</param>
-        protected internal override void WriteContent(Stream stream, EncodingOptions options, System.Text.Encoding encoding, bool flag)
+        /// <param name="unfoldHeaders">If true all folding will be removed from headers.</param>
+        protected internal override void WriteContent(Stream stream, EncodingOptions options, System.Text.Encoding encoding, bool unfoldHeaders)
         {
             if (stream == null) {
                 throw new ArgumentNullException(LookupTables.av());
             }
 
             // write data
-            ValueRules.A(Owner(), stream, 84000);
+            ValueRules.CopyStream(GetEncodedStream(), stream, 84000);
         }
 
         #endregion
@@ -212,7 +212,7 @@ namespace App.Dialogs
         /// Gets entity raw data.
         /// </summary>
         /// <exception cref="InvalidOperationException">Is raied when this entity isn't bounded to mime parser.</exception>  
-        public Stream Owner()
+        public Stream GetEncodedStream()
         {
             if (base.Owner() == null)
             {
@@ -251,17 +251,17 @@ namespace App.Dialogs
             }
 
             // If content-type header is missing or doesn't equal the media type.
-            if(base.Owner().GetContentType() == null || !string.Equals(base.Owner().GetContentType().c(),base.MediaType(),StringComparison.InvariantCultureIgnoreCase)){
+            if(base.Owner().GetContentType() == null || !string.Equals(base.Owner().GetContentType().GetMediaType(),base.MediaType(),StringComparison.InvariantCultureIgnoreCase)){
                 base.Owner().SetContentType(new ContentType(base.MediaType()));
             }
 
-            // The value stored here is what MediaType() reads back to choose the decoder.
+            // The value stored here is what GetDecodedStream() reads back to choose the decoder.
             base.Owner().SetContentTransferEncoding(transferEncoding);
             // Truncate first so no bytes from a longer previous content are left after the new
             // data.
             data.SetLength(0);
             
-            ValueRules.A(stream, data, 84000);
+            ValueRules.CopyStream(stream, data, 84000);
 
             // Set only after the copy has finished, so a failed copy does not mark the entity
             // modified.
@@ -278,7 +278,7 @@ namespace App.Dialogs
         /// <returns>Returns decoding stream.</returns>
         /// <exception cref="NotSupportedException">Is raised when entity transfer encoding isn't supported.</exception>
         /// <exception cref="InvalidOperationException">Is raised when this entity isn't bounded to mime parser.</exception>
-        public Stream MediaType()
+        public Stream GetDecodedStream()
         {
             // Entity must be bounded to message before calling this method.
             if (base.Owner() == null)
@@ -286,7 +286,7 @@ namespace App.Dialogs
                 throw new InvalidOperationException(LookupTables.StringAt778());
             }
 
-			string transferEncoding = global::Connector.Core.z.Bw;
+			string transferEncoding = global::Connector.Core.TransferEncodings.SevenBit;
             if (base.Owner().GetContentTransferEncoding() != null) {
                 // Lowercased because the checks below use ordinal ==. The header's casing does not
                 // matter, as long as the constants compared against are lower case.
@@ -295,25 +295,25 @@ namespace App.Dialogs
             // Every returned stream reads the live buffer from the start. Any later call that
             // moves data.Position affects a stream that is still open.
             data.Position = 0;
-			if (transferEncoding == global::Connector.Core.z.Bx)
+			if (transferEncoding == global::Connector.Core.TransferEncodings.QuotedPrintable)
             {
                 return new ReadWriteStream(new ForwardingStream(data,false), FileAccess.Read);
             }
-            if (transferEncoding == global::Connector.Core.z.BY)
+            if (transferEncoding == global::Connector.Core.TransferEncodings.Base64)
             {
 				CompressedStream decoder = new CompressedStream(data,false,true,FileAccess.Read);
-                decoder.A(true);
+                decoder.SetIgnoreInvalid(true);
                 return decoder;
             }
-			if (transferEncoding == global::Connector.Core.z.By)
+			if (transferEncoding == global::Connector.Core.TransferEncodings.EightBit)
             {
                 return new ReadOnlyStream(data,FileAccess.Read);
             }
-			if (transferEncoding == global::Connector.Core.z.BX)
+			if (transferEncoding == global::Connector.Core.TransferEncodings.Binary)
             {
                 return new ReadOnlyStream(data,FileAccess.Read);
             }
-			if (transferEncoding == global::Connector.Core.z.Bw)
+			if (transferEncoding == global::Connector.Core.TransferEncodings.SevenBit)
             {
                 return new ReadOnlyStream(data,FileAccess.Read);
             }
@@ -342,13 +342,13 @@ namespace App.Dialogs
             }
 
             // Matching is case-insensitive here, and the caller's spelling is stored unchanged.
-            // MediaType() lowercases it on read.
-            if (string.Equals(transferEncoding, global::Connector.Core.z.Bx, StringComparison.InvariantCultureIgnoreCase))
+            // GetDecodedStream() lowercases it on read.
+            if (string.Equals(transferEncoding, global::Connector.Core.TransferEncodings.QuotedPrintable, StringComparison.InvariantCultureIgnoreCase))
             {
                 using (MemoryStream buffer = new MemoryStream())
                 {
                     ReadWriteStream encoder = new ReadWriteStream(new ForwardingStream(buffer,false),FileAccess.ReadWrite);
-                    ValueRules.A(stream, encoder, 84000);
+                    ValueRules.CopyStream(stream, encoder, 84000);
                     // Flush before rewinding, so encoded bytes still held by the encoder reach
                     // buffer before SetContent copies it.
                     encoder.Flush();
@@ -359,28 +359,28 @@ namespace App.Dialogs
                     SetContent(transferEncoding,buffer);
                 }
             }
-            else if (string.Equals(transferEncoding, global::Connector.Core.z.BY, StringComparison.InvariantCultureIgnoreCase))
+            else if (string.Equals(transferEncoding, global::Connector.Core.TransferEncodings.Base64, StringComparison.InvariantCultureIgnoreCase))
             {
                 using (MemoryStream buffer = new MemoryStream())
                 {
                     CompressedStream encoder = new CompressedStream(buffer,false,true,FileAccess.ReadWrite);
-                    ValueRules.A(stream, encoder, 84000);
-                    encoder.A();
+                    ValueRules.CopyStream(stream, encoder, 84000);
+                    encoder.Finish();
 
                     buffer.Position = 0;
 
                     SetContent(transferEncoding,buffer);
                 }
             }
-            else if (string.Equals(transferEncoding, global::Connector.Core.z.By, StringComparison.InvariantCultureIgnoreCase))
+            else if (string.Equals(transferEncoding, global::Connector.Core.TransferEncodings.EightBit, StringComparison.InvariantCultureIgnoreCase))
             {
                 SetContent(transferEncoding,stream);
             }
-            else if (string.Equals(transferEncoding, global::Connector.Core.z.BX, StringComparison.InvariantCultureIgnoreCase))
+            else if (string.Equals(transferEncoding, global::Connector.Core.TransferEncodings.Binary, StringComparison.InvariantCultureIgnoreCase))
             {
                 SetContent(transferEncoding,stream);
             }
-            else if (string.Equals(transferEncoding, global::Connector.Core.z.Bw, StringComparison.InvariantCultureIgnoreCase))
+            else if (string.Equals(transferEncoding, global::Connector.Core.TransferEncodings.SevenBit, StringComparison.InvariantCultureIgnoreCase))
             {
                 SetContent(transferEncoding,stream);
             }
@@ -423,9 +423,9 @@ namespace App.Dialogs
             }
 
             // The decoding stream is disposed once the copy is done.
-            using (Stream source = MediaType())
+            using (Stream source = GetDecodedStream())
             {
-                ValueRules.A(source, stream, 64000);
+                ValueRules.CopyStream(source, stream, 64000);
             }
         }
 
@@ -446,13 +446,13 @@ namespace App.Dialogs
                 throw new ArgumentException(LookupTables.BQ());
             }
 
-            // File.Create truncates an existing file before MediaType() is called. An unsupported
+            // File.Create truncates an existing file before GetDecodedStream() is called. An unsupported
             // transfer encoding therefore leaves an empty file behind.
             using (FileStream file = File.Create(fileName))
             {
-                using (Stream source = MediaType())
+                using (Stream source = GetDecodedStream())
                 {
-                    ValueRules.A(source, file, 64000);
+                    ValueRules.CopyStream(source, file, 64000);
                 }
             }
         }
@@ -465,7 +465,7 @@ namespace App.Dialogs
         /// <summary>
         /// Gets if message is modified since it has been loaded.
         /// </summary>
-        public override bool IsInline()
+        public override bool IsModified()
         {
             // Returns the modified flag. It is false after parsing and becomes true after
             // SetContent succeeds.
@@ -475,7 +475,7 @@ namespace App.Dialogs
         /// <summary>
         /// Gets entity data size (octets).
         /// </summary>
-        public int ContentType()
+        public int GetEncodedSize()
         {
             // Length of the stored, still-encoded bytes, not the decoded size. The cast to int
             // wraps for buffers over int.MaxValue bytes.
@@ -490,8 +490,8 @@ namespace App.Dialogs
 		public byte[] GetBytes()
         {
 			MemoryStream buffer = new MemoryStream();
-			// Copies the stored, still-encoded bytes. Owner() throws when the entity isn't bound.
-			ValueRules.A(Owner(), buffer, 84000);
+			// Copies the stored, still-encoded bytes. GetEncodedStream() throws when the entity isn't bound.
+			ValueRules.CopyStream(GetEncodedStream(), buffer, 84000);
 			return buffer.ToArray();
 		}
 
@@ -499,10 +499,10 @@ namespace App.Dialogs
 		/// Gets data decoded according to its transfer encoding. 
 		/// </summary>
 		/// <returns>Returns decoded data bytes.</returns>
-		public byte[] GetFormattedBytes()
+		public byte[] GetDecodedBytes()
         {
 			MemoryStream buffer = new MemoryStream();
-			ValueRules.A(MediaType(), buffer, 84000);
+			ValueRules.CopyStream(GetDecodedStream(), buffer, 84000);
 			return buffer.ToArray();
 		}
 
@@ -511,7 +511,7 @@ namespace App.Dialogs
         /// </summary>
         protected Stream GetRawStream()
         {
-            // Unlike Owner(), this does not check for a bound owner or rewind. That lets the
+            // Unlike GetEncodedStream(), this does not check for a bound owner or rewind. That lets the
             // static Parse methods fill a new entity before it is attached.
             return data;
         }
@@ -566,15 +566,15 @@ namespace App.Views
             // Content-Type header exists
             if(owner.GetContentType() != null){				
                 // The owner's header wins. The default type is used only when the owner has none.
-                entity = new TextContent(owner.GetContentType().c());	
+                entity = new TextContent(owner.GetContentType().GetMediaType());	
             }
             // default Content-Type used
             else{
-                entity = new TextContent(defaultContentType.c());
+                entity = new TextContent(defaultContentType.GetMediaType());
             }
             
             // Parse stream and return entity
-            ValueRules.A(stream, entity.GetRawStream(), stream.GetBufferSize());
+            ValueRules.CopyStream(stream, entity.GetRawStream(), stream.GetBufferSize());
             // A freshly parsed entity reports unmodified, so its data is taken as it was read.
             entity.SetModified(false);
 
@@ -605,7 +605,7 @@ namespace App.Views
                 throw new ArgumentNullException(LookupTables.n());
             }
             // Entity must be bounded to message before calling this method.
-            if (((BodyPart)this).Owner() == null)
+            if (Owner() == null)
             {
 				throw new InvalidOperationException(LookupTables.StringAt778());
             }
@@ -614,7 +614,7 @@ namespace App.Views
             LoadAs(new MemoryStream(charset.GetBytes(text)),transferEncoding);
 
             // Update Content-Type header charset
-            ((BodyPart)this).Owner().GetContentType().a(charset.WebName);
+            Owner().GetContentType().SetCharset(charset.WebName);
         }
 
 		#region function GetText
@@ -624,11 +624,11 @@ namespace App.Views
         /// </summary>
         /// <returns>Returns entity text data.</returns>
         /// <exception cref="InvalidOperationException">Is raised when this entity isn't bounded to mime parser.</exception>
-        public string MediaType()
+        public string GetText()
         {
             // Decodes the transfer encoding first, then reads the bytes in the header's charset.
             // An unknown charset name makes GetEncoding throw here.
-            return Owner().GetString(GetFormattedBytes());
+            return GetCharset().GetString(GetDecodedBytes());
         }
 
 		#endregion
@@ -639,17 +639,17 @@ namespace App.Views
         /// Gets the text encoding declared by the content-type header charset.
         /// </summary>
         /// <returns>Returns text encoding.</returns>
-        public System.Text.Encoding Owner()
+        public System.Text.Encoding GetCharset()
         {
-            ContentType contentType = ((BodyPart)this).Owner().GetContentType();
+            ContentType contentType = Owner().GetContentType();
 
             // If no charset, default is US-ASCII
-            if(contentType == null || string.IsNullOrEmpty(contentType.E())){
+            if(contentType == null || string.IsNullOrEmpty(contentType.GetCharset())){
                 // With no charset, bytes above 127 decode as '?' under ASCIIEncoding.
                 return System.Text.Encoding.ASCII;
             }
 
-            string charset = contentType.E();
+            string charset = contentType.GetCharset();
             if(charset.ToLower().StartsWith(LookupTables.StringAt1096())){
                 // Substring(2) drops exactly two characters, so the prefix checked above must be
                 // two characters long for the rest to be an encoding name.
@@ -721,7 +721,7 @@ namespace App.Views
 			// Any failure reading the owner's content type, including a missing header, gives the
 			// fixed value. Unlike the text and plain parsers, defaultContentType is not used here.
 			try{
-				contentType = owner.GetContentType().c();
+				contentType = owner.GetContentType().GetMediaType();
 			}
 			catch{
 				contentType = LookupTables.StringAt1102();
@@ -729,7 +729,7 @@ namespace App.Views
 			GenericContent entity = new GenericContent(contentType);
 
             // Parse stream and return entity.
-            ValueRules.A(stream, entity.GetRawStream(), stream.GetBufferSize());
+            ValueRules.CopyStream(stream, entity.GetRawStream(), stream.GetBufferSize());
 
             return entity;
         }
@@ -783,15 +783,15 @@ namespace App.Views
 			PlainContent entity = null;
             // Content-Type header exists
             if(owner.GetContentType() != null){				
-                entity = new PlainContent(owner.GetContentType().c());	
+                entity = new PlainContent(owner.GetContentType().GetMediaType());	
             }
             // default Content-Type used
             else{
-                entity = new PlainContent(defaultContentType.c());
+                entity = new PlainContent(defaultContentType.GetMediaType());
             }
             
             // Parse stream and return entity.
-            ValueRules.A(stream, entity.GetRawStream(), stream.GetBufferSize());            
+            ValueRules.CopyStream(stream, entity.GetRawStream(), stream.GetBufferSize());            
 
             return entity;
         }
@@ -803,8 +803,8 @@ namespace Connector.Core {
         public FormatKeys() {
         }
 
-        public static readonly string DefaultFormatName = LookupTables.Bg();
-        public static readonly string DefaultFormatAlias = LookupTables.BH();
+        public static readonly string Inline = LookupTables.Bg();
+        public static readonly string Attachment = LookupTables.BH();
     }
 
     /// <summary>
@@ -1066,14 +1066,14 @@ namespace Connector.Core {
 				try{
 					// BASE64
 					if(string.Equals(match.Groups[LookupTables.bC()].Value,LookupTables.bi(),StringComparison.InvariantCultureIgnoreCase)){
-						result = EncodingHelper.A(System.Text.Encoding.GetEncoding(match.Groups[LookupTables.Bh()].Value),match.Groups[LookupTables.e()].Value);
+						result = EncodingHelper.DecodeBEncoded(System.Text.Encoding.GetEncoding(match.Groups[LookupTables.Bh()].Value),match.Groups[LookupTables.e()].Value);
 					}
 					// QuotedPrintable
 					else if(string.Equals(match.Groups[LookupTables.bC()].Value,LookupTables.bJ(),StringComparison.InvariantCultureIgnoreCase)){
 						// The encoded text is turned into bytes with the machine's default ANSI
 						// code page before decoding. Non-ASCII characters inside it depend on that
 						// code page.
-						result = System.Text.Encoding.GetEncoding(match.Groups[LookupTables.Bh()].Value).GetString(ValueRules.B(System.Text.Encoding.Default.GetBytes(match.Groups[LookupTables.e()].Value)));
+						result = System.Text.Encoding.GetEncoding(match.Groups[LookupTables.Bh()].Value).GetString(ValueRules.DecodeQEncoded(System.Text.Encoding.Default.GetBytes(match.Groups[LookupTables.e()].Value)));
 					}
 
 					// RFC 2047 Next may follow multiple-words separated by CRLF SPACE, so we need to eatup LWSP(linear-white-space) that match regex MultipleEncodedWords group Separator. 

@@ -10,7 +10,7 @@ namespace App.Dialogs
     /// <summary>
     /// message/rfc822 body (RFC 2046 5.2.1): an entire message, parsed as an entity.
     /// </summary>
-    public class Bn : BodyPart
+    public class MessageRfc822Body : BodyPart
     {
         private MimeEntity message;
 
@@ -18,7 +18,7 @@ namespace App.Dialogs
         /// Default constructor.
         /// </summary>
         /// <param name="contentType">Content type.</param>
-        public Bn(ContentType contentType) : base(contentType)
+        public MessageRfc822Body(ContentType contentType) : base(contentType)
         {
         }
 
@@ -34,7 +34,7 @@ namespace App.Dialogs
                 throw new ArgumentNullException(LookupTables.av());
             }
 
-            Bn body = new Bn(owner.GetContentType() ?? defaultContentType);
+            MessageRfc822Body body = new MessageRfc822Body(owner.GetContentType() ?? defaultContentType);
             body.message = new MimeEntity();
             body.message.Parse(stream, stream.Encoding, new ContentType(Providers.TextProviders.Plain));
             body.message.SetParent(owner);
@@ -42,15 +42,15 @@ namespace App.Dialogs
             return body;
         }
 
-        protected internal override void WriteContent(Stream stream, EncodingOptions options, Encoding charset, bool reencode)
+        protected internal override void WriteContent(Stream stream, EncodingOptions options, Encoding charset, bool unfoldHeaders)
         {
-            message.WriteTo(stream, options, charset, reencode);
+            message.WriteTo(stream, options, charset, unfoldHeaders);
         }
 
         /// <summary>
         /// Gets if the message has been changed since it was parsed.
         /// </summary>
-        public override bool IsInline()
+        public override bool IsModified()
         {
             return message.IsChanged();
         }
