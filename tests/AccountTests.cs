@@ -21,7 +21,7 @@ namespace App.Tests
         public void SeenListKeepsFirstSightAndAgesOut()
         {
             MailAccount account = Account("age");
-            account.SetParseTarget(false);
+            account.SetKeepOnServer(false);
             account.SetDeleteAfterDays(14);
 
             Assert.True(account.MarkIfNew("a"));
@@ -29,7 +29,7 @@ namespace App.Tests
             Assert.True(account.MarkIfNew("b"));
             Assert.False(account.IsSeenExpired("a"));
             Assert.False(account.IsSeenExpired("unknown"));
-            account.SetParseTarget(true);
+            account.SetKeepOnServer(true);
             Assert.True(account.IsSeenExpired("a"));
 
             account.RemoveMissingKeys(new[] { "b" });
@@ -41,15 +41,15 @@ namespace App.Tests
         public void StoredSeenTimeRoundTrips()
         {
             MailAccount account = Account("time");
-            Directory.CreateDirectory(AppData.b());
-            File.WriteAllText(Path.Combine(AppData.b(), MailAccount.SanitizeFileName("pop.seen.test-time")), "old one 2000-01-02T03:04:05\n");
-            account.SetParseTarget(false);
+            Directory.CreateDirectory(AppData.GetSeenFolder());
+            File.WriteAllText(Path.Combine(AppData.GetSeenFolder(), MailAccount.SanitizeFileName("pop.seen.test-time")), "old one 2000-01-02T03:04:05\n");
+            account.SetKeepOnServer(false);
             account.SetDeleteAfterDays(14);
             // Rewrites the list with the old entry's time, then a fresh load reads both back.
             Assert.True(account.MarkIfNew("new"));
 
             MailAccount reloaded = Account("time");
-            reloaded.SetParseTarget(false);
+            reloaded.SetKeepOnServer(false);
             reloaded.SetDeleteAfterDays(14);
             Assert.Equal(2, reloaded.GetRecordCount());
             Assert.True(reloaded.IsSeenExpired("old one"));
@@ -71,7 +71,7 @@ namespace App.Tests
             Assert.False(account.AllowsRecipient("b@x.test"));
             Assert.False(account.AllowsRecipient("b@c@y.test"));
             // "For all recipients" takes every address.
-            account.SetDeleteFromServer(true);
+            account.SetAcceptAllRecipients(true);
             Assert.True(account.AllowsRecipient("b@x.test"));
         }
 

@@ -69,14 +69,14 @@ namespace App.Tests
         internal static MailAccount Account(string user, int port, bool deactivated = false)
         {
             MailAccount account = new MailAccount();
-            account.SetEnabled(deactivated);
+            account.SetDeactivated(deactivated);
             account.SetServer("127.0.0.1");
             account.SetPort((uint)port);
             account.SetUser(user);
             account.SetPassword("secret");
             account.SetTargetMailbox(Target);
-            account.SetDeleteFromServer(true);
-            account.SetParseTarget(true);
+            account.SetAcceptAllRecipients(true);
+            account.SetKeepOnServer(true);
             account.SetDeleteAfterDays(14);
             return account;
         }
@@ -94,8 +94,8 @@ namespace App.Tests
             settings.SetUserName("");
             settings.SetPassword("");
             settings.SetTimeout(10);
-            SettingsStore2.A(settings);
-            SettingsStore2.A(accounts.ToList());
+            SettingsStore2.SetSmtpSettings(settings);
+            SettingsStore2.SetAccounts(accounts.ToList());
             foreach (string file in Directory.GetFiles(AppData.GetStoredFolder()))
             {
                 File.Delete(file);
@@ -178,29 +178,29 @@ namespace App.Tests
         {
             List<uint> progress = new List<uint>();
             using (ScriptedPeer pop = Pop3(Mail("one", "someone@example.org"), Mail("two", "someone@example.org")))
-            using (ScriptedPeer smtp = Smtp(false, l => { if (l.StartsWith("MAIL")) progress.Add(RemoteLogClient.GetRemoteCount()); }))
+            using (ScriptedPeer smtp = Smtp(false, l => { if (l.StartsWith("MAIL")) progress.Add(RemoteLogClient.GetProgress()); }))
             {
                 Save(smtp.Port, Account("ipc-" + Guid.NewGuid().ToString("N"), pop.Port));
-                Logger.SetOutputSink(new LicenseChecker());
+                Logger.SetEngine(new LicenseChecker());
                 Assert.True(RemoteLogClient.Connect());
 
                 // The debug level also sets how many log entries are kept, here fewer than 100.
-                SettingsStore2.A().A("DebugLevel", 1u);
+                SettingsStore2.GetGlobalStore().Set("DebugLevel", 1u);
                 try
                 {
-                    RemoteLogClient.Configure();
-                    for (int i = 0; i < 300 && RemoteLogClient.IsActive() != false; i++)
+                    RemoteLogClient.RequestCheck();
+                    for (int i = 0; i < 300 && RemoteLogClient.IsCheckRunning() != false; i++)
                     {
                         Thread.Sleep(100);
                     }
                 }
                 finally
                 {
-                    SettingsStore2.A().A("DebugLevel", 0u);
+                    SettingsStore2.GetGlobalStore().Set("DebugLevel", 0u);
                 }
 
-                Assert.Equal(2u, RemoteLogClient.TryGetCount());
-                Assert.Equal(new uint[] { 0, 50, 100 }, progress.Concat(new[] { RemoteLogClient.GetRemoteCount() }));
+                Assert.Equal(2u, RemoteLogClient.GetProcessedCount());
+                Assert.Equal(new uint[] { 0, 50, 100 }, progress.Concat(new[] { RemoteLogClient.GetProgress() }));
             }
         }
 
@@ -212,10 +212,10 @@ namespace App.Tests
             using (ScriptedPeer smtp = Smtp())
             {
                 MailAccount account = Account("raw-" + Guid.NewGuid().ToString("N"), pop.Port);
-                account.SetParseTarget(false);
+                account.SetKeepOnServer(false);
                 account.SetDeleteAfterDays(0);
                 Save(smtp.Port, account);
-                SettingsStore2.A().A("SmtpPort", "25x");
+                SettingsStore2.GetGlobalStore().Set("SmtpPort", "25x");
 
                 Check();
 
@@ -238,19 +238,19 @@ namespace App.Tests
             {
                 MailAccount deactivated = Account("off-" + run, pop.Port, true);
                 MailAccount atOnce = Account("now-" + run, pop.Port);
-                atOnce.SetParseTarget(false);
+                atOnce.SetKeepOnServer(false);
                 atOnce.SetDeleteAfterDays(0);
                 MailAccount afterDays = Account("days-" + run, pop.Port);
-                afterDays.SetParseTarget(false);
+                afterDays.SetKeepOnServer(false);
                 afterDays.SetDeleteAfterDays(2);
                 MailAccount never = Account("never-" + run, pop.Port);
                 never.SetDeleteAfterDays(2);
                 Save(smtp.Port, deactivated, atOnce, afterDays, never);
-                Directory.CreateDirectory(AppData.b());
+                Directory.CreateDirectory(AppData.GetSeenFolder());
                 foreach (MailAccount account in new[] { atOnce, afterDays, never })
                 {
                     // m1 was fetched three days ago.
-                    File.WriteAllText(Path.Combine(AppData.b(), MailAccount.SanitizeFileName("127.0.0.1" + LookupTables.N() + account.GetUser())),
+                    File.WriteAllText(Path.Combine(AppData.GetSeenFolder(), MailAccount.SanitizeFileName("127.0.0.1" + LookupTables.N() + account.GetUser())),
                         "m1 " + DateTime.Now.AddDays(-3).ToString(LookupTables.Eu(), CultureInfo.InvariantCulture) + "\n");
                 }
 
@@ -287,7 +287,7 @@ namespace App.Tests
             {
                 MailAccount account = Account("forward-" + Guid.NewGuid().ToString("N"), pop.Port);
                 account.SetForwardToAll(true);
-                account.SetDeleteFromServer(false);
+                account.SetAcceptAllRecipients(false);
                 account.GetAcceptedRecipients().Add("a@x.org");
                 account.GetAcceptedRecipients().Add("@y.org");
                 Save(smtp.Port, account);

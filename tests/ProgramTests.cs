@@ -15,8 +15,8 @@ namespace App.Tests
         public void MainStartsTheEngineTheIpcServerAndTheWindow()
         {
             TestHome.Use();
-            SettingsStore2.A(new List<MailAccount>());
-            LicenseChecker before = Logger.OutputSink();
+            SettingsStore2.SetAccounts(new List<MailAccount>());
+            LicenseChecker before = Logger.Engine();
             Exception error = null;
             Thread main = new Thread(() =>
             {
@@ -39,10 +39,10 @@ namespace App.Tests
                 window = Application.OpenForms.OfType<App.Views.MainForm>().FirstOrDefault();
             }
             Assert.NotNull(window);
-            Assert.NotNull(Logger.OutputSink());
-            Assert.NotSame(before, Logger.OutputSink());
+            Assert.NotNull(Logger.Engine());
+            Assert.NotSame(before, Logger.Engine());
             Assert.True(RemoteLogClient.Connect());
-            Assert.NotNull(RemoteLogClient.IsActive());
+            Assert.NotNull(RemoteLogClient.IsCheckRunning());
 
             window.Invoke(new Action(window.Close));
             Assert.True(main.Join(10000));

@@ -20,12 +20,12 @@ namespace App.Tests
         internal static void StartService()
         {
             TestHome.Use();
-            if (Logger.OutputSink() == null)
-                Logger.SetOutputSink(new LicenseChecker());
+            if (Logger.Engine() == null)
+                Logger.SetEngine(new LicenseChecker());
             Assert.True(Logger.IsServerRunning());
             Assert.True(RemoteLogClient.Connect());
-            // SaveSettings and SubmitEntry wait for the engine to be idle; fail here rather than wait forever.
-            Assert.False(RemoteLogClient.IsActive() ?? true);
+            // SaveAccounts and SaveSmtpSettings wait for the engine to be idle; fail here rather than wait forever.
+            Assert.False(RemoteLogClient.IsCheckRunning() ?? true);
         }
 
         internal static MailAccount Account(string server, string user, string password)
@@ -43,9 +43,9 @@ namespace App.Tests
         {
             StartService();
 
-            Assert.True(RemoteLogClient.SaveSettings(new List<MailAccount> { Account("pop.one.test", "u1", "secret-1"), Account("pop.two.test", "u2", "p2") }));
-            Assert.True(RemoteLogClient.SaveSettings(new List<MailAccount> { Account("pop.one.test", "u1", "secret-1") }));
-            List<MailAccount> accounts = RemoteLogClient.GetSettings();
+            Assert.True(RemoteLogClient.SaveAccounts(new List<MailAccount> { Account("pop.one.test", "u1", "secret-1"), Account("pop.two.test", "u2", "p2") }));
+            Assert.True(RemoteLogClient.SaveAccounts(new List<MailAccount> { Account("pop.one.test", "u1", "secret-1") }));
+            List<MailAccount> accounts = RemoteLogClient.GetAccounts();
             Assert.Single(accounts);
             Assert.Equal("pop.one.test", accounts[0].GetServer());
             Assert.Equal("secret-1", accounts[0].GetPassword());
@@ -58,8 +58,8 @@ namespace App.Tests
             smtp.SetPassword("secret-2");
             smtp.SetTimeout(30);
             smtp.SetKeepCopies(true);
-            Assert.True(RemoteLogClient.SubmitEntry(smtp));
-            Assert.Equal(smtp, RemoteLogClient.ReceiveEntry());
+            Assert.True(RemoteLogClient.SaveSmtpSettings(smtp));
+            Assert.Equal(smtp, RemoteLogClient.GetSmtpSettings());
 
             // Passwords are stored encrypted only.
             foreach (string file in Directory.GetFiles(AppData.GetFolder(), "*", SearchOption.AllDirectories))
@@ -67,17 +67,17 @@ namespace App.Tests
 
             // With the service out of reach, saving fails instead of waiting for it forever.
             int port = IpcEndpoint.GetPort();
-            SettingsStore2.A().A(LookupTables.ED(), port + 1);
+            SettingsStore2.GetGlobalStore().Set(LookupTables.ED(), port + 1);
             try
             {
                 Assert.False(RemoteLogClient.Connect());
-                Task<bool> save = Task.Run(() => RemoteLogClient.SaveSettings(accounts));
+                Task<bool> save = Task.Run(() => RemoteLogClient.SaveAccounts(accounts));
                 Assert.True(save.Wait(10000));
                 Assert.False(save.Result);
             }
             finally
             {
-                SettingsStore2.A().A(LookupTables.ED(), port);
+                SettingsStore2.GetGlobalStore().Set(LookupTables.ED(), port);
                 RemoteLogClient.Connect();
             }
         }
@@ -86,7 +86,7 @@ namespace App.Tests
         public void AccountWithoutUserOrPasswordIsDroppedOnLoad()
         {
             TestHome.Use();
-            SettingsStore2.A(new List<MailAccount> { Account("pop.a.test", "", "p"), Account("pop.b.test", "u", "p"), Account("pop.c.test", "u", "") });
+            SettingsStore2.SetAccounts(new List<MailAccount> { Account("pop.a.test", "", "p"), Account("pop.b.test", "u", "p"), Account("pop.c.test", "u", "") });
 
             List<MailAccount> accounts = SettingsStore2.GetAccounts();
 
@@ -98,7 +98,7 @@ namespace App.Tests
         public void EntryEditorListsStoredServersBesidePresets()
         {
             TestHome.Use();
-            SettingsStore2.A(new List<MailAccount> { Account("pop.stored.test", "u", "p") });
+            SettingsStore2.SetAccounts(new List<MailAccount> { Account("pop.stored.test", "u", "p") });
 
             using (EntryEditorForm form = new EntryEditorForm())
             {

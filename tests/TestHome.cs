@@ -21,9 +21,9 @@ namespace App.Tests
         {
             Directory.CreateDirectory(folder);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
-            if (SettingsStore2.A().a(LookupTables.ED(), 0) == 0)
+            if (SettingsStore2.GetGlobalStore().Get(LookupTables.ED(), 0) == 0)
             {
-                SettingsStore2.A().A(LookupTables.ED(), 20000 + System.Diagnostics.Process.GetCurrentProcess().Id % 20000);
+                SettingsStore2.GetGlobalStore().Set(LookupTables.ED(), 20000 + System.Diagnostics.Process.GetCurrentProcess().Id % 20000);
             }
 
             return folder;

@@ -13,7 +13,7 @@ namespace App
         private static void Main()
         {
             LicenseChecker engine = new LicenseChecker();
-            Logger.SetOutputSink(engine);
+            Logger.SetEngine(engine);
             engine.Start();
 
             Application.EnableVisualStyles();

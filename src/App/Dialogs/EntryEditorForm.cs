@@ -105,8 +105,8 @@ namespace App.Dialogs {
                 cbForward.Checked = s.GetForwardToAll();
                 cbForward_CheckedChanged(null, null);
                 tbTargetMailbox.Text = s.GetTargetMailbox();
-                rbAllRecipients.Checked = s.GetDeleteFromServer();
-                rbListedRecipients.Checked = !s.GetDeleteFromServer();
+                rbAllRecipients.Checked = s.GetAcceptAllRecipients();
+                rbListedRecipients.Checked = !s.GetAcceptAllRecipients();
                 rbAllRecipients_CheckedChanged(null, null);
                 lbAddresses.Items.AddRange(s.GetAcceptedRecipients().ToArray());
                 cbDeleteAfter.Checked = s.GetDeleteAfterDays() != 0;
@@ -114,9 +114,9 @@ namespace App.Dialogs {
                 // The up-down control has a minimum of 1 and throws below it, so a stored 0 (no
                 // timed deletion) shows the default instead.
                 nudDeleteAfterDays.Value = s.GetDeleteAfterDays() > 0 ? s.GetDeleteAfterDays() : MailAccount.DefaultDeleteAfterDays;
-                cbDeleteMails.Checked = !s.GetParseTarget();
+                cbDeleteMails.Checked = !s.GetKeepOnServer();
                 cbDeleteMails_CheckedChanged(null, null);
-                cbDisabled.Checked = s.GetEnabled();
+                cbDisabled.Checked = s.GetDeactivated();
                 cbDisabled_CheckedChanged(null, null);
             }
             List<MailAccount> list = SettingsStore2.GetAccounts();
@@ -177,7 +177,7 @@ namespace App.Dialogs {
             // A fresh account is built, so values the dialog doesn't show are not taken over from
             // the entry passed in.
             MailAccount s = new MailAccount();
-            s.SetEnabled(cbDisabled.Checked);
+            s.SetDeactivated(cbDisabled.Checked);
             s.SetServer(cbServer.Text.Trim());
             s.SetUseSsl(useSsl);
             s.SetPort(port);
@@ -185,8 +185,8 @@ namespace App.Dialogs {
             s.SetPassword(tbPassword.Text.Trim());
             s.SetForwardToAll(cbForward.Checked);
             s.SetTargetMailbox(tbTargetMailbox.Text.Trim());
-            s.SetDeleteFromServer(rbAllRecipients.Checked);
-            s.SetParseTarget(!cbDeleteMails.Checked);
+            s.SetAcceptAllRecipients(rbAllRecipients.Checked);
+            s.SetKeepOnServer(!cbDeleteMails.Checked);
             // 0 marks timed deletion as off, matching how the load step reads it.
             s.SetDeleteAfterDays(cbDeleteAfter.Checked ? (uint)nudDeleteAfterDays.Value : 0u);
             SetSelectedEntry(s);

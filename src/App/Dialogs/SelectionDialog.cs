@@ -86,9 +86,8 @@ namespace App.Dialogs
 						item.Selected = true;
 					}
 
-					// Deactivated accounts are drawn in dark gray: GetEnabled holds the flag that the
-					// account dialog shows as Disabled and the mail check skips.
-					if (profile.GetEnabled())
+					// Deactivated accounts, which the mail check skips, are drawn in dark gray.
+					if (profile.GetDeactivated())
 					{
 						item.ForeColor = Color.DarkGray;
 					}

@@ -54,36 +54,36 @@ namespace App.MailRules
 
 		public string GetContentText() => Encoding.UTF8.GetString(GetContentBytes());
 
-		public string GetKeyedValue()
+		public string GetServer()
 		{
 			string[] lines = GetContentText().Split(new string[1] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
-			foreach (string text in lines)
+			foreach (string line in lines)
 			{
-				if (text.StartsWith(LookupTables.Ek()))
+				if (line.StartsWith(LookupTables.Ek()))
 				{
-					string[] array = text.Split(new string[1] { LookupTables.Ef() }, StringSplitOptions.RemoveEmptyEntries);
+					string[] parts = line.Split(new string[1] { LookupTables.Ef() }, StringSplitOptions.RemoveEmptyEntries);
 					// Only a line splitting into exactly two non-empty parts counts; otherwise the
 					// search continues, and the fallback value is returned if nothing matches.
-					if (array.Length == 2 && !string.IsNullOrEmpty(array[1]))
+					if (parts.Length == 2 && !string.IsNullOrEmpty(parts[1]))
 					{
-						return array[1];
+						return parts[1];
 					}
 				}
 			}
 			return LookupTables.N();
 		}
 
-		public string GetTaggedValue()
+		public string GetUser()
 		{
 			string[] lines = GetContentText().Split(new string[1] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
-			foreach (string text in lines)
+			foreach (string line in lines)
 			{
-				if (text.StartsWith(LookupTables.EL()))
+				if (line.StartsWith(LookupTables.EL()))
 				{
-					string[] array = text.Split(new string[1] { LookupTables.Ef() }, StringSplitOptions.RemoveEmptyEntries);
-					if (array.Length == 2 && !string.IsNullOrEmpty(array[1]))
+					string[] parts = line.Split(new string[1] { LookupTables.Ef() }, StringSplitOptions.RemoveEmptyEntries);
+					if (parts.Length == 2 && !string.IsNullOrEmpty(parts[1]))
 					{
-						return array[1];
+						return parts[1];
 					}
 				}
 			}
@@ -96,7 +96,7 @@ namespace App.MailRules
 			{
 				// An account matches only when both the user and the server read from the file are
 				// equal, compared case-sensitively.
-				if (item.GetUser() == GetTaggedValue() && item.GetServer() == GetKeyedValue())
+				if (item.GetUser() == GetUser() && item.GetServer() == GetServer())
 				{
 					return item;
 				}

@@ -15,24 +15,24 @@ namespace App.MailRules
         /// unsigned, so they are never negative.
         /// </summary>
         [System.Runtime.CompilerServices.SpecialName()]
-        uint GetMessageCount();
+        uint GetProcessedCount();
         [System.Runtime.CompilerServices.SpecialName()]
-        bool IsOpen();
+        bool IsCheckRunning();
         [System.Runtime.CompilerServices.SpecialName()]
-        uint GetTotalSize();
+        uint GetProgress();
         [System.Runtime.CompilerServices.SpecialName()]
-        App.Dialogs.ConnectionSettings GetSessionState();
+        App.Dialogs.ConnectionSettings GetSmtpSettings();
         [System.Runtime.CompilerServices.SpecialName()]
-        void SetSessionState(App.Dialogs.ConnectionSettings settings);
-        void SetMessage(MailAccount account);
+        void SetSmtpSettings(App.Dialogs.ConnectionSettings settings);
+        void RequestCheck(MailAccount account);
         [System.Runtime.CompilerServices.SpecialName()]
-        System.Collections.Generic.List<MailAccount> GetMessages();
+        System.Collections.Generic.List<MailAccount> GetAccounts();
         [System.Runtime.CompilerServices.SpecialName()]
-        void SetMessages(System.Collections.Generic.List<MailAccount> accounts);
+        void SetAccounts(System.Collections.Generic.List<MailAccount> accounts);
         /// <summary>
-        /// GetFolders returns LogEntry items, not folder objects.
+        /// Takes the log entries written since the last call.
         /// </summary>
-        System.Collections.Generic.List<LogEntry> GetFolders();
+        System.Collections.Generic.List<LogEntry> TakeLogEntries();
     }
 
     public enum ReportLevel

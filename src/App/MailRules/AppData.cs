@@ -16,7 +16,7 @@ namespace App.MailRules
         /// <summary>
         /// Folder of the per-account seen lists.
         /// </summary>
-        public static string b()
+        public static string GetSeenFolder()
         {
             return Path.Combine(GetFolder(), "seen");
         }
@@ -24,7 +24,7 @@ namespace App.MailRules
         /// <summary>
         /// Log folder; Logger deletes every file in it but the last week's logs.
         /// </summary>
-        public static string C()
+        public static string GetLogFolder()
         {
             return Path.Combine(GetFolder(), "log");
         }

@@ -10,7 +10,7 @@ namespace App.MailRules
 
         internal static int GetPort()
         {
-            return SettingsStore2.A().a<int>(LookupTables.ED(), 9998);
+            return SettingsStore2.GetGlobalStore().Get<int>(LookupTables.ED(), 9998);
         }
 
         internal static string GetChannelAddress()

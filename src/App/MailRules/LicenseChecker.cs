@@ -68,7 +68,7 @@ namespace App.MailRules
                 {
                     foreach (MailAccount item in account == null ? SettingsStore2.GetAccounts() : new List<MailAccount> { account })
                     {
-                        if (item.GetEnabled())
+                        if (item.GetDeactivated())
                         {
                             Logger.LogDebug("Skipping deactivated account " + item.GetUser() + " on " + item.GetServer());
                             continue;
@@ -98,13 +98,13 @@ namespace App.MailRules
         /// <summary>
         /// Delivers each message not seen before (one that doesn't parse is stored as retrieved) and
         /// deletes from the server what the account says to delete ("Delete retrieved mails from
-        /// server" is stored as !GetParseTarget()). The progress through the listed messages, in
-        /// percent, is handed on as the log's session count.
+        /// server" is stored as !GetKeepOnServer()). The progress through the listed messages, in
+        /// percent, is handed on as the log's progress.
         /// </summary>
         private void CheckAccount(MailAccount account)
         {
             Logger.LogInfo("Checking " + account.GetUser() + " on " + account.GetServer() + ":" + account.GetPort());
-            Logger.SetSessionCount(0);
+            Logger.SetProgress(0);
             using (Pop3Client client = new Pop3Client())
             {
                 client.ConnectWithOptions(account.GetServer(), (int)account.GetPort(), account.GetUseSsl());
@@ -149,12 +149,12 @@ namespace App.MailRules
                             }
                         }
 
-                        if (!account.GetParseTarget() && (account.GetDeleteAfterDays() == 0 || account.IsSeenExpired(message.GetUid())))
+                        if (!account.GetKeepOnServer() && (account.GetDeleteAfterDays() == 0 || account.IsSeenExpired(message.GetUid())))
                         {
                             Logger.LogDebug("Deleting message " + message.GetUid() + " from the server");
                             message.MarkForDeletion();
                         }
-                        Logger.SetSessionCount((uint)(++handled * 100 / ids.Count));
+                        Logger.SetProgress((uint)(++handled * 100 / ids.Count));
                     }
                 }
                 client.Disconnect();
@@ -179,7 +179,7 @@ namespace App.MailRules
             ConnectionSettings settings;
             try
             {
-                settings = SettingsStore2.B();
+                settings = SettingsStore2.GetSmtpSettings();
                 Send(settings, account, message, data);
             }
             catch (Exception ex)
@@ -202,7 +202,7 @@ namespace App.MailRules
             List<string> recipients = new List<string>();
             if (account.GetForwardToAll())
             {
-                recipients = message.GetRecipients().FindAll(r => account.AllowsRecipient(r.ToLower()));
+                recipients = message.GetRecipients().FindAll(address => account.AllowsRecipient(address.ToLower()));
             }
             if (recipients.Count == 0)
             {

@@ -23,22 +23,22 @@ namespace App.MailRules
             return null;
         }
 
-        public LogEntry(string d)
-            : this(d, LogLevel.Info)
+        public LogEntry(string message)
+            : this(message, LogLevel.Info)
         {
         }
 
-        public LogEntry(string d, LogLevel e)
-            : this(d, e, true)
+        public LogEntry(string message, LogLevel level)
+            : this(message, level, true)
         {
         }
 
-        public LogEntry(string d, LogLevel e, bool f)
+        public LogEntry(string message, LogLevel level, bool persist)
         {
             SetTimestamp(DateTime.Now);
-            SetMessage(d);
-            SetLevel(e);
-            SetPersist(f);
+            SetMessage(message);
+            SetLevel(level);
+            SetPersist(persist);
             SetSequence(nextSequence++);
 
             if (nextSequence == int.MaxValue)
@@ -50,9 +50,9 @@ namespace App.MailRules
             return timestamp;
         }
 
-        private void SetTimestamp(DateTime d)
+        private void SetTimestamp(DateTime value)
         {
-            timestamp = d;
+            timestamp = value;
         }
 
         public string Message()
@@ -60,9 +60,9 @@ namespace App.MailRules
             return message;
         }
 
-        private void SetMessage(string d)
+        private void SetMessage(string value)
         {
-            message = d;
+            message = value;
         }
 
         public LogLevel Level()
@@ -70,9 +70,9 @@ namespace App.MailRules
             return level;
         }
 
-        private void SetLevel(LogLevel d)
+        private void SetLevel(LogLevel value)
         {
-            level = d;
+            level = value;
         }
 
         public bool Persist()
@@ -80,9 +80,9 @@ namespace App.MailRules
             return persist;
         }
 
-        private void SetPersist(bool d)
+        private void SetPersist(bool value)
         {
-            persist = d;
+            persist = value;
         }
 
         public int Sequence()
@@ -90,9 +90,9 @@ namespace App.MailRules
             return sequence;
         }
 
-        private void SetSequence(int d)
+        private void SetSequence(int value)
         {
-            sequence = d;
+            sequence = value;
         }
 
         public string TimeText()
@@ -100,9 +100,9 @@ namespace App.MailRules
             return Timestamp().ToString(LookupTables.Ee());
         }
 
-        public static string FormatTimestamp(DateTime d)
+        public static string FormatTimestamp(DateTime time)
         {
-            return d.ToString(LookupTables.EF());
+            return time.ToString(LookupTables.EF());
         }
 
         public string FileStamp()

@@ -18,8 +18,8 @@ namespace App.MailRules
     {
         private static string currentFileStamp;
         private static bool serverRunning;
-        private static uint sessionCount;
-        private static LicenseChecker outputSink;
+        private static uint progress;
+        private static LicenseChecker engine;
         private static EntryHandler entryHandler;
         private static readonly List<LogEntry> entries;
 
@@ -31,25 +31,25 @@ namespace App.MailRules
             StartServer();
         }
 
-        private static void WriteToFile(LogEntry c)
+        private static void WriteToFile(LogEntry entry)
         {
             try
             {
-                Directory.CreateDirectory(AppData.C());
+                Directory.CreateDirectory(AppData.GetLogFolder());
 
-                if (c.FileStamp() != currentFileStamp)
+                if (entry.FileStamp() != currentFileStamp)
                 {
                     UniqueSet<string> keep = new UniqueSet<string>();
 
                     for (int i = 0; i < 7; i++)
                     {
-                        string d = LogEntry.FormatTimestamp(c.Timestamp() - new TimeSpan(i, 0, 0, 0));
-                        keep.Add(d + LookupTables.EH());
+                        string stamp = LogEntry.FormatTimestamp(entry.Timestamp() - new TimeSpan(i, 0, 0, 0));
+                        keep.Add(stamp + LookupTables.EH());
                     }
 
                     try
                     {
-                        string[] files = Directory.GetFiles(AppData.C());
+                        string[] files = Directory.GetFiles(AppData.GetLogFolder());
                         foreach (string file in files)
                         {
                             if (!keep.Contains(Path.GetFileName(file)))
@@ -65,11 +65,11 @@ namespace App.MailRules
                     catch {}
                     
 
-                    File.WriteAllText(Path.Combine(AppData.C(), LookupTables.Eh()), LookupTables.EI());
-                    currentFileStamp = c.FileStamp();
+                    File.WriteAllText(Path.Combine(AppData.GetLogFolder(), LookupTables.Eh()), LookupTables.EI());
+                    currentFileStamp = entry.FileStamp();
                 }
 
-                File.AppendAllText(Path.Combine(AppData.C(), c.FileStamp() + LookupTables.EH()), c + Environment.NewLine);
+                File.AppendAllText(Path.Combine(AppData.GetLogFolder(), entry.FileStamp() + LookupTables.EH()), entry + Environment.NewLine);
             }
             catch {}
         }
@@ -81,12 +81,12 @@ namespace App.MailRules
                 NTAccount account =
                     new SecurityIdentifier(WellKnownSidType.WorldSid, null).Translate(typeof(NTAccount)) as NTAccount;
 
-                BinaryServerFormatterSinkProvider ss = new BinaryServerFormatterSinkProvider { TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low };
-                BinaryClientFormatterSinkProvider sc = new BinaryClientFormatterSinkProvider();
+                BinaryServerFormatterSinkProvider serverProvider = new BinaryServerFormatterSinkProvider { TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low };
+                BinaryClientFormatterSinkProvider clientProvider = new BinaryClientFormatterSinkProvider();
 
-                ChannelServices.RegisterChannel(new IpcChannel(new Hashtable {{LookupTables.Ei(), IpcEndpoint.GetEndpointName()}, {LookupTables.EJ(), account.ToString()}}, sc, ss), false);
+                ChannelServices.RegisterChannel(new IpcChannel(new Hashtable {{LookupTables.Ei(), IpcEndpoint.GetEndpointName()}, {LookupTables.EJ(), account.ToString()}}, clientProvider, serverProvider), false);
                 RemotingConfiguration.RegisterWellKnownServiceType(typeof(RemoteServiceHost), LookupTables.Ej(), WellKnownObjectMode.SingleCall);
-                SetSessionCount(0);
+                SetProgress(0);
                 SetServerRunning(true);
             }
             catch(Exception )
@@ -102,96 +102,96 @@ namespace App.MailRules
             return serverRunning;
         }
 
-        private static void SetServerRunning(bool c)
+        private static void SetServerRunning(bool value)
         {
-            serverRunning = c;
+            serverRunning = value;
         }
 
-        internal static uint SessionCount()
+        internal static uint Progress()
         {
-            return sessionCount;
+            return progress;
         }
 
-        internal static void SetSessionCount(uint c)
+        internal static void SetProgress(uint value)
         {
-            sessionCount = c;
+            progress = value;
         }
 
-        public static LicenseChecker OutputSink()
+        public static LicenseChecker Engine()
         {
-            return outputSink;
+            return engine;
         }
 
-        public static void SetOutputSink(LicenseChecker c)
+        public static void SetEngine(LicenseChecker value)
         {
-            outputSink = c;
+            engine = value;
         }
 
-        internal static void AddEntryHandler(EntryHandler c)
+        internal static void AddEntryHandler(EntryHandler handler)
         {
             EntryHandler current = entryHandler;
             EntryHandler previous;
             do
             {
                 previous = current;
-                EntryHandler combined = (EntryHandler) Delegate.Combine(previous, c);
+                EntryHandler combined = (EntryHandler) Delegate.Combine(previous, handler);
                 current = Interlocked.CompareExchange(ref entryHandler, combined, previous);
             } while (current != previous);
         }
 
-        internal static void RemoveEntryHandler(EntryHandler c)
+        internal static void RemoveEntryHandler(EntryHandler handler)
         {
             EntryHandler current = entryHandler;
             EntryHandler previous;
             do
             {
                 previous = current;
-                EntryHandler reduced = (EntryHandler) Delegate.Remove(previous, c);
+                EntryHandler reduced = (EntryHandler) Delegate.Remove(previous, handler);
                 current = Interlocked.CompareExchange(ref entryHandler, reduced, previous);
             } while (current != previous);
         }
 
-        internal static void LogInfo(string c)
+        internal static void LogInfo(string message)
         {
-            LogInfo(c, true);
+            LogInfo(message, true);
         }
 
-        internal static void LogInfo(string c, bool d)
+        internal static void LogInfo(string message, bool persist)
         {
-            Log(c, LogLevel.Info, d);
+            Log(message, LogLevel.Info, persist);
         }
 
-        internal static void LogDebug(string c)
+        internal static void LogDebug(string message)
         {
-            LogDebug(c, true);
+            LogDebug(message, true);
         }
 
-        internal static void LogDebug(string c, bool d)
+        internal static void LogDebug(string message, bool persist)
         {
-            Log(c, LogLevel.Debug, d);
+            Log(message, LogLevel.Debug, persist);
         }
 
-        internal static void LogError(string c)
+        internal static void LogError(string message)
         {
-            LogError(c, true);
+            LogError(message, true);
         }
 
-        internal static void LogError(string c, bool d)
+        internal static void LogError(string message, bool persist)
         {
-            Log(c, LogLevel.Error, d);
+            Log(message, LogLevel.Error, persist);
         }
 
-        internal static void Log(string c, LogLevel d, bool e)
+        internal static void Log(string message, LogLevel level, bool persist)
         {
             lock (entries)
             {
-                LogEntry entry = new LogEntry(c, d, e);
+                LogEntry entry = new LogEntry(message, level, persist);
                 entries.Add(entry);
 
                 if (entryHandler != null)
                     entryHandler(entry);
 
-                if (entries.Count > (SettingsStore2.C() > 0 ? (int) SettingsStore2.C() : 1100))
+                if (entries.Count > (SettingsStore2.GetDebugLevel() > 0 ? (int) SettingsStore2.GetDebugLevel() : 1100))
                     entries.RemoveRange(0, Math.Min(100, entries.Count));
             }
         }
@@ -200,13 +200,13 @@ namespace App.MailRules
         {
             lock (entries)
             {
-                List<LogEntry> c = new List<LogEntry>(entries);
+                List<LogEntry> taken = new List<LogEntry>(entries);
                 entries.Clear();
 
-                return c;
+                return taken;
             }
         }
 
-        internal delegate void EntryHandler(LogEntry c);
+        internal delegate void EntryHandler(LogEntry entry);
     }
 }

@@ -11,7 +11,7 @@ namespace App.MailRules
 	[Serializable]
 	public class MailAccount : IComparable<MailAccount>
 	{
-		private bool enabled;
+		private bool deactivated;
 
 		private string server;
 
@@ -27,9 +27,9 @@ namespace App.MailRules
 
 		private string targetMailbox;
 
-		private bool deleteFromServer;
+		private bool acceptAllRecipients;
 
-		private bool parseTarget;
+		private bool keepOnServer;
 
 		private uint deleteAfterDays;
 
@@ -45,9 +45,9 @@ namespace App.MailRules
 
 		internal static readonly uint DefaultDeleteAfterDays = 14u;
 
-		public bool GetEnabled() => enabled;
+		public bool GetDeactivated() => deactivated;
 
-		public void SetEnabled(bool value) => enabled = value;
+		public void SetDeactivated(bool value) => deactivated = value;
 
 		public string GetServer() => server;
 
@@ -77,13 +77,13 @@ namespace App.MailRules
 
 		public void SetTargetMailbox(string value) => targetMailbox = value;
 
-		public bool GetDeleteFromServer() => deleteFromServer;
+		public bool GetAcceptAllRecipients() => acceptAllRecipients;
 
-		public void SetDeleteFromServer(bool value) => deleteFromServer = value;
+		public void SetAcceptAllRecipients(bool value) => acceptAllRecipients = value;
 
-		public bool GetParseTarget() => parseTarget;
+		public bool GetKeepOnServer() => keepOnServer;
 
-		public void SetParseTarget(bool value) => parseTarget = value;
+		public void SetKeepOnServer(bool value) => keepOnServer = value;
 
 		public uint GetDeleteAfterDays() => deleteAfterDays;
 
@@ -99,23 +99,23 @@ namespace App.MailRules
 		internal static MailAccount LoadFrom(SettingsStore settings)
 		{
 			RecipientAdder adder = new RecipientAdder();
-			bool secure = settings.a(LookupTables.Em(), false);
+			bool secure = settings.Get(LookupTables.Em(), false);
 			MailAccount account = new MailAccount();
-			account.SetEnabled(settings.a(LookupTables.EN(), false));
-			account.SetServer(settings.a(LookupTables.En(), string.Empty));
+			account.SetDeactivated(settings.Get(LookupTables.EN(), false));
+			account.SetServer(settings.Get(LookupTables.En(), string.Empty));
 			account.SetUseSsl(secure);
 			// The default port follows the SSL flag, which is why that flag is read before the
 			// port.
-			account.SetPort(settings.a(LookupTables.EO(), secure ? DefaultSecurePort : DefaultPort));
-			account.SetUser(settings.a(LookupTables.Eo(), string.Empty));
-			account.SetTargetMailbox(settings.a(LookupTables.EP(), string.Empty));
-			account.SetForwardToAll(settings.a(LookupTables.Ep(), false));
-			account.SetPassword(StringCipher.Decrypt(settings.a(LookupTables.EQ(), string.Empty), LookupTables.Eq(), LookupTables.ER()));
-			account.SetDeleteFromServer(settings.a(LookupTables.Er(), true));
-			account.SetParseTarget(settings.a(LookupTables.ES(), true));
-			account.SetDeleteAfterDays(settings.a(LookupTables.Es(), DefaultDeleteAfterDays));
+			account.SetPort(settings.Get(LookupTables.EO(), secure ? DefaultSecurePort : DefaultPort));
+			account.SetUser(settings.Get(LookupTables.Eo(), string.Empty));
+			account.SetTargetMailbox(settings.Get(LookupTables.EP(), string.Empty));
+			account.SetForwardToAll(settings.Get(LookupTables.Ep(), false));
+			account.SetPassword(StringCipher.Decrypt(settings.Get(LookupTables.EQ(), string.Empty), LookupTables.Eq(), LookupTables.ER()));
+			account.SetAcceptAllRecipients(settings.Get(LookupTables.Er(), true));
+			account.SetKeepOnServer(settings.Get(LookupTables.ES(), true));
+			account.SetDeleteAfterDays(settings.Get(LookupTables.Es(), DefaultDeleteAfterDays));
 			adder.account = account;
-			Array.ForEach(settings.a(LookupTables.ET(), string.Empty).Split(new char[1] { ';' }), new Action<string>(adder.AddRecipient));
+			Array.ForEach(settings.Get(LookupTables.ET(), string.Empty).Split(new char[1] { ';' }), new Action<string>(adder.AddRecipient));
 			// Accounts missing server, user, target mailbox or password are dropped as null
 			// instead of returned half-filled.
 			if (!adder.account.IsValid())
@@ -136,48 +136,48 @@ namespace App.MailRules
 
 		internal void SaveTo(SettingsStore settings)
 		{
-			settings.A(LookupTables.EN(), GetEnabled());
-			settings.A(LookupTables.En(), GetServer() ?? "");
-			settings.A(LookupTables.EO(), GetPort());
-			settings.A(LookupTables.Em(), GetUseSsl());
-			settings.A(LookupTables.Eo(), GetUser() ?? "");
-			settings.A(LookupTables.EP(), GetTargetMailbox() ?? "");
-			settings.A(LookupTables.Ep(), GetForwardToAll());
-			settings.A(LookupTables.EQ(), StringCipher.Encrypt(GetPassword(), LookupTables.Eq(), LookupTables.ER()));
-			settings.A(LookupTables.Er(), GetDeleteFromServer());
-			settings.A(LookupTables.ET(), string.Join(LookupTables.Et(), acceptedRecipients.ToArray()));
-			settings.A(LookupTables.ES(), GetParseTarget());
-			settings.A(LookupTables.Es(), GetDeleteAfterDays());
+			settings.Set(LookupTables.EN(), GetDeactivated());
+			settings.Set(LookupTables.En(), GetServer() ?? "");
+			settings.Set(LookupTables.EO(), GetPort());
+			settings.Set(LookupTables.Em(), GetUseSsl());
+			settings.Set(LookupTables.Eo(), GetUser() ?? "");
+			settings.Set(LookupTables.EP(), GetTargetMailbox() ?? "");
+			settings.Set(LookupTables.Ep(), GetForwardToAll());
+			settings.Set(LookupTables.EQ(), StringCipher.Encrypt(GetPassword(), LookupTables.Eq(), LookupTables.ER()));
+			settings.Set(LookupTables.Er(), GetAcceptAllRecipients());
+			settings.Set(LookupTables.ET(), string.Join(LookupTables.Et(), acceptedRecipients.ToArray()));
+			settings.Set(LookupTables.ES(), GetKeepOnServer());
+			settings.Set(LookupTables.Es(), GetDeleteAfterDays());
 		}
 
 		internal bool AllowsRecipient(string recipient)
 		{
 			// Returns true without checking the list when forward-to-all is off or
-			// delete-from-server is on; only otherwise does the recipient need an exact listed
+			// all recipients are accepted; only otherwise does the recipient need an exact listed
 			// address or its domain entry.
-			if (!GetForwardToAll() || GetDeleteFromServer() || GetAcceptedRecipients().Contains(recipient))
+			if (!GetForwardToAll() || GetAcceptAllRecipients() || GetAcceptedRecipients().Contains(recipient))
 			{
 				return true;
 			}
-			string[] array = recipient.Split(new char[1] { '@' });
+			string[] parts = recipient.Split(new char[1] { '@' });
 			// Anything other than exactly one '@' is rejected rather than guessed at.
-			if (array.Length != 2)
+			if (parts.Length != 2)
 			{
 				return false;
 			}
-			return GetAcceptedRecipients().Contains(LookupTables.aL() + array[1]);
+			return GetAcceptedRecipients().Contains(LookupTables.aL() + parts[1]);
 		}
 
 		private void EnsureSeenLoaded()
 		{
 			if (seenEntries == null)
 			{
-				string text = AppData.b();
-				Directory.CreateDirectory(text);
+				string seenFolder = AppData.GetSeenFolder();
+				Directory.CreateDirectory(seenFolder);
 				// The seen file is named from server plus user, so two accounts with the same pair
 				// share one list.
-				string text2 = GetServer() + LookupTables.N() + GetUser();
-				seenFilePath = Path.Combine(text, SanitizeFileName(text2));
+				string seenName = GetServer() + LookupTables.N() + GetUser();
+				seenFilePath = Path.Combine(seenFolder, SanitizeFileName(seenName));
 				seenEntries = new Dictionary<string, DateTime>();
 				if (!File.Exists(seenFilePath))
 				{
@@ -190,13 +190,13 @@ namespace App.MailRules
 				string[] lines = File.ReadAllLines(seenFilePath);
 				DateTime value;
 				string key;
-				foreach (string text3 in lines)
+				foreach (string line in lines)
 				{
 					try
 					{
-						int num = text3.LastIndexOf(' ');
-						value = ((num >= 0) ? DateTime.Parse(text3.Substring(num + 1), CultureInfo.InvariantCulture) : DateTime.Now);
-						key = ((num >= 0) ? text3.Substring(0, num) : text3);
+						int lastSpace = line.LastIndexOf(' ');
+						value = ((lastSpace >= 0) ? DateTime.Parse(line.Substring(lastSpace + 1), CultureInfo.InvariantCulture) : DateTime.Now);
+						key = ((lastSpace >= 0) ? line.Substring(0, lastSpace) : line);
 						seenEntries[key] = value;
 					}
 					catch
@@ -209,11 +209,11 @@ namespace App.MailRules
 		public static string SanitizeFileName(string name)
 		{
 			char[] invalidFileNameChars = Path.GetInvalidFileNameChars();
-			foreach (char c in invalidFileNameChars)
+			foreach (char invalidChar in invalidFileNameChars)
 			{
 				// Each invalid character is replaced by a pattern built from its index in the
 				// invalid list, so different characters give different replacements.
-				name = name.Replace(c.ToString(), string.Format(LookupTables.EU(), Array.IndexOf(invalidFileNameChars, c)));
+				name = name.Replace(invalidChar.ToString(), string.Format(LookupTables.EU(), Array.IndexOf(invalidFileNameChars, invalidChar)));
 			}
 			return name;
 		}
@@ -260,9 +260,9 @@ namespace App.MailRules
 			{
 				return false;
 			}
-			// When parse-target is set, any seen key counts as expired at once, before the day
+			// When keep-on-server is set, any seen key counts as expired at once, before the day
 			// limit is checked.
-			if (GetParseTarget())
+			if (GetKeepOnServer())
 			{
 				return true;
 			}
@@ -301,10 +301,10 @@ namespace App.MailRules
 			{
 				// Recipients are trimmed and lowercased, and blanks from doubled separators are
 				// skipped.
-				string text = recipient.Trim().ToLower();
-				if (text.Length > 0)
+				string address = recipient.Trim().ToLower();
+				if (address.Length > 0)
 				{
-					account.acceptedRecipients.Add(text);
+					account.acceptedRecipients.Add(address);
 				}
 			}
 		}

@@ -20,7 +20,7 @@ namespace App.MailRules
             try
             {
                 remote = (IMailboxSession) Activator.GetObject(typeof (IMailboxSession), IpcEndpoint.GetChannelAddress() + LookupTables.dw());
-                remote.GetTotalSize();
+                remote.GetProgress();
             }
             catch
             {
@@ -30,28 +30,28 @@ namespace App.MailRules
             return remote != null;
         }
 
-        public static uint GetRemoteCount()
+        public static uint GetProgress()
         {
             try
             {
-                uint result = remote.GetTotalSize();
+                uint result = remote.GetProgress();
                 ClearError();
 
                 return result;
             }
             catch (Exception ex)
             {
-                ReportError(nameof(GetRemoteCount), ex);
+                ReportError(nameof(GetProgress), ex);
                 return 0;
             }
         }
 
-        public static bool SubmitEntry(ConnectionSettings settings)
+        public static bool SaveSmtpSettings(ConnectionSettings settings)
         {
             try
             {
                 WaitForIdle();
-                remote.SetSessionState(settings);
+                remote.SetSmtpSettings(settings);
                 ClearError();
 
                 return true;
@@ -64,11 +64,11 @@ namespace App.MailRules
             return false;
         }
 
-        public static ConnectionSettings? ReceiveEntry()
+        public static ConnectionSettings? GetSmtpSettings()
         {
             try
             {
-                ConnectionSettings result = remote.GetSessionState();
+                ConnectionSettings result = remote.GetSmtpSettings();
                 ClearError();
 
                 return result;
@@ -81,11 +81,11 @@ namespace App.MailRules
             return null;
         }
 
-        public static void Configure(MailAccount account = null)
+        public static void RequestCheck(MailAccount account = null)
         {
             try
             {
-                remote.SetMessage(account);
+                remote.RequestCheck(account);
                 ClearError();
             }
             catch (Exception ex)
@@ -94,11 +94,11 @@ namespace App.MailRules
             }
         }
 
-        public static bool? IsActive()
+        public static bool? IsCheckRunning()
         {
             try
             {
-                bool result = remote.IsOpen();
+                bool result = remote.IsCheckRunning();
                 ClearError();
 
                 return result;
@@ -111,11 +111,11 @@ namespace App.MailRules
             return null;
         }
 
-        public static uint? TryGetCount()
+        public static uint? GetProcessedCount()
         {
             try
             {
-                uint result = remote.GetMessageCount();
+                uint result = remote.GetProcessedCount();
                 ClearError();
 
                 return result;
@@ -128,11 +128,11 @@ namespace App.MailRules
             return null;
         }
 
-        public static List<MailAccount> GetSettings()
+        public static List<MailAccount> GetAccounts()
         {
             try
             {
-                List<MailAccount> result = remote.GetMessages();
+                List<MailAccount> result = remote.GetAccounts();
                 ClearError();
 
                 return result;
@@ -145,12 +145,12 @@ namespace App.MailRules
             return null;
         }
 
-        public static bool SaveSettings(List<MailAccount> accounts)
+        public static bool SaveAccounts(List<MailAccount> accounts)
         {
             try
             {
                 WaitForIdle();
-                remote.SetMessages(accounts);
+                remote.SetAccounts(accounts);
                 ClearError();
 
                 return true;
@@ -178,10 +178,10 @@ namespace App.MailRules
         {
             lock (sync)
             {
-                if (SettingsStore2.C() > 0 || lastErrorTime == null || (DateTime.Now - lastErrorTime.Value).TotalSeconds > 30)
+                if (SettingsStore2.GetDebugLevel() > 0 || lastErrorTime == null || (DateTime.Now - lastErrorTime.Value).TotalSeconds > 30)
                 {
                     lastErrorTime = DateTime.Now;
-                    pendingEntries.Add(SettingsStore2.C() > 0
+                    pendingEntries.Add(SettingsStore2.GetDebugLevel() > 0
                                ? new LogEntry(LookupTables.Eb() + operation + LookupTables.EC() + ex.Message, LogLevel.Error)
                                : new LogEntry(LookupTables.EB(), LogLevel.Error));
                 }
@@ -204,7 +204,7 @@ namespace App.MailRules
 
             try
             {
-                result = remote.GetFolders();
+                result = remote.TakeLogEntries();
                 ClearError();
             }
             catch (Exception ex)
@@ -237,7 +237,7 @@ namespace App.MailRules
         private static void WaitIdleWorker(object state)
         {
             // An unreachable service (null) ends the wait; the call that follows then fails.
-            while (IsActive() ?? false)
+            while (IsCheckRunning() ?? false)
                 Thread.Sleep(500);
 
             idleEvent.Set();

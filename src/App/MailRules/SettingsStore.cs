@@ -29,16 +29,16 @@ namespace App.MailRules
             }
         }
 
-        public T a<T>(string key, T def)
+        public T Get<T>(string key, T defaultValue)
         {
             string value;
             if (!values.TryGetValue(key, out value))
-                return def;
+                return defaultValue;
 
             return (T) Convert.ChangeType(value, typeof (T), CultureInfo.InvariantCulture);
         }
 
-        public void A<T>(string key, T value)
+        public void Set<T>(string key, T value)
         {
             values[key] = Convert.ToString(value, CultureInfo.InvariantCulture);
 

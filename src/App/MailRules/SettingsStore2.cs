@@ -11,7 +11,7 @@ namespace App.MailRules
     /// </summary>
     internal static class SettingsStore2
     {
-        public static SettingsStore A()
+        public static SettingsStore GetGlobalStore()
         {
             return new SettingsStore(Path.Combine(AppData.GetFolder(), "settings.txt"));
         }
@@ -41,7 +41,7 @@ namespace App.MailRules
         /// <summary>
         /// Stores the list in its order; stored accounts past its end are deleted.
         /// </summary>
-        public static void A(List<MailAccount> accounts)
+        public static void SetAccounts(List<MailAccount> accounts)
         {
             int i = 0;
 
@@ -52,40 +52,40 @@ namespace App.MailRules
                 File.Delete(GetAccountPath(i));
         }
 
-        public static ConnectionSettings B()
+        public static ConnectionSettings GetSmtpSettings()
         {
-            SettingsStore store = A();
+            SettingsStore store = GetGlobalStore();
             ConnectionSettings settings = default(ConnectionSettings);
-            settings.SetServer(store.a("SmtpServer", string.Empty));
-            settings.SetPort(store.a("SmtpPort", (uint) Dialogs.AppSettings.EE));
-            settings.SetSecurity((ServerSettingsSecurity) store.a("SmtpSecurity", 0));
-            settings.SetUserName(store.a("SmtpUserName", string.Empty));
-            settings.SetPassword(StringCipher.Decrypt(store.a("SmtpPassword", string.Empty), LookupTables.Eq(), LookupTables.ER()));
+            settings.SetServer(store.Get("SmtpServer", string.Empty));
+            settings.SetPort(store.Get("SmtpPort", (uint) Dialogs.AppSettings.EE));
+            settings.SetSecurity((ServerSettingsSecurity) store.Get("SmtpSecurity", 0));
+            settings.SetUserName(store.Get("SmtpUserName", string.Empty));
+            settings.SetPassword(StringCipher.Decrypt(store.Get("SmtpPassword", string.Empty), LookupTables.Eq(), LookupTables.ER()));
             // The timeout box of AccountForm takes 1 to 1500 seconds and shows 15 at first.
-            settings.SetTimeout(store.a("SmtpTimeout", 15u));
-            settings.SetKeepCopies(store.a("SmtpKeepCopies", false));
+            settings.SetTimeout(store.Get("SmtpTimeout", 15u));
+            settings.SetKeepCopies(store.Get("SmtpKeepCopies", false));
             return settings;
         }
 
-        public static void A(ConnectionSettings settings)
+        public static void SetSmtpSettings(ConnectionSettings settings)
         {
-            SettingsStore store = A();
-            store.A("SmtpServer", settings.GetServer() ?? "");
-            store.A("SmtpPort", settings.GetPort());
-            store.A("SmtpSecurity", (int) settings.GetSecurity());
-            store.A("SmtpUserName", settings.GetUserName() ?? "");
-            store.A("SmtpPassword", StringCipher.Encrypt(settings.GetPassword() ?? "", LookupTables.Eq(), LookupTables.ER()));
-            store.A("SmtpTimeout", settings.GetTimeout());
-            store.A("SmtpKeepCopies", settings.GetKeepCopies());
+            SettingsStore store = GetGlobalStore();
+            store.Set("SmtpServer", settings.GetServer() ?? "");
+            store.Set("SmtpPort", settings.GetPort());
+            store.Set("SmtpSecurity", (int) settings.GetSecurity());
+            store.Set("SmtpUserName", settings.GetUserName() ?? "");
+            store.Set("SmtpPassword", StringCipher.Encrypt(settings.GetPassword() ?? "", LookupTables.Eq(), LookupTables.ER()));
+            store.Set("SmtpTimeout", settings.GetTimeout());
+            store.Set("SmtpKeepCopies", settings.GetKeepCopies());
         }
 
         /// <summary>
         /// Debug level: above 0 it is the size of the log kept in memory and turns on detailed
         /// remote errors.
         /// </summary>
-        public static uint C()
+        public static uint GetDebugLevel()
         {
-            return A().a("DebugLevel", 0u);
+            return GetGlobalStore().Get("DebugLevel", 0u);
         }
     }
 }

@@ -6,10 +6,10 @@ namespace App.MailRules
 {
     public static class TagReplacer
     {
-        public static string ReplaceTagged(string c, string d, string e, RegexOptions f = RegexOptions.None)
+        public static string ReplaceTagged(string text, string tag, string replacement, RegexOptions options = RegexOptions.None)
         {
-            string pattern = LookupTables.EG() + d + LookupTables.EG();
-            return Regex.Replace(c, pattern, e, f);
+            string pattern = LookupTables.EG() + tag + LookupTables.EG();
+            return Regex.Replace(text, pattern, replacement, options);
         }
     }
 }

@@ -13,31 +13,31 @@ namespace App.MailRules
         {
         }
 
-        public UniqueSet(IEnumerable<T0> c)
+        public UniqueSet(IEnumerable<T0> collection)
         {
-            if (c == null)
+            if (collection == null)
                 return;
 
-            foreach (T0 item in c)
+            foreach (T0 item in collection)
                 Add(item);
         }
 
-        internal void Add(T0 c)
+        internal void Add(T0 item)
         {
-            if (c == null)
+            if (item == null)
                 throw new ArgumentNullException();
 
-            items[c] = true;
+            items[item] = true;
         }
 
-        public bool Contains(T0 c)
+        public bool Contains(T0 item)
         {
-            return items.ContainsKey(c);
+            return items.ContainsKey(item);
         }
 
-        public void Remove(T0 c)
+        public void Remove(T0 item)
         {
-            items.Remove(c);
+            items.Remove(item);
         }
 
         public int Count()
@@ -47,9 +47,7 @@ namespace App.MailRules
 
         public T0[] ToArray()
         {
-            List<T0> c = new List<T0>(items.Keys);
-
-            return c.ToArray();
+            return new List<T0>(items.Keys).ToArray();
         }
 
         public IEnumerator<T0> GetEnumerator()

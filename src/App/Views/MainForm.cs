@@ -452,7 +452,7 @@ namespace App.Views
 					string version        = backup.GetSubject();
 					string installationId = backup.GetBody();
 					string accountName    = backup.GetStatus();
-					var    item = new ListViewItem(new[] {backup.GetFileName(), backup.GetModifiedStamp(), backup.GetKeyedValue(), backup.GetTaggedValue(), accountName, version, installationId}) {Tag = backup};
+					var    item = new ListViewItem(new[] {backup.GetFileName(), backup.GetModifiedStamp(), backup.GetServer(), backup.GetUser(), accountName, version, installationId}) {Tag = backup};
 
 					items.Add(item);
 					backupProcessed++;

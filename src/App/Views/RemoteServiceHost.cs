@@ -7,47 +7,47 @@ namespace App.Views
 {
     public class RemoteServiceHost : MarshalByRefObject, IMailboxSession
     {
-        public uint GetMessageCount()
+        public uint GetProcessedCount()
         {
-            return Logger.OutputSink().GetProcessedCount();
+            return Logger.Engine().GetProcessedCount();
         }
 
-        public bool IsOpen()
+        public bool IsCheckRunning()
         {
-            return Logger.OutputSink().IsCheckRunning();
+            return Logger.Engine().IsCheckRunning();
         }
 
-        public uint GetTotalSize()
+        public uint GetProgress()
         {
-            return Logger.SessionCount();
+            return Logger.Progress();
         }
 
-        public ConnectionSettings GetSessionState()
+        public ConnectionSettings GetSmtpSettings()
         {
-            return SettingsStore2.B();
+            return SettingsStore2.GetSmtpSettings();
         }
 
-        public void SetSessionState(ConnectionSettings d)
+        public void SetSmtpSettings(ConnectionSettings settings)
         {
-            SettingsStore2.A(d);
+            SettingsStore2.SetSmtpSettings(settings);
         }
 
-        public void SetMessage(MailAccount d)
+        public void RequestCheck(MailAccount account)
         {
-            Logger.OutputSink().RequestCheck(d);
+            Logger.Engine().RequestCheck(account);
         }
 
-        public List<MailAccount> GetMessages()
+        public List<MailAccount> GetAccounts()
         {
             return SettingsStore2.GetAccounts();
         }
 
-        public void SetMessages(List<MailAccount> d)
+        public void SetAccounts(List<MailAccount> accounts)
         {
-            SettingsStore2.A(d);
+            SettingsStore2.SetAccounts(accounts);
         }
 
-        public List<LogEntry> GetFolders()
+        public List<LogEntry> TakeLogEntries()
         {
             return Logger.TakeEntries();
         }
