@@ -46,7 +46,7 @@ namespace App.Dialogs
         {
             this.InitializeComponent();
 
-            this.textPort.CueText = AppSettings.EE.ToString();
+            this.textPort.CueText = AppSettings.DefaultSmtpPort.ToString();
 
             // Combo items are added in enum declaration order, so an item's index is cast straight
             // back to ServerSettingsSecurity in both directions; reordering or adding items here
@@ -95,8 +95,7 @@ namespace App.Dialogs
 
         private void OnOkClick(object sender, EventArgs e)
         {
-            ConnectionSettings settings = this.ReadSettings();
-            this.SetSelectedAccount(settings);
+            this.SetSelectedAccount(this.ReadSettings());
 
             this.DialogResult = DialogResult.OK;
             this.Close();
@@ -110,7 +109,7 @@ namespace App.Dialogs
             if (!uint.TryParse(this.textPort.Text.Trim(), out portNumber) &&
                 !uint.TryParse(this.textPort.CueText.Trim(), out portNumber))
             {
-                portNumber = 25u;
+                portNumber = AppSettings.DefaultSmtpPort;
             }
 
             ConnectionSettings result = default(ConnectionSettings);

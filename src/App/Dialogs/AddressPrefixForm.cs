@@ -140,9 +140,9 @@ namespace App.Dialogs
             this.Close();
         }
 
-        private void SetResultAddress(string s)
+        private void SetResultAddress(string address)
         {
-            this.resultAddress = s;
+            this.resultAddress = address;
         }
 
         private void OnCancelClick(object sender, EventArgs e)

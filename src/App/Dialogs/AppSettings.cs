@@ -8,6 +8,6 @@ namespace App.Dialogs
         /// <summary>
         /// Default SMTP port.
         /// </summary>
-        public const int EE = 25;
+        public const int DefaultSmtpPort = 25;
     }
 }

@@ -25,35 +25,35 @@ namespace App.Dialogs {
 
         public EntryEditorForm() {
             serverlist = new List<MailAccount>();
-            serverlist.Add(CreatePreset("pop.gmail.com", true, 995u));
-            serverlist.Add(CreatePreset("outlook.office365.com", true, 995u));
-            serverlist.Add(CreatePreset("pop.gmx.net", true, 995u));
-            serverlist.Add(CreatePreset("pop3.web.de", true, 995u));
-            serverlist.Add(CreatePreset("securepop.t-online.de", true, 995u));
-            serverlist.Add(CreatePreset("pop.mail.yahoo.com", true, 995u));
-            serverlist.Add(CreatePreset("pop.aol.com", true, 995u));
-            serverlist.Add(CreatePreset("pop3.vodafone.de", false, 110u));
-            serverlist.Add(CreatePreset("pop.1und1.de", false, 110u));
-            serverlist.Add(CreatePreset("pop.ionos.de", true, 995u));
-            serverlist.Add(CreatePreset("pop3.strato.de", true, 995u));
-            serverlist.Add(CreatePreset("pop3.freenet.de", true, 995u));
-            serverlist.Add(CreatePreset("pop3.arcor.de", false, 110u));
-            serverlist.Add(CreatePreset("pop3.ewetel.net", false, 110u));
-            serverlist.Add(CreatePreset("pop.kabelmail.de", false, 110u));
-            serverlist.Add(CreatePreset("pop3.netcologne.de", false, 110u));
-            serverlist.Add(CreatePreset("pop.versatel.de", false, 110u));
-            serverlist.Add(CreatePreset("pop3.osnanet.de", false, 110u));
-            serverlist.Add(CreatePreset("pop.posteo.de", true, 995u));
-            serverlist.Add(CreatePreset("pop.mailbox.org", true, 995u));
-            serverlist.Add(CreatePreset("pop.mail.de", true, 995u));
-            serverlist.Add(CreatePreset("pop3.htp-tel.de", false, 110u));
-            serverlist.Add(CreatePreset("pop.gmx.com", true, 995u));
-            serverlist.Add(CreatePreset("mail.t-online.de", false, 110u));
-            serverlist.Add(CreatePreset("pop.zoho.eu", true, 995u));
-            serverlist.Add(CreatePreset("pop.yandex.com", true, 995u));
-            serverlist.Add(CreatePreset("pop-mail.outlook.com", true, 995u));
-            serverlist.Add(CreatePreset("pop.mail.com", true, 995u));
-            serverlist.Add(CreatePreset("pop.fastmail.com", true, 995u));
+            serverlist.Add(CreatePreset("pop.gmail.com", true, MailAccount.DefaultSecurePort));
+            serverlist.Add(CreatePreset("outlook.office365.com", true, MailAccount.DefaultSecurePort));
+            serverlist.Add(CreatePreset("pop.gmx.net", true, MailAccount.DefaultSecurePort));
+            serverlist.Add(CreatePreset("pop3.web.de", true, MailAccount.DefaultSecurePort));
+            serverlist.Add(CreatePreset("securepop.t-online.de", true, MailAccount.DefaultSecurePort));
+            serverlist.Add(CreatePreset("pop.mail.yahoo.com", true, MailAccount.DefaultSecurePort));
+            serverlist.Add(CreatePreset("pop.aol.com", true, MailAccount.DefaultSecurePort));
+            serverlist.Add(CreatePreset("pop3.vodafone.de", false, MailAccount.DefaultPort));
+            serverlist.Add(CreatePreset("pop.1und1.de", false, MailAccount.DefaultPort));
+            serverlist.Add(CreatePreset("pop.ionos.de", true, MailAccount.DefaultSecurePort));
+            serverlist.Add(CreatePreset("pop3.strato.de", true, MailAccount.DefaultSecurePort));
+            serverlist.Add(CreatePreset("pop3.freenet.de", true, MailAccount.DefaultSecurePort));
+            serverlist.Add(CreatePreset("pop3.arcor.de", false, MailAccount.DefaultPort));
+            serverlist.Add(CreatePreset("pop3.ewetel.net", false, MailAccount.DefaultPort));
+            serverlist.Add(CreatePreset("pop.kabelmail.de", false, MailAccount.DefaultPort));
+            serverlist.Add(CreatePreset("pop3.netcologne.de", false, MailAccount.DefaultPort));
+            serverlist.Add(CreatePreset("pop.versatel.de", false, MailAccount.DefaultPort));
+            serverlist.Add(CreatePreset("pop3.osnanet.de", false, MailAccount.DefaultPort));
+            serverlist.Add(CreatePreset("pop.posteo.de", true, MailAccount.DefaultSecurePort));
+            serverlist.Add(CreatePreset("pop.mailbox.org", true, MailAccount.DefaultSecurePort));
+            serverlist.Add(CreatePreset("pop.mail.de", true, MailAccount.DefaultSecurePort));
+            serverlist.Add(CreatePreset("pop3.htp-tel.de", false, MailAccount.DefaultPort));
+            serverlist.Add(CreatePreset("pop.gmx.com", true, MailAccount.DefaultSecurePort));
+            serverlist.Add(CreatePreset("mail.t-online.de", false, MailAccount.DefaultPort));
+            serverlist.Add(CreatePreset("pop.zoho.eu", true, MailAccount.DefaultSecurePort));
+            serverlist.Add(CreatePreset("pop.yandex.com", true, MailAccount.DefaultSecurePort));
+            serverlist.Add(CreatePreset("pop-mail.outlook.com", true, MailAccount.DefaultSecurePort));
+            serverlist.Add(CreatePreset("pop.mail.com", true, MailAccount.DefaultSecurePort));
+            serverlist.Add(CreatePreset("pop.fastmail.com", true, MailAccount.DefaultSecurePort));
             InitializeComponent();
         }
 
@@ -87,10 +87,10 @@ namespace App.Dialogs {
         /// defaults stay.
         /// </summary>
         private void EntryEditorForm_Load(object sender, EventArgs e) {
-            MailAccount s = GetSelectedEntry();
-            if (s != null) {
-                cbServer.Text = s.GetServer();
-                cbSSL.Checked = s.GetUseSsl();
+            MailAccount entry = GetSelectedEntry();
+            if (entry != null) {
+                cbServer.Text = entry.GetServer();
+                cbSSL.Checked = entry.GetUseSsl();
                 // Assigning Checked raises CheckedChanged only when the value changes, so each
                 // handler is also called directly to make the enabled state match the loaded
                 // values. The handlers ignore sender and e, so null is fine.
@@ -98,31 +98,30 @@ namespace App.Dialogs {
                 // A stored port equal to the default for its SSL setting leaves the box empty so
                 // the cue text shows the default, and btOk_Click turns an empty box back into that
                 // same default.
-                string port = (s.GetUseSsl() ? MailAccount.DefaultSecurePort : MailAccount.DefaultPort) == s.GetPort() ? string.Empty : s.GetPort().ToString();
-                tbPort.Text = port;
-                tbUser.Text = s.GetUser();
-                tbPassword.Text = s.GetPassword();
-                cbForward.Checked = s.GetForwardToAll();
+                tbPort.Text = (entry.GetUseSsl() ? MailAccount.DefaultSecurePort : MailAccount.DefaultPort) == entry.GetPort() ? string.Empty : entry.GetPort().ToString();
+                tbUser.Text = entry.GetUser();
+                tbPassword.Text = entry.GetPassword();
+                cbForward.Checked = entry.GetForwardToAll();
                 cbForward_CheckedChanged(null, null);
-                tbTargetMailbox.Text = s.GetTargetMailbox();
-                rbAllRecipients.Checked = s.GetAcceptAllRecipients();
-                rbListedRecipients.Checked = !s.GetAcceptAllRecipients();
+                tbTargetMailbox.Text = entry.GetTargetMailbox();
+                rbAllRecipients.Checked = entry.GetAcceptAllRecipients();
+                rbListedRecipients.Checked = !entry.GetAcceptAllRecipients();
                 rbAllRecipients_CheckedChanged(null, null);
-                lbAddresses.Items.AddRange(s.GetAcceptedRecipients().ToArray());
-                cbDeleteAfter.Checked = s.GetDeleteAfterDays() != 0;
+                lbAddresses.Items.AddRange(entry.GetAcceptedRecipients().ToArray());
+                cbDeleteAfter.Checked = entry.GetDeleteAfterDays() != 0;
                 cbDeleteAfter_CheckedChanged(null, null);
                 // The up-down control has a minimum of 1 and throws below it, so a stored 0 (no
                 // timed deletion) shows the default instead.
-                nudDeleteAfterDays.Value = s.GetDeleteAfterDays() > 0 ? s.GetDeleteAfterDays() : MailAccount.DefaultDeleteAfterDays;
-                cbDeleteMails.Checked = !s.GetKeepOnServer();
+                nudDeleteAfterDays.Value = entry.GetDeleteAfterDays() > 0 ? entry.GetDeleteAfterDays() : MailAccount.DefaultDeleteAfterDays;
+                cbDeleteMails.Checked = !entry.GetKeepOnServer();
                 cbDeleteMails_CheckedChanged(null, null);
-                cbDisabled.Checked = s.GetDeactivated();
+                cbDisabled.Checked = entry.GetDeactivated();
                 cbDisabled_CheckedChanged(null, null);
             }
             List<MailAccount> list = SettingsStore2.GetAccounts();
 
             servernames = new SortedDictionary<string, MailAccount>();
-            list.ForEach(c => AddServerName(c));
+            list.ForEach(account => AddServerName(account));
             foreach (string name in servernames.Keys) {
                 cbServer.Items.Add(name);
             }
@@ -176,20 +175,20 @@ namespace App.Dialogs {
             }
             // A fresh account is built, so values the dialog doesn't show are not taken over from
             // the entry passed in.
-            MailAccount s = new MailAccount();
-            s.SetDeactivated(cbDisabled.Checked);
-            s.SetServer(cbServer.Text.Trim());
-            s.SetUseSsl(useSsl);
-            s.SetPort(port);
-            s.SetUser(tbUser.Text.Trim());
-            s.SetPassword(tbPassword.Text.Trim());
-            s.SetForwardToAll(cbForward.Checked);
-            s.SetTargetMailbox(tbTargetMailbox.Text.Trim());
-            s.SetAcceptAllRecipients(rbAllRecipients.Checked);
-            s.SetKeepOnServer(!cbDeleteMails.Checked);
+            MailAccount entry = new MailAccount();
+            entry.SetDeactivated(cbDisabled.Checked);
+            entry.SetServer(cbServer.Text.Trim());
+            entry.SetUseSsl(useSsl);
+            entry.SetPort(port);
+            entry.SetUser(tbUser.Text.Trim());
+            entry.SetPassword(tbPassword.Text.Trim());
+            entry.SetForwardToAll(cbForward.Checked);
+            entry.SetTargetMailbox(tbTargetMailbox.Text.Trim());
+            entry.SetAcceptAllRecipients(rbAllRecipients.Checked);
+            entry.SetKeepOnServer(!cbDeleteMails.Checked);
             // 0 marks timed deletion as off, matching how the load step reads it.
-            s.SetDeleteAfterDays(cbDeleteAfter.Checked ? (uint)nudDeleteAfterDays.Value : 0u);
-            SetSelectedEntry(s);
+            entry.SetDeleteAfterDays(cbDeleteAfter.Checked ? (uint)nudDeleteAfterDays.Value : 0u);
+            SetSelectedEntry(entry);
             foreach (object item in lbAddresses.Items) {
                 GetSelectedEntry().GetAcceptedRecipients().Add((string)item);
             }
@@ -198,10 +197,10 @@ namespace App.Dialogs {
         }
 
         private void btAdd_Click(object sender, EventArgs e) {
-            using (AddressPrefixForm snDlg = new AddressPrefixForm()) {
+            using (AddressPrefixForm dialog = new AddressPrefixForm()) {
                 // An empty address from the prefix dialog is not added.
-                if (snDlg.ShowDialog() == DialogResult.OK && snDlg.GetResultAddress().Length > 0) {
-                    lbAddresses.Items.Add(snDlg.GetResultAddress());
+                if (dialog.ShowDialog() == DialogResult.OK && dialog.GetResultAddress().Length > 0) {
+                    lbAddresses.Items.Add(dialog.GetResultAddress());
                 }
             }
         }

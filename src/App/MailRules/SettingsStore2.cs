@@ -57,7 +57,7 @@ namespace App.MailRules
             SettingsStore store = GetGlobalStore();
             ConnectionSettings settings = default(ConnectionSettings);
             settings.SetServer(store.Get("SmtpServer", string.Empty));
-            settings.SetPort(store.Get("SmtpPort", (uint) Dialogs.AppSettings.EE));
+            settings.SetPort(store.Get("SmtpPort", (uint) Dialogs.AppSettings.DefaultSmtpPort));
             settings.SetSecurity((ServerSettingsSecurity) store.Get("SmtpSecurity", 0));
             settings.SetUserName(store.Get("SmtpUserName", string.Empty));
             settings.SetPassword(StringCipher.Decrypt(store.Get("SmtpPassword", string.Empty), LookupTables.Eq(), LookupTables.ER()));

@@ -20,8 +20,8 @@ namespace App.Views
 		private ColumnHeader columnHeaderFileName;
 		private ColumnHeader columnHeaderModified;
 
-		private ColumnHeader columnHeaderKey;
-		private ColumnHeader columnHeaderTag;
+		private ColumnHeader columnHeaderServer;
+		private ColumnHeader columnHeaderUser;
 		private ColumnHeader columnHeaderStatus;
 		private ColumnHeader columnHeaderSubject;
 		private ColumnHeader columnHeaderBody;
@@ -151,9 +151,9 @@ namespace App.Views
 			AccountFile  backup   = (AccountFile)item.Tag;
 			// selectAccount true forces the picker; otherwise it appears only when no matching
 			// account is found.
-			MailAccount  accounts = picked ?? (selectAccount ? null : backup.FindMatchingAccount());
+			MailAccount  account = picked ?? (selectAccount ? null : backup.FindMatchingAccount());
 
-			if (accounts == null)
+			if (account == null)
 			{
 				SelectionDialog dialog = new SelectionDialog(backup.GetAccounts()) {SelectedProfile = backup.FindMatchingAccount()};
 
@@ -163,19 +163,19 @@ namespace App.Views
 					return;
 				}
 
-				accounts = dialog.SelectedProfile;
+				account = dialog.SelectedProfile;
 				dialog.Dispose();
 
 				// Only reached after a user pick; OK always yields a non-null profile here.
-				buttonReplace.Text    = LookupTables.iV() + accounts.GetUser();
-				buttonReplace.Tag     = accounts;
+				buttonReplace.Text    = LookupTables.iV() + account.GetUser();
+				buttonReplace.Tag     = account;
 				buttonReplace.Enabled = true;
 			}
 
 			try
 			{
 				#pragma warning disable 618
-				LicenseChecker.ProcessMessage(true, accounts, backup.GetParsedMessage());
+				LicenseChecker.ProcessMessage(true, account, backup.GetParsedMessage());
 				#pragma warning restore 618
 			}
 			catch
@@ -253,15 +253,15 @@ namespace App.Views
 
 		private void InitializeComponent()
 		{
-			ListViewItem current2  = new ListViewItem(new[] {LookupTables.iw(), LookupTables.iX(), LookupTables.ix(), LookupTables.iY(), LookupTables.dr(), LookupTables.iy(), LookupTables.iZ()}, -1);
-			ListViewItem current3  = new ListViewItem(LookupTables.iX());
-			ListViewItem current4  = new ListViewItem(LookupTables.c());
+			ListViewItem listViewItem1  = new ListViewItem(new[] {LookupTables.iw(), LookupTables.iX(), LookupTables.ix(), LookupTables.iY(), LookupTables.dr(), LookupTables.iy(), LookupTables.iZ()}, -1);
+			ListViewItem listViewItem2  = new ListViewItem(LookupTables.iX());
+			ListViewItem listViewItem3  = new ListViewItem(LookupTables.c());
 
 			listViewFiles                = new ListView();
 			columnHeaderFileName         = new ColumnHeader();
 			columnHeaderModified         = new ColumnHeader();
-			columnHeaderKey              = new ColumnHeader();
-			columnHeaderTag              = new ColumnHeader();
+			columnHeaderServer              = new ColumnHeader();
+			columnHeaderUser              = new ColumnHeader();
 			columnHeaderStatus           = new ColumnHeader();
 			columnHeaderSubject          = new ColumnHeader();
 			columnHeaderBody             = new ColumnHeader();
@@ -281,13 +281,13 @@ namespace App.Views
 			splitContainerListAndSummary.SuspendLayout();
 			SuspendLayout();
 			listViewFiles.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-			listViewFiles.Columns.AddRange(new [] {columnHeaderFileName, columnHeaderModified, columnHeaderKey, columnHeaderTag, columnHeaderStatus, columnHeaderSubject, columnHeaderBody});
+			listViewFiles.Columns.AddRange(new [] {columnHeaderFileName, columnHeaderModified, columnHeaderServer, columnHeaderUser, columnHeaderStatus, columnHeaderSubject, columnHeaderBody});
 			listViewFiles.FullRowSelect = true;
 			listViewFiles.HideSelection = false;
-			current2.StateImageIndex = 0;
-			current3.StateImageIndex = 0;
-			current4.StateImageIndex = 0;
-			listViewFiles.Items.AddRange(new [] {current2, current3, current4});
+			listViewItem1.StateImageIndex = 0;
+			listViewItem2.StateImageIndex = 0;
+			listViewItem3.StateImageIndex = 0;
+			listViewFiles.Items.AddRange(new [] {listViewItem1, listViewItem2, listViewItem3});
 			listViewFiles.Location = new Point(0, 0);
 			listViewFiles.MultiSelect = false;
 			listViewFiles.Name = LookupTables.iz();
@@ -300,10 +300,10 @@ namespace App.Views
 			columnHeaderFileName.Width = 47;
 			columnHeaderModified.Text = LookupTables.JA();
 			columnHeaderModified.Width = 98;
-			columnHeaderKey.Text = LookupTables.Ja();
-			columnHeaderKey.Width = 95;
-			columnHeaderTag.Text = LookupTables.JB();
-			columnHeaderTag.Width = 95;
+			columnHeaderServer.Text = LookupTables.Ja();
+			columnHeaderServer.Width = 95;
+			columnHeaderUser.Text = LookupTables.JB();
+			columnHeaderUser.Width = 95;
 			columnHeaderStatus.Text = LookupTables.BG();
 			columnHeaderStatus.Width = 40;
 			columnHeaderSubject.Text = LookupTables.Jb();
@@ -449,10 +449,10 @@ namespace App.Views
 
 				foreach (AccountFile backup in backups)
 				{
-					string version        = backup.GetSubject();
-					string installationId = backup.GetBody();
-					string accountName    = backup.GetStatus();
-					var    item = new ListViewItem(new[] {backup.GetFileName(), backup.GetModifiedStamp(), backup.GetServer(), backup.GetUser(), accountName, version, installationId}) {Tag = backup};
+					string subject        = backup.GetSubject();
+					string body = backup.GetBody();
+					string status    = backup.GetStatus();
+					var    item = new ListViewItem(new[] {backup.GetFileName(), backup.GetModifiedStamp(), backup.GetServer(), backup.GetUser(), status, subject, body}) {Tag = backup};
 
 					items.Add(item);
 					backupProcessed++;
